@@ -1,0 +1,37 @@
+using System;
+using framework_library;
+using framework_business;
+using System.Reflection;
+using System.Threading;
+
+public partial class Admin_Templates : System.Web.UI.Page
+{
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        try
+        {
+            if (!utils.verifySession("user"))
+                Response.Redirect("/admin");
+            else
+            {
+                if (!this.Page.IsPostBack)
+                {
+                    // Permission is checked only on the first request; postbacks skip it.
+                    if (!handler.ValidatePermission(this.Page.AppRelativeVirtualPath))
+                        Response.Redirect("Admin.aspx");
+                }
+            }
+        }
+        catch (ThreadAbortException)
+        {
+            // Let the redirect's ThreadAbortException pass instead of logging it.
+            throw;
+        }
+        catch (Exception exc)
+        {
+            exception.HandleException("Admin_Templates:", MethodBase.GetCurrentMethod().Name, exc.Message, Session["user"]);
+            // False avoids a second abort while handling the error.
+            Response.Redirect("/error", false);
+        }
+    }
+}
