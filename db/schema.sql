@@ -35,8 +35,8 @@ create table pal_CalendarEvent (
     "recurrencerule" text,
     "start" timestamp,
     "subject" text,
-    "useridsaved" text,
-    "useridupdated" text,
+    "useridsaved" integer,
+    "useridupdated" integer,
     "users" text
 );
 
@@ -90,7 +90,8 @@ create table pal_CanvasMetaData (
     "canvasid" integer,
     "entityid" integer,
     "moduleid" integer,
-    "isactive" smallint default 0
+    "isactive" smallint default 0,
+    "sequence" integer
 );
 
 create table pal_Composite (
@@ -110,7 +111,11 @@ create table pal_Content (
 
 create table pal_Exceptions (
     "recid" serial primary key,
-    "exception" text
+    "exception" text,
+    "source" text,
+    "method" text,
+    "userid" integer,
+    "datesaved" timestamp
 );
 
 create table pal_Module (
@@ -120,7 +125,9 @@ create table pal_Module (
     "module" text,
     "objectname" text,
     "ispicklist" smallint default 0,
-    "issurfacefield" smallint default 0
+    "issurfacefield" smallint default 0,
+    "valuefield" text,
+    "displayfield" text
 );
 
 create table pal_Note (
@@ -147,6 +154,7 @@ create table pal_Promotion (
 create table pal_PromotionFile (
     "recid" serial primary key,
     "path" text,
+    "filename" text,
     "isactive" smallint default 0,
     "promotionid" integer
 );
@@ -164,15 +172,23 @@ create table pal_Setup (
     "iswebsite" smallint default 0,
     "licencekey" text,
     "logouploaded" text,
-    "salecrnnextnum" text,
-    "saleinvnextnum" text,
-    "saleqtenextnum" text,
-    "salerctnextnum" text,
+    "salecrnnextnum" integer,
+    "saleinvnextnum" integer,
+    "saleqtenextnum" integer,
+    "salerctnextnum" integer,
+    "salecrnprefix" text,
+    "saleinvprefix" text,
+    "saleqteprefix" text,
+    "salerctprefix" text,
+    "salecrnnumlength" integer,
+    "saleinvnumlength" integer,
+    "saleqtenumlength" integer,
+    "salerctnumlength" integer,
     "securepath" text,
     "sendingemailname" text,
     "theme" text,
     "tradingas" text,
-    "vatrate" numeric(18,4),
+    "vatrate" numeric(18,2),
     "vatregistered" smallint default 0,
     "isactive" smallint default 0
 );
@@ -218,26 +234,6 @@ create table pal_User (
     "usertype" integer
 );
 
-create table pal_InvoiceListing (
-    "recid" serial primary key
-);
-
-create table pal_ReceiptListing (
-    "recid" serial primary key
-);
-
-create table pal_DebitListing (
-    "recid" serial primary key
-);
-
-create table pal_CreditListing (
-    "recid" serial primary key
-);
-
-create table pal_AccountRecon (
-    "recid" serial primary key
-);
-
 create table pal_MedicalAdministrator (
     "recid" serial primary key,
     "administratorname" text,
@@ -254,8 +250,10 @@ create table pal_MedicalAdministrator (
 
 create table pal_MedicalCondition (
     "recid" serial primary key,
+    "condition" text,
     "conditiontype" integer,
-    "isactive" smallint default 0
+    "isactive" smallint default 0,
+    "sequence" integer
 );
 
 create table pal_MedicalDoctor (
@@ -324,10 +322,10 @@ create table pal_MedicalProcedure (
     "icd2" text,
     "icd3" text,
     "icd4" text,
-    "modifier" numeric(18,4),
+    "modifier" numeric(18,2),
     "nappi" text,
     "nappisuffix" text,
-    "nonsurgical" text,
+    "nonsurgical" smallint default 0,
     "stocktype" integer
 );
 
@@ -346,7 +344,8 @@ create table pal_MedicalSymptom (
 );
 
 create table pal_MedicalSymptomType (
-    "recid" serial primary key
+    "recid" serial primary key,
+    "symptomtype" text
 );
 
 create table pal_PlaceOfService (
@@ -366,7 +365,7 @@ create table pal_TariffRate (
     "recid" serial primary key,
     "plancode" text,
     "procedurecode" text,
-    "rate" numeric(18,4)
+    "rate" numeric(18,2)
 );
 
 create table pal_MSClaim (
@@ -374,15 +373,15 @@ create table pal_MSClaim (
     "address1" text,
     "address2" text,
     "cardswipeind" smallint default 0,
-    "claimcopaymentamount" numeric(18,4),
-    "claimdeductablelevyamount" numeric(18,4),
-    "claimdiscountamount" numeric(18,4),
-    "claimgrossamount" numeric(18,4),
+    "claimcopaymentamount" numeric(18,2),
+    "claimdeductablelevyamount" numeric(18,2),
+    "claimdiscountamount" numeric(18,2),
+    "claimgrossamount" numeric(18,2),
     "claimlogid" integer,
-    "claimmedicalfundliableamount" numeric(18,4),
-    "claimmmapsurcharge" numeric(18,4),
-    "claimnetamount" numeric(18,4),
-    "claimpatientliableamount" numeric(18,4),
+    "claimmedicalfundliableamount" numeric(18,2),
+    "claimmmapsurcharge" numeric(18,2),
+    "claimnetamount" numeric(18,2),
+    "claimpatientliableamount" numeric(18,2),
     "claimrefno" text,
     "coidind" text,
     "coidrefno" text,
@@ -404,7 +403,7 @@ create table pal_MSClaim (
     "memberfullnames" text,
     "memberidnumber" text,
     "memberinitials" text,
-    "memberreimbursementamount" numeric(18,4),
+    "memberreimbursementamount" numeric(18,2),
     "membershipnumber" text,
     "membersurname" text,
     "membertitle" text,
@@ -422,7 +421,7 @@ create table pal_MSClaim (
     "postalcode" text,
     "recalldate" timestamp,
     "receiptno" text,
-    "totalclaimedamount" numeric(18,4),
+    "totalclaimedamount" numeric(18,2),
     "town" text
 );
 
@@ -459,18 +458,18 @@ create table pal_MSClaimModifier (
 
 create table pal_MSClaimResponse (
     "recid" serial primary key,
-    "authamounttoprovider" numeric(18,4),
+    "authamounttoprovider" numeric(18,2),
     "authorizationno" text,
-    "claimcopaymentamount" numeric(18,4),
-    "claimdeductablelevyamount" numeric(18,4),
-    "claimdiscountamount" numeric(18,4),
-    "claimgrossamount" numeric(18,4),
+    "claimcopaymentamount" numeric(18,2),
+    "claimdeductablelevyamount" numeric(18,2),
+    "claimdiscountamount" numeric(18,2),
+    "claimgrossamount" numeric(18,2),
     "claimlogid" integer,
-    "claimmedicalfundliableamount" numeric(18,4),
-    "claimmmapsurcharge" numeric(18,4),
-    "claimnetamount" numeric(18,4),
-    "claimoverchargeamount" numeric(18,4),
-    "claimpatientliableamount" numeric(18,4),
+    "claimmedicalfundliableamount" numeric(18,2),
+    "claimmmapsurcharge" numeric(18,2),
+    "claimnetamount" numeric(18,2),
+    "claimoverchargeamount" numeric(18,2),
+    "claimpatientliableamount" numeric(18,2),
     "claimrefno" text,
     "confirmationno" text,
     "dependantcode" text,
@@ -479,7 +478,7 @@ create table pal_MSClaimResponse (
     "medschemeregno" text,
     "memberaccountno" text,
     "memberfullname" text,
-    "memberreimbursementamount" numeric(18,4),
+    "memberreimbursementamount" numeric(18,2),
     "membershipno" text,
     "membersurname" text,
     "msdeliverytypeind" text,
@@ -494,7 +493,7 @@ create table pal_MSClaimResponse (
     "respondingparty" text,
     "responselevelind" text,
     "responseresultcode" text,
-    "totalclaimedamount" numeric(18,4)
+    "totalclaimedamount" numeric(18,2)
 );
 
 create table pal_MSClaimResponseComment (
@@ -513,40 +512,40 @@ create table pal_MSClaimResponseLine (
 
 create table pal_MSClaimResponseTreatment (
     "recid" serial primary key,
-    "authamounttoprovider" numeric(18,4),
+    "authamounttoprovider" numeric(18,2),
     "authorizationno" text,
     "benefittypeind" text,
-    "calloutfee" numeric(18,4),
+    "calloutfee" numeric(18,2),
     "claimlineno" text,
     "claimreftrackingno" text,
     "claimresponseid" integer,
     "code" text,
-    "containerfee" numeric(18,4),
-    "contractfee" numeric(18,4),
-    "copyfee" numeric(18,4),
-    "deliveryfee" numeric(18,4),
+    "containerfee" numeric(18,2),
+    "contractfee" numeric(18,2),
+    "copyfee" numeric(18,2),
+    "deliveryfee" numeric(18,2),
     "description" text,
-    "discountamount" numeric(18,4),
-    "dispensingfee" numeric(18,4),
-    "excesstimefee" numeric(18,4),
+    "discountamount" numeric(18,2),
+    "dispensingfee" numeric(18,2),
+    "excesstimefee" numeric(18,2),
     "invoiceno" text,
     "labrefno" text,
-    "medicalfundliableamount" numeric(18,4),
-    "memberreimbursementamount" numeric(18,4),
-    "mmapsurcharge" numeric(18,4),
+    "medicalfundliableamount" numeric(18,2),
+    "memberreimbursementamount" numeric(18,2),
+    "mmapsurcharge" numeric(18,2),
     "msdeliverytypeind" text,
     "nappicode" text,
-    "overchargedamount" numeric(18,4),
-    "patientcopaymentamount" numeric(18,4),
-    "patientlevyamount" numeric(18,4),
-    "patientliableamount" numeric(18,4),
-    "qty" numeric(18,4),
+    "overchargedamount" numeric(18,2),
+    "patientcopaymentamount" numeric(18,2),
+    "patientlevyamount" numeric(18,2),
+    "patientliableamount" numeric(18,2),
+    "qty" numeric(18,2),
     "respondingparty" text,
     "responseresultcode" text,
-    "treatmentclaimedamount" numeric(18,4),
+    "treatmentclaimedamount" numeric(18,2),
     "treatmentenddate" timestamp,
-    "treatmentgrossamount" numeric(18,4),
-    "treatmentnetamount" numeric(18,4),
+    "treatmentgrossamount" numeric(18,2),
+    "treatmentnetamount" numeric(18,2),
     "treatmentstartdate" timestamp,
     "treatmenttypeind" text
 );
@@ -555,34 +554,34 @@ create table pal_MSClaimTreatment (
     "recid" serial primary key,
     "authorizationno" text,
     "benefittypeind" text,
-    "calloutfee" numeric(18,4),
+    "calloutfee" numeric(18,2),
     "claimid" integer,
     "claimlineno" text,
     "code" text,
     "codetype" text,
-    "containerfee" numeric(18,4),
-    "contractfee" numeric(18,4),
-    "copyfee" numeric(18,4),
-    "deliveryfee" numeric(18,4),
+    "containerfee" numeric(18,2),
+    "contractfee" numeric(18,2),
+    "copyfee" numeric(18,2),
+    "deliveryfee" numeric(18,2),
     "description" text,
-    "discountamount" numeric(18,4),
-    "dispensingfee" numeric(18,4),
-    "excesstimefee" numeric(18,4),
+    "discountamount" numeric(18,2),
+    "dispensingfee" numeric(18,2),
+    "excesstimefee" numeric(18,2),
     "hospitaltarifftype" text,
     "invoiceno" text,
     "labname" text,
     "labpcns" text,
     "labrefno" text,
-    "medicalfundliableamount" numeric(18,4),
-    "memberreimbursementamount" numeric(18,4),
-    "mmapsurcharge" numeric(18,4),
+    "medicalfundliableamount" numeric(18,2),
+    "memberreimbursementamount" numeric(18,2),
+    "mmapsurcharge" numeric(18,2),
     "modifiertype" text,
     "nappicode" text,
     "originalclaimdate" timestamp,
     "originalclaimno" text,
-    "patientcopaymentamount" numeric(18,4),
-    "patientlevyamount" numeric(18,4),
-    "patientliableamount" numeric(18,4),
+    "patientcopaymentamount" numeric(18,2),
+    "patientlevyamount" numeric(18,2),
+    "patientliableamount" numeric(18,2),
     "placeofservicecode" text,
     "qty" text,
     "qtytypeind" text,
@@ -590,10 +589,10 @@ create table pal_MSClaimTreatment (
     "resubmitreasoncode" text,
     "scriptwrittendate" timestamp,
     "traiffind" text,
-    "treatmentclaimedamount" numeric(18,4),
+    "treatmentclaimedamount" numeric(18,2),
     "treatmentenddate" timestamp,
-    "treatmentgrossamount" numeric(18,4),
-    "treatmentnetamount" numeric(18,4),
+    "treatmentgrossamount" numeric(18,2),
+    "treatmentnetamount" numeric(18,2),
     "treatmentno" integer,
     "treatmentstartdate" timestamp,
     "treatmenttypeind" text
@@ -709,7 +708,7 @@ create table pal_MSSetup (
 
 create table pal_Account (
     "recid" serial primary key,
-    "amount" numeric(18,4),
+    "amount" numeric(18,2),
     "authorisationno" text,
     "birthdate" timestamp,
     "claimdate" timestamp,
@@ -735,8 +734,8 @@ create table pal_Account (
     "iodemployerregno" text,
     "iodrefno" text,
     "isiod" smallint default 0,
-    "liablemed" numeric(18,4),
-    "liablepat" numeric(18,4),
+    "liablemed" numeric(18,2),
+    "liablepat" numeric(18,2),
     "medaidname" text,
     "medaidnumber" text,
     "medcode" text,
@@ -772,15 +771,16 @@ create table pal_Account (
 create table pal_PaymentType (
     "recid" serial primary key,
     "paymenttype" text,
+    "paymentcode" text,
     "transactiontypeid" integer
 );
 
 create table pal_Sales (
     "recid" serial primary key,
     "accountno" text,
-    "allocated" numeric(18,4),
+    "allocated" numeric(18,2),
     "allocatedreference" text,
-    "amount" numeric(18,4),
+    "amount" numeric(18,2),
     "datedue" timestamp,
     "dateofcapture" timestamp,
     "dateofservice" timestamp,
@@ -796,21 +796,21 @@ create table pal_Sales (
     "itemtype" text,
     "name" text,
     "postaladdress" text,
-    "qty" numeric(18,4),
+    "qty" numeric(18,2),
     "receiptno" integer,
     "reference" text,
-    "runningbal" numeric(18,4),
+    "runningbal" numeric(18,2),
     "sequence" integer,
     "statusid" integer,
     "surfaceitemid" integer,
     "surname" text,
     "title" text,
-    "unitfee" numeric(18,4),
+    "unitfee" numeric(18,2),
     "updatedate" timestamp,
     "updateuserid" integer,
     "userid" integer,
     "vatnum" text,
-    "vatrate" numeric(18,4)
+    "vatrate" numeric(18,2)
 );
 
 create table pal_SalesExtraNote (
@@ -823,21 +823,22 @@ create table pal_SalesExtraNote (
 
 create table pal_SalesItem (
     "recid" serial primary key,
-    "buypriceexcl" numeric(18,4),
+    "buypriceexcl" numeric(18,2),
     "code" text,
     "comments" text,
     "description" text,
     "isactive" smallint default 0,
     "isdeleted" smallint default 0,
     "itemtype" integer,
-    "sellpriceexcl" numeric(18,4),
-    "sellpriceincl" numeric(18,4),
+    "sellpriceexcl" numeric(18,2),
+    "sellpriceincl" numeric(18,2),
     "unitmeasure" text
 );
 
 create table pal_SalesItemType (
     "recid" serial primary key,
-    "isactive" smallint default 0
+    "isactive" smallint default 0,
+    "itemtype" text
 );
 
 create table pal_Gallery (
@@ -853,15 +854,16 @@ create table pal_Order (
     "datesent" timestamp,
     "orderref" text,
     "ordersent" smallint default 0,
-    "ordertotal" numeric(18,4),
+    "ordertotal" numeric(18,2),
     "userid" integer
 );
 
 create table pal_OrderItems (
     "recid" serial primary key,
     "orderid" integer,
+    "productid" integer,
     "qty" integer,
-    "unitprice" numeric(18,4)
+    "unitprice" numeric(18,2)
 );
 
 create table pal_PictureType (
@@ -871,7 +873,11 @@ create table pal_PictureType (
 
 create table pal_Product (
     "recid" serial primary key,
+    "productcategoryid" integer,
     "name" text,
+    "description" text,
+    "filename" text,
+    "price" numeric(18,2),
     "isactive" smallint default 0,
     "isfeatured" smallint default 0
 );
@@ -894,7 +900,7 @@ create table pal_Surface (
     "ismodal" smallint default 0,
     "ispublished" smallint default 0,
     "iswizzard" smallint default 0,
-    "linkuser" text,
+    "linkuser" smallint default 0,
     "name" text,
     "surface" text
 );
@@ -908,11 +914,13 @@ create table pal_SurfaceAction (
 
 create table pal_SurfaceActionType (
     "recid" serial primary key,
+    "actiontype" text,
     "isactive" smallint default 0
 );
 
 create table pal_SurfaceDateType (
     "recid" serial primary key,
+    "surfacedatetype" text,
     "isactive" smallint default 0
 );
 
@@ -955,12 +963,12 @@ create table pal_SurfaceField (
 
 create table pal_SurfaceFieldData (
     "recid" serial primary key,
-    "surfacefieldid" text,
+    "surfacefieldid" integer,
     "surfacefieldlookupid" integer,
     "surfacefieldvaluebool" smallint default 0,
     "surfacefieldvaluechar" text,
     "surfacefieldvaluedate" timestamp,
-    "surfacefieldvaluedecimal" numeric(18,4),
+    "surfacefieldvaluedecimal" numeric(18,2),
     "surfacefieldvaluenum" integer,
     "surfaceid" integer,
     "surfaceitemid" integer
@@ -968,6 +976,7 @@ create table pal_SurfaceFieldData (
 
 create table pal_SurfaceFieldType (
     "recid" serial primary key,
+    "surfacefieldtype" text,
     "isactive" smallint default 0
 );
 
@@ -985,6 +994,8 @@ create table pal_SurfaceItem (
     "dateupdated" timestamp,
     "isactive" smallint default 0,
     "isdeleted" smallint default 0,
+    "iswizardcompleted" smallint default 0,
+    "lasttabcompleted" integer,
     "surfaceid" integer,
     "updatedby" integer,
     "userlink" integer

@@ -212,28 +212,28 @@ namespace framework_business
             return table;
         }
 
-        public static ArrayList GetTypedByCriteriaSpecific(string keyField, Type type, string fields, string values, string orderBy, string prefix, bool isCoreDatabase = false)
+        public static ArrayList GetTypedByCriteriaSpecific(string keyField, Type type, string fields, string values, string orderBy = "", string prefix = xConstants.palDatabase, bool isCoreDatabase = false)
         {
             return ToObjects(type, Select(type, fields, values, orderBy, prefix, false, isCoreDatabase));
         }
 
-        public static DataTable GetTypedByCriteriaSpecificTable(string keyField, Type type, string fields, string values, string orderBy, string prefix, bool isCoreDatabase = false)
+        public static DataTable GetTypedByCriteriaSpecificTable(string keyField, Type type, string fields = "", string values = "", string orderBy = "", string prefix = xConstants.palDatabase, bool isCoreDatabase = false)
         {
             return ToTypedTable(type, Select(type, fields, values, orderBy, prefix, false, isCoreDatabase));
         }
 
         /// <summary>Like GetTypedByCriteriaSpecific, but a text value matches the start of the field.</summary>
-        public static ArrayList GetTypedByCriteriaBegins(string keyField, Type type, string fields, string values, string orderBy, string prefix, bool isCoreDatabase = false)
+        public static ArrayList GetTypedByCriteriaBegins(string keyField, Type type, string fields, string values, string orderBy = "", string prefix = xConstants.palDatabase, bool isCoreDatabase = false)
         {
             return ToObjects(type, Select(type, fields, values, orderBy, prefix, true, isCoreDatabase));
         }
 
-        public static DataTable GetTypedByCriteriaBeginsTable(string keyField, Type type, string fields, string values, string orderBy, string prefix, bool isCoreDatabase = false)
+        public static DataTable GetTypedByCriteriaBeginsTable(string keyField, Type type, string fields, string values, string orderBy = "", string prefix = xConstants.palDatabase, bool isCoreDatabase = false)
         {
             return ToTypedTable(type, Select(type, fields, values, orderBy, prefix, true, isCoreDatabase));
         }
 
-        public static ArrayList GetTypedCollection(string keyField, Type type, string orderBy, string prefix, bool isCoreDatabase = false)
+        public static ArrayList GetTypedCollection(string keyField, Type type, string orderBy = "", string prefix = xConstants.palDatabase, bool isCoreDatabase = false)
         {
             return ToObjects(type, Select(type, string.Empty, string.Empty, orderBy, prefix, false, isCoreDatabase));
         }
@@ -333,7 +333,7 @@ namespace framework_business
             }
         }
 
-        public static bool VerifyExists(string keyField, Type type, string fields, string values, string orderBy, string prefix, bool isCoreDatabase = false)
+        public static bool VerifyExists(string keyField, Type type, string fields, string values, string orderBy = "", string prefix = xConstants.palDatabase, bool isCoreDatabase = false)
         {
             return Select(type, fields, values, orderBy, prefix, false, isCoreDatabase).Rows.Count > 0;
         }
@@ -355,7 +355,7 @@ namespace framework_business
             }
         }
 
-        /// <summary>Updates every object of the collection by its key in one transaction.</summary>
+        /// <summary>Updates every object of the collection by its key in one transaction; one not saved yet (key 0) is inserted.</summary>
         public static bool UpdateTypedCollection(string keyField, Type type, IEnumerable items, string prefix = xConstants.palDatabase, bool isCoreDatabase = false)
         {
             PropertyInfo key = Column(type, keyField);
@@ -364,7 +364,13 @@ namespace framework_business
             {
                 bool all = true;
                 foreach (object item in items)
-                    all &= Update(connection, keyField, Convert.ToString(key.GetValue(item, null), CultureInfo.InvariantCulture), type, item, prefix);
+                {
+                    string keyValue = Convert.ToString(key.GetValue(item, null), CultureInfo.InvariantCulture);
+                    if (keyValue == "0")
+                        key.SetValue(item, FromDb(Insert(connection, keyField, type, item, prefix), key.PropertyType), null);
+                    else
+                        all &= Update(connection, keyField, keyValue, type, item, prefix);
+                }
                 transaction.Commit();
                 return all;
             }

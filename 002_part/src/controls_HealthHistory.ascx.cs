@@ -11,15 +11,11 @@ using Telerik.Web;
 using Telerik.Web.UI;
 
 using framework_library;
-using framework_library.businessObjects;
-using framework_library.configVariable;
 using framework_business;
 
 using System.Web.Security;
 using System.Web.UI.WebControls.WebParts;
-using framework_library.extValidation;
 
-using framework_library.util;
 using System.Data.SqlClient;
 
 public partial class controls_module_healthHistory : System.Web.UI.UserControl

@@ -9,7 +9,6 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
 using framework_library;
-using framework_library.businessObjects;
 using framework_business;
 
 public partial class controls_module_featuredProducts : System.Web.UI.UserControl

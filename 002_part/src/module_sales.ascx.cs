@@ -287,8 +287,8 @@ public partial class controls_module_sales : ICanvasBase
                 // A fixed ID lets postbacks find this control again. That only holds if exactly
                 // one module matches.
                 myControl.ID = "AddNewItemControl";
-                myControl.ReloadControl();
                 plcAddNewItem.Controls.Add(myControl);
+                myControl.ReloadControl();
             }
         }
         catch (Exception ex)
@@ -318,8 +318,8 @@ public partial class controls_module_sales : ICanvasBase
                     plcAddNewContact.Controls.Clear();
                     ISurfaceBase myControl = (ISurfaceBase)LoadControl(surfacePath + surface.name + ".ascx");
                     myControl.SurfaceApp = surface;
-                    myControl.ReloadControl();
                     plcAddNewContact.Controls.Add((Control)myControl);
+                    myControl.ReloadControl();
                     // Only the first matching surface is loaded into the placeholder.
                     break;
                 }

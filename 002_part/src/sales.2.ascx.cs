@@ -409,7 +409,7 @@ public partial class controls_module_sales : ICanvasBase, IControlBase {
                     // update the number in the viewState, so that it can be read globally
                     ViewState["num"] = NumberToUse;
 
-                    RemoveInvoiceReceipts(NumberToUse, acc.surfaceItemId);
+                    if (ddTransactionType.SelectedValue == "TI") RemoveInvoiceReceipts(NumberToUse, acc.surfaceItemId);
                     
                     isSaved = true;
                 }

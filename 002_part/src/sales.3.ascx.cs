@@ -751,7 +751,7 @@ public partial class controls_module_sales : ICanvasBase
             txtEditLineUnitPrice.Text = utils.returnFormattedDecimal(Convert.ToString(rate));
 
             // The line total is recalculated from the values just filled in.
-            CalculateAmountEditLine();
+            CalculateAmountEditLine(false);
         }
         catch (Exception ex)
         {

@@ -221,7 +221,7 @@ public partial class controls_module_sales : ICanvasBase, IControlBase
                     {
                         switch (sdr.ID)
                         {
-                            case "txtEditLineUnitPrice":
+                            case "txtEditLineCode":
                                 BindItemsEdit(sdr.Text, "");
                                 CalculateAmountEditLine(true);
                                 txtEditDetails.Text = itm.code + " - " + itm.description;
@@ -499,16 +499,16 @@ public partial class controls_module_sales : ICanvasBase, IControlBase
             switch (curTrans)
             {
                 case "PM":
-                    sales = xData.GetTypedByCriteriaSpecific("recId", typeof(oSales), "invoiceNo", selVal, "sequence", "pal_", false);
+                    sales = xData.GetTypedByCriteriaSpecific("recId", typeof(oSales), "itemType,invoiceNo", "TI," + selVal, "sequence", "pal_", false);
                     break;
                 case "A":
-                    sales = xData.GetTypedByCriteriaSpecific("recId", typeof(oSales), "invoiceNo", selVal, "sequence", "pal_", false);
+                    sales = xData.GetTypedByCriteriaSpecific("recId", typeof(oSales), "itemType,invoiceNo", "TI," + selVal, "sequence", "pal_", false);
                     break;
                 case "AC":
-                    sales = xData.GetTypedByCriteriaSpecific("recId", typeof(oSales), "invoiceNo", selVal, "sequence", "pal_", false);
+                    sales = xData.GetTypedByCriteriaSpecific("recId", typeof(oSales), "itemType,invoiceNo", "TI," + selVal, "sequence", "pal_", false);
                     break;
                 case "CN":
-                    sales = xData.GetTypedByCriteriaSpecific("recId", typeof(oSales), "invoiceNo", selVal, "sequence", "pal_", false);
+                    sales = xData.GetTypedByCriteriaSpecific("recId", typeof(oSales), "itemType,invoiceNo", "TI," + selVal, "sequence", "pal_", false);
                     break;
             }
 
@@ -923,7 +923,7 @@ public partial class controls_module_sales : ICanvasBase, IControlBase
                     // the rest of the pipeline. Because of that, the status label set above never
                     // reaches the browser.
                     Response.Clear(); 
-                    Response.ContentType = "Application/pdf";
+                    Response.ContentType = "text/html";
                     Response.AppendHeader("Content-Disposition", "attachment; filename=" + fileName);
                     Response.TransmitFile(storePath + fileName);
                     Response.Flush();

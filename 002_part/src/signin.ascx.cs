@@ -18,7 +18,7 @@ public partial class controls_module_signin : System.Web.UI.UserControl
         {
             oSetup mySetup = handler.ReturnSetup(false);
             Session["logout"] = null;
-            framework_library.encryption myEncryption = new framework_library.encryption("LOGIN_ENCRYPTION_KEY_PLACEHOLDER");
+            framework_library.encryption myEncryption = new framework_library.encryption("<encryption-key>");
             bool userHasAccess = false;
             int userType = 0;
             String qLoginPwd = myEncryption.encryptValue(txbLoginPassword.Text);
@@ -97,7 +97,7 @@ public partial class controls_module_signin : System.Web.UI.UserControl
                 if (qLoginId.Contains(","))
                     break;
                 resetPasswordEmailSent = true;
-                framework_library.encryption resetPassword = new framework_library.encryption("RESET_ENCRYPTION_KEY_PLACEHOLDER");
+                framework_library.encryption resetPassword = new framework_library.encryption("<reset-key>");
                 myUser.isReset = true;
                 myUser.resetCode = framework_library.utils.RandomString(6, true);
                 myUser.dateUpdated = DateTime.Now;

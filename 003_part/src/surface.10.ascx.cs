@@ -7,7 +7,6 @@ using System.Data.SqlClient;
 using System.Reflection;
 using framework_library;
 using framework_business;
-using telerik_library;
 using System.Collections;
 using Telerik.Web.UI;
 

@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using framework_library;
 using framework_business;
-using controls.admin;
 
 public partial class controls_surface_surface : ISurfaceBase
 {

@@ -14,7 +14,6 @@ using framework_library;
 using framework_business;
 
 public partial class controls_surface_surface : ISurfaceBase {
-    oUser user;
     #region method: Gridedit toggle
     private void ToggleGridEdit(bool editMode, Repeater rptEdit, int itemID) {
         try

@@ -55,7 +55,7 @@ public partial class controls_surface_surface : ISurfaceBase
                             // Rows are matched by comparing the "rowData" column to the field id
                             // as text.
                             var results = from rows in dt.AsEnumerable()
-                                          where string.Equals(rows.Field<string>("rowData"), field.recId.ToString())
+                                          where rows.Field<int>("surfaceFieldID") == field.recId
                                           select rows;
                             results.CopyToDataTable(dtField, LoadOption.OverwriteChanges);
 

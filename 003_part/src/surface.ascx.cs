@@ -12,7 +12,7 @@ using Telerik.Web.UI;
 using System.Web;
 using framework_library;
 using framework_business;
-using framework_business.pNums;
+using static framework_business.pNums;
 
 public partial class controls_surface_surface : framework_business.ISurfaceBase
 {

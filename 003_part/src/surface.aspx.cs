@@ -9,7 +9,6 @@ using System.Web.UI.WebControls.WebParts;
 
 using framework_business;
 using framework_library;
-using Resources;
 
 
 

@@ -13,7 +13,7 @@ public partial class Reset : System.Web.UI.Page
             if (!Page.IsPostBack)
                 if (Request.QueryString["q"] != null && Request.QueryString["q"] != string.Empty)
                 {
-                    encryption enc = new encryption("RESET_KEY_PLACEHOLDER");
+                    encryption enc = new encryption("<reset-key>");
                     String code = String.Empty;
                     try
                     {
@@ -64,7 +64,7 @@ public partial class Reset : System.Web.UI.Page
             {
                 oUser user = (oUser)Session["userRST"];
 
-                encryption enc = new encryption("PASSWORD_KEY_PLACEHOLDER");
+                encryption enc = new encryption("<encryption-key>");
                 user.password = enc.encryptValue(txbResetPassword.Text);
                 user.isReset = false;
                 user.resetCode = string.Empty;

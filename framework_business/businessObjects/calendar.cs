@@ -2,6 +2,7 @@ using System;
 
 namespace framework_business
 {
+    [Serializable]
     public class oCalendar
     {
         public int recId { get; set; }
@@ -20,6 +21,7 @@ namespace framework_business
         public int userIdUpdated { get; set; }
     }
 
+    [Serializable]
     public class oCalendarEvent
     {
         public int recId { get; set; }
@@ -37,11 +39,12 @@ namespace framework_business
         public string recurrenceRule { get; set; } = string.Empty;
         public DateTime start { get; set; }
         public string subject { get; set; } = string.Empty;
-        public string userIdSaved { get; set; } = string.Empty;
-        public string userIdUpdated { get; set; } = string.Empty;
+        public int userIdSaved { get; set; }
+        public int userIdUpdated { get; set; }
         public string users { get; set; } = string.Empty;
     }
 
+    [Serializable]
     public class oCalendarEventType
     {
         public int recId { get; set; }
@@ -50,6 +53,7 @@ namespace framework_business
         public bool isActive { get; set; }
     }
 
+    [Serializable]
     public class oCalendarRoom
     {
         public int recId { get; set; }
@@ -59,6 +63,7 @@ namespace framework_business
         public int sequence { get; set; }
     }
 
+    [Serializable]
     public class oCalendarUser
     {
         public int recId { get; set; }

@@ -2,11 +2,13 @@ using System;
 
 namespace framework_business
 {
+    [Serializable]
     public class oAge
     {
         public string years { get; set; } = string.Empty;
     }
 
+    [Serializable]
     public class oCanvas
     {
         public int recId { get; set; }
@@ -31,6 +33,7 @@ namespace framework_business
         public int sequence { get; set; }
     }
 
+    [Serializable]
     public class oCanvasMetaData
     {
         public int recId { get; set; }
@@ -38,8 +41,10 @@ namespace framework_business
         public int entityId { get; set; }
         public int moduleId { get; set; }
         public bool isActive { get; set; }
+        public int sequence { get; set; }
     }
 
+    [Serializable]
     public class oComposite
     {
         public int recId { get; set; }
@@ -48,6 +53,7 @@ namespace framework_business
         public string composite { get; set; } = string.Empty;
     }
 
+    [Serializable]
     public class oContent
     {
         public int recId { get; set; }
@@ -57,6 +63,7 @@ namespace framework_business
         public int sequence { get; set; }
     }
 
+    [Serializable]
     public class oDynamicParam
     {
         public string paramDisplayName { get; set; } = string.Empty;
@@ -67,13 +74,19 @@ namespace framework_business
     {
         public int recId { get; set; }
         public string Exception { get; set; } = string.Empty;
+        public string source { get; set; } = string.Empty;
+        public string method { get; set; } = string.Empty;
+        public int userId { get; set; }
+        public DateTime dateSaved { get; set; }
     }
 
+    [Serializable]
     public class oLicence
     {
         public string customerCode { get; set; } = string.Empty;
     }
 
+    [Serializable]
     public class oModule
     {
         public int recId { get; set; }
@@ -83,8 +96,12 @@ namespace framework_business
         public string objectName { get; set; } = string.Empty;
         public bool isPicklist { get; set; }
         public bool isSurfaceField { get; set; }
+        /// <summary>For a picklist module: the columns of objectName's table that give an item's value and text.</summary>
+        public string valueField { get; set; } = string.Empty;
+        public string displayField { get; set; } = string.Empty;
     }
 
+    [Serializable]
     public class oNote
     {
         public int recId { get; set; }
@@ -98,6 +115,7 @@ namespace framework_business
         public int userIdSaved { get; set; }
     }
 
+    [Serializable]
     public class oPromotion
     {
         public int recId { get; set; }
@@ -108,14 +126,17 @@ namespace framework_business
         public DateTime startDate { get; set; }
     }
 
+    [Serializable]
     public class oPromotionFile
     {
         public int recId { get; set; }
         public string path { get; set; } = string.Empty;
+        public string fileName { get; set; } = string.Empty;
         public bool isActive { get; set; }
         public int promotionId { get; set; }
     }
 
+    [Serializable]
     public class oSetup
     {
         public int recId { get; set; }
@@ -130,10 +151,18 @@ namespace framework_business
         public bool isWebsite { get; set; }
         public string licenceKey { get; set; } = string.Empty;
         public string logoUploaded { get; set; } = string.Empty;
-        public string saleCRNNextNum { get; set; } = string.Empty;
-        public string saleINVNextNum { get; set; } = string.Empty;
-        public string saleQTENextNum { get; set; } = string.Empty;
-        public string saleRCTNextNum { get; set; } = string.Empty;
+        public int saleCRNNextNum { get; set; }
+        public int saleINVNextNum { get; set; }
+        public int saleQTENextNum { get; set; }
+        public int saleRCTNextNum { get; set; }
+        public string saleCRNPrefix { get; set; } = string.Empty;
+        public string saleINVPrefix { get; set; } = string.Empty;
+        public string saleQTEPrefix { get; set; } = string.Empty;
+        public string saleRCTPrefix { get; set; } = string.Empty;
+        public int saleCRNNumLength { get; set; }
+        public int saleINVNumLength { get; set; }
+        public int saleQTENumLength { get; set; }
+        public int saleRCTNumLength { get; set; }
         public string securePath { get; set; } = string.Empty;
         public string sendingEmailName { get; set; } = string.Empty;
         public string theme { get; set; } = string.Empty;
@@ -143,6 +172,7 @@ namespace framework_business
         public bool isActive { get; set; }
     }
 
+    [Serializable]
     public class oSubscriber
     {
         public int recId { get; set; }
@@ -151,6 +181,7 @@ namespace framework_business
         public string name { get; set; } = string.Empty;
     }
 
+    [Serializable]
     public class oSubscriberSMS
     {
         public int recId { get; set; }
@@ -159,6 +190,7 @@ namespace framework_business
         public string name { get; set; } = string.Empty;
     }
 
+    [Serializable]
     public class oTemplate
     {
         public int recId { get; set; }
@@ -167,6 +199,7 @@ namespace framework_business
         public int templateTypeId { get; set; }
     }
 
+    [Serializable]
     public class oUser
     {
         public int recId { get; set; }

@@ -2,6 +2,7 @@ using System;
 
 namespace framework_business
 {
+    [Serializable]
     public class oMedicalAdministrator
     {
         public int recId { get; set; }
@@ -17,13 +18,17 @@ namespace framework_business
         public bool splitModifiers { get; set; }
     }
 
+    [Serializable]
     public class oMedicalCondition
     {
         public int recId { get; set; }
+        public string condition { get; set; } = string.Empty;
         public int conditionType { get; set; }
         public bool isActive { get; set; }
+        public int sequence { get; set; }
     }
 
+    [Serializable]
     public class oMedicalDoctor
     {
         public int recId { get; set; }
@@ -33,6 +38,7 @@ namespace framework_business
         public string surname { get; set; } = string.Empty;
     }
 
+    [Serializable]
     public class oMedicalICD10
     {
         public int recId { get; set; }
@@ -40,6 +46,7 @@ namespace framework_business
         public string icdCode { get; set; } = string.Empty;
     }
 
+    [Serializable]
     public class oMedicalPatientHistory
     {
         public int recId { get; set; }
@@ -55,6 +62,7 @@ namespace framework_business
         public int surfaceItemId { get; set; }
     }
 
+    [Serializable]
     public class oMedicalPractice
     {
         public int recId { get; set; }
@@ -80,6 +88,7 @@ namespace framework_business
         public string vatNum { get; set; } = string.Empty;
     }
 
+    [Serializable]
     public class oMedicalProcedure
     {
         public int recId { get; set; }
@@ -98,10 +107,11 @@ namespace framework_business
         public decimal modifier { get; set; }
         public string nappi { get; set; } = string.Empty;
         public string nappiSuffix { get; set; } = string.Empty;
-        public string nonSurgical { get; set; } = string.Empty;
+        public bool nonSurgical { get; set; }
         public int stockType { get; set; }
     }
 
+    [Serializable]
     public class oMedicalScheme
     {
         public int recId { get; set; }
@@ -110,6 +120,7 @@ namespace framework_business
         public string code { get; set; } = string.Empty;
     }
 
+    [Serializable]
     public class oMedicalSymptom
     {
         public int recId { get; set; }
@@ -118,11 +129,14 @@ namespace framework_business
         public int symptomType { get; set; }
     }
 
+    [Serializable]
     public class oMedicalSymptomType
     {
         public int recId { get; set; }
+        public string symptomType { get; set; } = string.Empty;
     }
 
+    [Serializable]
     public class oPlaceOfService
     {
         public int recId { get; set; }
@@ -131,6 +145,7 @@ namespace framework_business
         public bool isActive { get; set; }
     }
 
+    [Serializable]
     public class oTariffPlan
     {
         public int recId { get; set; }
@@ -138,6 +153,7 @@ namespace framework_business
         public string name { get; set; } = string.Empty;
     }
 
+    [Serializable]
     public class oTariffRate
     {
         public int recId { get; set; }

@@ -69,9 +69,15 @@ namespace framework_business
     {
         public int recId { get; set; }
         public string paymentType { get; set; } = string.Empty;
+        public string paymentCode { get; set; } = string.Empty;
         public int transactionTypeId { get; set; }
     }
 
+    /// <summary>
+    /// One line of a sales document (quote, invoice, receipt, credit note, reversal), told apart
+    /// by itemType (QT, TI, PM, CN, PR). Serializable: the sales control keeps one in its view state.
+    /// </summary>
+    [Serializable]
     public class oSales
     {
         public int recId { get; set; }
@@ -139,5 +145,6 @@ namespace framework_business
     {
         public int recId { get; set; }
         public bool isActive { get; set; }
+        public string itemType { get; set; } = string.Empty;
     }
 }

@@ -2,6 +2,7 @@ using System;
 
 namespace framework_business
 {
+    [Serializable]
     public class oSurface
     {
         public int recId { get; set; }
@@ -12,11 +13,12 @@ namespace framework_business
         public bool isModal { get; set; }
         public bool isPublished { get; set; }
         public bool isWizzard { get; set; }
-        public string linkUser { get; set; } = string.Empty;
+        public bool linkUser { get; set; }
         public string name { get; set; } = string.Empty;
         public string surface { get; set; } = string.Empty;
     }
 
+    [Serializable]
     public class oSurfaceAction
     {
         public int recId { get; set; }
@@ -25,18 +27,23 @@ namespace framework_business
         public bool isActive { get; set; }
     }
 
+    [Serializable]
     public class oSurfaceActionType
     {
         public int recId { get; set; }
+        public string actionType { get; set; } = string.Empty;
         public bool isActive { get; set; }
     }
 
+    [Serializable]
     public class oSurfaceDateType
     {
         public int recId { get; set; }
+        public string surfaceDateType { get; set; } = string.Empty;
         public bool isActive { get; set; }
     }
 
+    [Serializable]
     public class oSurfaceField
     {
         public int recId { get; set; }
@@ -75,10 +82,11 @@ namespace framework_business
         public int surfaceId { get; set; }
     }
 
+    [Serializable]
     public class oSurfaceFieldData
     {
         public int recId { get; set; }
-        public string surfaceFieldID { get; set; } = string.Empty;
+        public int surfaceFieldID { get; set; }
         public int surfaceFieldLookupID { get; set; }
         public bool surfaceFieldValueBool { get; set; }
         public string surfaceFieldValueChar { get; set; } = string.Empty;
@@ -89,12 +97,15 @@ namespace framework_business
         public int surfaceItemId { get; set; }
     }
 
+    [Serializable]
     public class oSurfaceFieldType
     {
         public int recId { get; set; }
+        public string surfaceFieldType { get; set; } = string.Empty;
         public bool isActive { get; set; }
     }
 
+    [Serializable]
     public class oSurfaceGridOptions
     {
         public int recId { get; set; }
@@ -103,6 +114,7 @@ namespace framework_business
         public int surfaceId { get; set; }
     }
 
+    [Serializable]
     public class oSurfaceItem
     {
         public int recId { get; set; }
@@ -111,11 +123,14 @@ namespace framework_business
         public DateTime dateUpdated { get; set; }
         public bool isActive { get; set; }
         public bool isDeleted { get; set; }
+        public bool isWizardCompleted { get; set; }
+        public int lastTabCompleted { get; set; }
         public int surfaceId { get; set; }
         public int updatedBy { get; set; }
         public int userLink { get; set; }
     }
 
+    [Serializable]
     public class oSurfaceLookup
     {
         public int recId { get; set; }
@@ -124,6 +139,7 @@ namespace framework_business
         public bool wantsReason { get; set; }
     }
 
+    [Serializable]
     public class oSurfaceLookupCategory
     {
         public int recId { get; set; }

@@ -1,0 +1,4 @@
+public partial class Admin_Setup
+{
+    protected global::System.Web.UI.UserControl setup1;
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+
+namespace tests
+{
+    /// <summary>Drives the running site (scripts/start.sh) as a browser does: one cookie jar, the last page's form.</summary>
+    public class SiteClient
+    {
+        public const string Address = "http://127.0.0.1:8080";
+        public static readonly string MailFolder = Path.Combine(TestDatabase.Root, "site", "App_Data", "mail");
+        private readonly HttpClient http;
+        public string Html { get; private set; }
+        public string Url { get; private set; }
+        public HttpStatusCode Status { get; private set; }
+
+        public SiteClient()
+        {
+            http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = true }) { Timeout = TimeSpan.FromMinutes(3) };
+        }
+
+        public string Get(string path)
+        {
+            return Read(http.GetAsync(Address + path).Result);
+        }
+
+        /// <summary>Posts the last page's form back: its current field values, changed by fields, with the button's name
+        /// (a submit button) or as __EVENTTARGET (a link button or an auto-postback control).</summary>
+        public string Post(Dictionary<string, string> fields, string button = null, string eventTarget = null)
+        {
+            Dictionary<string, string> form = FormFields();
+            foreach (KeyValuePair<string, string> field in fields ?? new Dictionary<string, string>())
+                form[Name(field.Key)] = field.Value;
+            if (button != null)
+                form[Name(button)] = "x";
+            if (eventTarget != null)
+                form["__EVENTTARGET"] = Name(eventTarget);
+            string action = Regex.Match(Html, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value.Replace("&amp;", "&");
+            Uri target = new Uri(new Uri(Url), action == string.Empty ? Url : action);
+            return Read(http.PostAsync(target, new FormUrlEncodedContent(form)).Result);
+        }
+
+        /// <summary>The full name of the form field whose name ends with $id (or is id).</summary>
+        public string Name(string id)
+        {
+            if (id.StartsWith("__")) return id;
+            foreach (Match m in Regex.Matches(Html, "name=\"([^\"]+)\""))
+            {
+                string name = WebUtility.HtmlDecode(m.Groups[1].Value);
+                if (name == id || name.EndsWith("$" + id)) return name;
+            }
+            throw new Exception("no field " + id + " on " + Url);
+        }
+
+        public Dictionary<string, string> FormFields()
+        {
+            Dictionary<string, string> form = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(Html, "<input[^>]*>", RegexOptions.IgnoreCase))
+            {
+                string tag = m.Value;
+                string name = Attr(tag, "name"), type = (Attr(tag, "type") ?? "text").ToLower();
+                if (name == null || type == "submit" || type == "button" || type == "image" || type == "file") continue;
+                if ((type == "checkbox" || type == "radio") && !Regex.IsMatch(tag, "checked", RegexOptions.IgnoreCase)) continue;
+                form[name] = Attr(tag, "value") ?? (type == "checkbox" ? "on" : string.Empty);
+            }
+            foreach (Match m in Regex.Matches(Html, "<textarea[^>]*name=\"([^\"]+)\"[^>]*>(.*?)</textarea>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
+                form[WebUtility.HtmlDecode(m.Groups[1].Value)] = WebUtility.HtmlDecode(m.Groups[2].Value);
+            foreach (Match m in Regex.Matches(Html, "<select[^>]*name=\"([^\"]+)\"[^>]*>(.*?)</select>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
+            {
+                Match selected = Regex.Match(m.Groups[2].Value, "<option[^>]*selected[^>]*value=\"([^\"]*)\"|<option[^>]*value=\"([^\"]*)\"[^>]*selected", RegexOptions.IgnoreCase);
+                Match first = Regex.Match(m.Groups[2].Value, "<option[^>]*value=\"([^\"]*)\"", RegexOptions.IgnoreCase);
+                string value = selected.Success ? selected.Groups[1].Value + selected.Groups[2].Value : first.Groups[1].Value;
+                form[WebUtility.HtmlDecode(m.Groups[1].Value)] = WebUtility.HtmlDecode(value);
+            }
+            form["__EVENTTARGET"] = string.Empty;
+            form["__EVENTARGUMENT"] = string.Empty;
+            return form;
+        }
+
+        private static string Attr(string tag, string name)
+        {
+            Match m = Regex.Match(tag, "\\s" + name + "=\"([^\"]*)\"", RegexOptions.IgnoreCase);
+            return m.Success ? WebUtility.HtmlDecode(m.Groups[1].Value) : null;
+        }
+
+        private string Read(HttpResponseMessage response)
+        {
+            Status = response.StatusCode;
+            Url = response.RequestMessage.RequestUri.ToString();
+            Html = response.Content.ReadAsStringAsync().Result;
+            return Html;
+        }
+
+        /// <summary>The mails written to the pickup folder after the given time, newest last.</summary>
+        public static List<string> MailsSince(DateTime since)
+        {
+            return Directory.GetFiles(MailFolder, "*.eml").Where(f => File.GetLastWriteTimeUtc(f) >= since.ToUniversalTime().AddSeconds(-1))
+                .OrderBy(File.GetLastWriteTimeUtc).Select(File.ReadAllText).ToList();
+        }
+    }
+}
