@@ -172,13 +172,14 @@ namespace framework_business
                 return LookupsOf(field).Any(l => l.wantsReason);
             }
 
+            /// <summary>In a wizard a field is checked with its page: the validation group "f" + the name of its group.</summary>
             private string ValidationGroupOf(oSurfaceField field)
             {
                 if (!surface.isWizzard) return string.Empty;
-                oSurfaceField tab = field;
-                while (tab != null && !IsTab(tab))
-                    tab = fields.FirstOrDefault(f => f.recId == tab.parentId);
-                return tab == null ? string.Empty : " ValidationGroup=\"f" + tab.surfaceFieldName + "\"";
+                oSurfaceField page = fields.FirstOrDefault(f => f.recId == field.parentId);
+                while (page != null && TypeOf(page) != pNums.FieldType.Surface)
+                    page = fields.FirstOrDefault(f => f.recId == page.parentId);
+                return page == null ? string.Empty : " ValidationGroup=\"f" + page.surfaceFieldName + "\"";
             }
 
             public string Registers()
@@ -195,6 +196,11 @@ namespace framework_business
                 if (formMarkup != null) return formMarkup;
                 ids.Clear();
                 registers.Clear();
+                if (surface.isWizzard)
+                {
+                    formMarkup = WizardForm();
+                    return formMarkup;
+                }
                 StringBuilder sb = new StringBuilder();
                 List<oSurfaceField> tabs = fields.Where(IsTab).ToList();
                 if (tabs.Count > 0)
@@ -226,6 +232,57 @@ namespace framework_business
                     sb.Append(IsGroup(field) ? Group(field) : Field(field));
                 formMarkup = sb.ToString();
                 return formMarkup;
+            }
+
+            /// <summary>
+            /// A wizard steps through the groups of the form (Next and Previous move between the
+            /// "li_f" + name items of its groups and check the fields of the group shown), so each
+            /// group is a page of its own; the tabs keep their items, out of sight, for the pages
+            /// to be told apart by tab.
+            /// </summary>
+            private string WizardForm()
+            {
+                StringBuilder sb = new StringBuilder();
+                List<oSurfaceField> tabs = fields.Where(IsTab).ToList();
+                sb.AppendLine("<ul class=\"surface-wizard-tabs\" style=\"display: none\">");
+                foreach (oSurfaceField tab in tabs)
+                    if (Claim("li_f" + tab.surfaceFieldName))
+                        sb.Append("    <li id=\"li_f").Append(tab.surfaceFieldName).Append("\" runat=\"server\" class=\"tb-item\">").Append(Html(tab.surfaceFieldDisplay)).AppendLine("</li>");
+                sb.AppendLine("</ul>");
+                // In the order in which Next goes through them: by sequence.
+                List<oSurfaceField> pages = fields.Where(f => TypeOf(f) == pNums.FieldType.Surface).ToList();
+                sb.AppendLine("<ul id=\"fsurfaceTabs\" class=\"nav nav-tabs\">");
+                bool first = true;
+                foreach (oSurfaceField page in pages)
+                {
+                    if (!Claim("li_f" + page.surfaceFieldName)) continue;
+                    sb.Append("    <li id=\"li_f").Append(page.surfaceFieldName).Append("\" runat=\"server\" class=\"tb-item\"")
+                      .Append(first ? string.Empty : " style=\"display: none\"").Append("><a href=\"#f").Append(page.surfaceFieldName)
+                      .Append("\" data-toggle=\"tab\">").Append(Html(page.surfaceFieldDisplay)).AppendLine("</a></li>");
+                    first = false;
+                }
+                sb.AppendLine("</ul>");
+                sb.AppendLine("<div class=\"tab-content\">");
+                first = true;
+                foreach (oSurfaceField page in pages)
+                {
+                    sb.Append("<div class=\"tab-pane").Append(first ? " active" : string.Empty).Append("\" id=\"f").Append(page.surfaceFieldName).AppendLine("\">");
+                    sb.Append(Group(page));
+                    sb.AppendLine("</div>");
+                    first = false;
+                }
+                sb.AppendLine("</div>");
+                // What no page holds: fields outside the groups and the other group types.
+                foreach (oSurfaceField field in InOrder().Where(f => TypeOf(f) != pNums.FieldType.Surface && !IsTab(f) && !pages.Any(p => IsInside(f, p))))
+                    sb.Append(IsGroup(field) ? Group(field) : Field(field));
+                return sb.ToString();
+            }
+
+            private bool IsInside(oSurfaceField field, oSurfaceField group)
+            {
+                for (oSurfaceField parent = fields.FirstOrDefault(f => f.recId == field.parentId); parent != null; parent = fields.FirstOrDefault(f => f.recId == parent.parentId))
+                    if (parent.recId == group.recId) return true;
+                return false;
             }
 
             private string InlineLinks(oSurfaceField field, bool canAdd)

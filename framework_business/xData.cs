@@ -16,7 +16,7 @@ namespace framework_business
     /// prefix + Name (pal_User for oUser); its public properties are the columns.
     /// Criteria are a comma-separated field list with a matching comma-separated value list; a value
     /// may start with an operator: ~&lt;&gt;, ~&lt;=, ~&gt;=, ~&lt;, ~&gt;, or ~() which takes the rest of the
-    /// values as an IN list.
+    /// values (separated by commas or |) as an IN list. An empty value compares a number or flag with 0.
     /// </summary>
     public static partial class xData
     {
@@ -79,6 +79,8 @@ namespace framework_business
             Type t = Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType;
             text = text.Trim();
             if (t == typeof(string)) return text;
+            if (text == string.Empty && t != typeof(DateTime))
+                return t == typeof(bool) ? (object)(short)0 : Convert.ChangeType(0, t.IsEnum ? typeof(int) : t);
             if (t == typeof(bool))
                 return (short)(text == "1" || text.Equals("true", StringComparison.OrdinalIgnoreCase) ? 1 : 0);
             if (t == typeof(DateTime)) return DateTime.Parse(text, CultureInfo.CurrentCulture);
@@ -113,6 +115,7 @@ namespace framework_business
                 {
                     List<string> items = new List<string> { value.Substring(3) };
                     items.AddRange(valueList.Skip(i + 1));
+                    items = items.SelectMany(x => x.Split('|')).ToList();
                     List<string> names = new List<string>();
                     foreach (string item in items.Where(x => x.Trim() != string.Empty))
                     {

@@ -39,6 +39,10 @@ namespace framework_business
         /// <summary>The one item's row (no row when the item is not one of the surface's).</summary>
         public static DataTable GetSurfaceItemData(int surfaceId, int surfaceItemId, bool isCoreDatabase)
         {
+            // Surface 0 means the item's own surface (MediSwitch asks for a patient by item only).
+            if (surfaceId == 0)
+                foreach (oSurfaceItem item in GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "recId", surfaceItemId.ToString(), "", xConstants.palDatabase, isCoreDatabase))
+                    surfaceId = item.surfaceId;
             return SurfaceGrid(surfaceId, surfaceItemId, false, true, isCoreDatabase);
         }
 

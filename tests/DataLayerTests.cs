@@ -39,7 +39,11 @@ namespace tests
             ArrayList inList = xData.GetTypedByCriteriaBegins("recId", typeof(oCalendarRoom), "name,recId", tag + ",~()" + a + "," + c, "recId DESC", "pal_");
             Assert.Equal(new[] { c, a }, inList.ToArray<oCalendarRoom>().Select(r => r.recId));
 
+            ArrayList pipeList = xData.GetTypedByCriteriaBegins("recId", typeof(oCalendarRoom), "name,sequence", tag + ",~()1|3", "sequence", "pal_");
+            Assert.Equal(new[] { a, c }, pipeList.ToArray<oCalendarRoom>().Select(r => r.recId));
+
             Assert.Empty(xData.GetTypedByCriteriaSpecific("recId", typeof(oCalendarRoom), "name", tag + "x", "", "pal_"));
+            Assert.Empty(xData.GetTypedByCriteriaSpecific("recId", typeof(oCalendarRoom), "recId", "", "", "pal_"));
             Assert.False(xData.VerifyExists("recId", typeof(oCalendarRoom), "name,isActive", tag + "b,1", "", "pal_"));
         }
 
@@ -88,6 +92,23 @@ namespace tests
             rooms.ForEach(r => r.sequence += 10);
             Assert.True(xData.UpdateTypedCollection("recId", typeof(oCalendarRoom), rooms, "pal_", false));
             Assert.Equal(new[] { 11, 12 }, xData.GetTypedByCriteriaSpecific("recId", typeof(oCalendarRoom), "name", tag, "sequence", "pal_").ToArray<oCalendarRoom>().Select(r => r.sequence));
+        }
+
+        [Fact]
+        public void ProcsAreCalledWithTheParametersAsNamedArguments()
+        {
+            int owner = new Random().Next(100000, 900000);
+            oCalendar calendar = new oCalendar { name = Guid.NewGuid().ToString("N"), isActive = true, isAccessRestricted = true, userIdSaved = owner };
+            calendar.recId = xData.SaveTyped("recId", typeof(oCalendar), calendar, "pal_", false);
+            xData.SaveTyped("recId", typeof(oCalendarUser), new oCalendarUser { calendarId = calendar.recId, userId = owner + 1 }, "pal_", false);
+
+            Func<int, IEnumerable<int>> access = userId => xData.GetTypedCollectionByProc("recId", typeof(oCalendar), "sp_CalendarAccess",
+                new List<oDynamicParam> { new oDynamicParam { paramDisplayName = "userId", paramObject = userId } }, "pal_", false).ToArray<oCalendar>().Select(c => c.recId);
+            Assert.Contains(calendar.recId, access(owner + 1));
+            Assert.DoesNotContain(calendar.recId, access(owner + 2));
+            DataTable table = xData.GetTypedTableByProc("recId", typeof(oCalendar), "sp_CalendarAccess",
+                new List<oDynamicParam> { new oDynamicParam { paramDisplayName = "userId", paramObject = owner } }, "pal_", false);
+            Assert.Contains(table.Rows.Cast<DataRow>(), r => (int)r["recId"] == calendar.recId && (bool)r["isAccessRestricted"]);
         }
     }
 

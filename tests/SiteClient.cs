@@ -41,7 +41,10 @@ namespace tests
                 form["__EVENTTARGET"] = Name(eventTarget);
             string action = Regex.Match(Html, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value.Replace("&amp;", "&");
             Uri target = new Uri(new Uri(Url), action == string.Empty ? Url : action);
-            return Read(http.PostAsync(target, new FormUrlEncodedContent(form)).Result);
+            // Encoded by hand: Mono's FormUrlEncodedContent refuses values over 65519 characters (a long view state).
+            StringContent body = new StringContent(string.Join("&", form.Select(f => WebUtility.UrlEncode(f.Key) + "=" + WebUtility.UrlEncode(f.Value))),
+                System.Text.Encoding.UTF8, "application/x-www-form-urlencoded");
+            return Read(http.PostAsync(target, body).Result);
         }
 
         /// <summary>The full name of the form field whose name ends with $id (or is id).</summary>
@@ -73,6 +76,9 @@ namespace tests
             {
                 Match selected = Regex.Match(m.Groups[2].Value, "<option[^>]*selected[^>]*value=\"([^\"]*)\"|<option[^>]*value=\"([^\"]*)\"[^>]*selected", RegexOptions.IgnoreCase);
                 Match first = Regex.Match(m.Groups[2].Value, "<option[^>]*value=\"([^\"]*)\"", RegexOptions.IgnoreCase);
+                // As a browser: a list with nothing picked that allows several, or one without options, is not sent.
+                if (!selected.Success && (!first.Success || Regex.IsMatch(m.Value.Substring(0, m.Value.IndexOf('>')), "multiple", RegexOptions.IgnoreCase)))
+                    continue;
                 string value = selected.Success ? selected.Groups[1].Value + selected.Groups[2].Value : first.Groups[1].Value;
                 form[WebUtility.HtmlDecode(m.Groups[1].Value)] = WebUtility.HtmlDecode(value);
             }

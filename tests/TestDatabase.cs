@@ -8,7 +8,20 @@ namespace tests
     {
         public static readonly string Root = FindRoot();
 
+        private static readonly object once = new object();
+        private static bool loaded;
+
+        /// <summary>Loads the database once for the whole run, whichever test class asks first.</summary>
         public TestDatabase()
+        {
+            lock (once)
+            {
+                if (!loaded) Load();
+                loaded = true;
+            }
+        }
+
+        private static void Load()
         {
             Process load = Process.Start(new ProcessStartInfo("bash", Root + "/scripts/load_db.sh pal_test") { UseShellExecute = false });
             load.WaitForExit();

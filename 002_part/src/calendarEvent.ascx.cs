@@ -817,6 +817,7 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
     protected void btnSave_Click(object sender, EventArgs e)
     {
         oCalendarEvent _event = new oCalendarEvent();
+        if (!Page.IsValid) return;
 
         try
         {

@@ -444,7 +444,7 @@ public partial class controls_surface_surface : ISurfaceBase
                 // user drop-down.
                 if (user.userType == pNums.UserType.Patient.GetHashCode())
                     _surfaceItem.userLink = user.recId;
-                else if (ddUserLink.SelectedValue == "0")
+                else if (ddUserLink.SelectedValue != "0")
                     _surfaceItem.userLink = Convert.ToInt32(this.ddUserLink.SelectedValue.ToString());
 
             }

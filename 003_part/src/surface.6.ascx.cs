@@ -268,6 +268,7 @@ public partial class controls_surface_surface : ISurfaceBase
             {
                 User = (oUser)Session["user"];
             }
+            if (!draft && !Page.IsValid) return false;
             // Any user who is not a BI user must choose a linked user before saving. If no user is
             // in session, the default oUser fills this check.
             if (User.userType != pNums.UserType.BIUser.GetHashCode() && ddUserLink.SelectedValue == "0")

@@ -267,7 +267,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
                         pNums.SurfaceGridEditType editType = (pNums.SurfaceGridEditType)Enum.ToObject(typeof(pNums.SurfaceGridEditType), SurfaceAppGridEditTypeId);
                         foreach (oSurfaceField surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId",
-                            SurfaceApp.recId + ",1," + ((int)pNums.FieldType.Composite), "sequence"))
+                            SurfaceApp.recId + ",1," + ((int)pNums.FieldType.MultiSurface), "sequence"))
                         {
                             PlaceHolder pf = (PlaceHolder)pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName);
                             if (pf != null)
@@ -334,7 +334,7 @@ public partial class controls_surface_surface : ISurfaceBase
                         ActiveTabPanel = string.Empty;
 
                         foreach (oSurfaceField surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId",
-                            SurfaceApp.recId + ",1," + ((int)pNums.FieldType.Composite), "sequence"))
+                            SurfaceApp.recId + ",1," + ((int)pNums.FieldType.MultiSurface), "sequence"))
                         {
                             PlaceHolder pf = (PlaceHolder)pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName);
                             if (pf != null)
@@ -389,7 +389,7 @@ public partial class controls_surface_surface : ISurfaceBase
                         SurfaceApp.isWizzard = false;
 
                         foreach (oSurfaceField surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId",
-                            SurfaceApp.recId + ",1," + ((int)pNums.FieldType.Composite), "sequence"))
+                            SurfaceApp.recId + ",1," + ((int)pNums.FieldType.MultiSurface), "sequence"))
                         {
                             PlaceHolder pf = (PlaceHolder)pnlSurfaceForm.FindControl("plcv" + surfaceField.surfaceFieldName);
                             if (pf != null)
@@ -511,7 +511,7 @@ public partial class controls_surface_surface : ISurfaceBase
                 {
                     // update composite child surface items 
                     foreach (oSurfaceField surfaceField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,isActive,surfaceFieldTypeId",
-                        SurfaceApp.recId + ",1," + ((int)pNums.FieldType.Composite), "sequence"))
+                        SurfaceApp.recId + ",1," + ((int)pNums.FieldType.MultiSurface), "sequence"))
                     {
                         PlaceHolder pf = (PlaceHolder)pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName);
                         if (pf != null)

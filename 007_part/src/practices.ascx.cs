@@ -266,6 +266,7 @@ public class controls_medical_practices : System.Web.UI.UserControl
     protected void btnSave_Click(object sender, EventArgs e)
     {
         oMedicalPractice _Practice = new oMedicalPractice();
+        if (!Page.IsValid) return;
         try
         {
             if (utils.verifySession("Practice"))

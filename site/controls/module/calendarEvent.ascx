@@ -3,19 +3,30 @@
 <%@ Register Src="~/controls/module/calendarEventType.ascx" TagPrefix="uc" TagName="calendarEventType" %>
 <div class="calendar-event form-horizontal">
     <asp:Label ID="lblEventResult" runat="server" Visible="false" CssClass="alert alert-danger" />
+    <asp:ValidationSummary ID="vsEvent" runat="server" ValidationGroup="calendarEvent" CssClass="text-danger" />
     <div class="form-group">
         <label>Subject</label>
         <asp:TextBox ID="txtSubject" runat="server" CssClass="form-control" MaxLength="200" />
+        <asp:RequiredFieldValidator ID="rfvSubject" runat="server" ControlToValidate="txtSubject" ValidationGroup="calendarEvent"
+            ErrorMessage="Enter the event's subject." Text="*" Display="Dynamic" />
     </div>
     <div class="form-group form-inline">
         <label>Starts</label>
         <input type="text" id="txtStartDate" runat="server" class="form-control" placeholder="dd/mm/yyyy" maxlength="10" />
         <asp:TextBox ID="txtStartTime" runat="server" CssClass="form-control" MaxLength="5" placeholder="hh:mm" />
+        <asp:RegularExpressionValidator ID="revStartTime" runat="server" ControlToValidate="txtStartTime" ValidationGroup="calendarEvent"
+            ValidationExpression="^([01][0-9]|2[0-3]):[0-5][0-9]$" ErrorMessage="Enter the start time as hh:mm." Text="*" Display="Dynamic" />
+        <asp:RequiredFieldValidator ID="rfvStartTime" runat="server" ControlToValidate="txtStartTime" ValidationGroup="calendarEvent"
+            ErrorMessage="Enter the start time as hh:mm." Text="*" Display="Dynamic" />
     </div>
     <div class="form-group form-inline">
         <label>Ends</label>
         <input type="text" id="txtEndDate" runat="server" class="form-control" placeholder="dd/mm/yyyy" maxlength="10" />
         <asp:TextBox ID="txtEndTime" runat="server" CssClass="form-control" MaxLength="5" placeholder="hh:mm" />
+        <asp:RegularExpressionValidator ID="revEndTime" runat="server" ControlToValidate="txtEndTime" ValidationGroup="calendarEvent"
+            ValidationExpression="^([01][0-9]|2[0-3]):[0-5][0-9]$" ErrorMessage="Enter the end time as hh:mm." Text="*" Display="Dynamic" />
+        <asp:RequiredFieldValidator ID="rfvEndTime" runat="server" ControlToValidate="txtEndTime" ValidationGroup="calendarEvent"
+            ErrorMessage="Enter the end time as hh:mm." Text="*" Display="Dynamic" />
     </div>
     <div class="checkbox">
         <asp:CheckBox ID="chkAllDay" runat="server" Text="All day" AutoPostBack="true" OnCheckedChanged="chkAllDay_CheckedChanged" />
@@ -63,8 +74,8 @@
         </asp:DropDownList>
     </asp:Panel>
     <div class="form-group">
-        <asp:Button ID="btnSaveInsert" runat="server" CssClass="btn btn-primary" Text="Save" CommandName="Insert" CausesValidation="false" OnClick="btnSave_Click" />
-        <asp:Button ID="btnSaveUpdate" runat="server" CssClass="btn btn-primary" Text="Save" CommandName="Update" CausesValidation="false" OnClick="btnSave_Click" />
+        <asp:Button ID="btnSaveInsert" runat="server" CssClass="btn btn-primary" Text="Save" CommandName="Insert" ValidationGroup="calendarEvent" OnClick="btnSave_Click" />
+        <asp:Button ID="btnSaveUpdate" runat="server" CssClass="btn btn-primary" Text="Save" CommandName="Update" ValidationGroup="calendarEvent" OnClick="btnSave_Click" />
         <asp:Button ID="btnClose" runat="server" CssClass="btn btn-default" Text="Close" CommandName="Cancel" CausesValidation="false" OnClick="btnClose_Click" />
     </div>
 

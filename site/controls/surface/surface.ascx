@@ -81,9 +81,7 @@
                     <asp:LinkButton ID="btnSavePositions" runat="server" CausesValidation="false" CssClass="surface-inline" OnClick="btnSavePositions_Click">save layout</asp:LinkButton>
                     <asp:Panel ID="pnlUserLink" runat="server" Visible="false" CssClass="form-group">
                         <label class="control-label">Linked user</label>
-                        <asp:DropDownList ID="ddUserLink" runat="server" CssClass="form-control">
-                            <asp:ListItem Value="0" Text="none" />
-                        </asp:DropDownList>
+                        <asp:DropDownList ID="ddUserLink" runat="server" CssClass="form-control" />
                     </asp:Panel>
 <%--SURFACE:FORM--%>
                     <asp:ValidationSummary ID="valSumSurface" runat="server" CssClass="text-danger" DisplayMode="BulletList" />

@@ -1,0 +1,227 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace tests
+{
+    /// <summary>Issue 4: the account jobs of Core.master, the unsubscribe page and the administration sign-in.</summary>
+    public class AccountTests
+    {
+        private const string AdminEmail = "admin@example.com", AdminPassword = "PaletteAdmin#2024";
+
+        private static Dictionary<string, string> Fields(params string[] pairs)
+        {
+            Dictionary<string, string> fields = new Dictionary<string, string>();
+            for (int i = 0; i < pairs.Length; i += 2)
+                fields[pairs[i]] = pairs[i + 1];
+            return fields;
+        }
+
+        private static string Unique()
+        {
+            return Guid.NewGuid().ToString("N").Substring(0, 12);
+        }
+
+        /// <summary>Registers a new user in the register box of /home (terms accepted first, as the button needs).</summary>
+        private static string Register(SiteClient site, string password, string email = null)
+        {
+            email = email ?? "u" + Unique() + "@example.com";
+            site.Get("/home");
+            site.Post(Fields("chkRegTerms", "on"), eventTarget: "chkRegTerms");
+            site.Post(Fields("txbRegName", "Reg" + email.Substring(1, 6), "txbRegLastName", "Tester", "txbRegEmail", email, "txbRegPassword", password,
+                "chkRegTerms", "on"), "btnRegister");
+            return email;
+        }
+
+        private static string SignIn(SiteClient site, string email, string password)
+        {
+            site.Get("/home");
+            return site.Post(Fields("txbLoginEmail", email, "txbLoginPassword", password), "btnLogin");
+        }
+
+        private static string AdminSignIn(SiteClient site, string email, string password)
+        {
+            site.Get("/admin");
+            return site.Post(Fields("txtEmail", email, "txtPassword", password), "btnLogin");
+        }
+
+        /// <summary>The decoded HTML body of an .eml file (the site's mails are UTF-8 in base64).</summary>
+        private static string Body(string eml)
+        {
+            Match b64 = Regex.Match(eml.Replace("\r\n", "\n"), "Content-Transfer-Encoding: base64\n(?:[^\n]+\n)*\n([A-Za-z0-9+/=\n]+)", RegexOptions.IgnoreCase);
+            return b64.Success ? Encoding.UTF8.GetString(Convert.FromBase64String(b64.Groups[1].Value.Replace("\n", ""))) : eml;
+        }
+
+        /// <summary>Posts back a link button: it has no name on the page, only its __doPostBack target.</summary>
+        private static string Click(SiteClient site, string id)
+        {
+            string target = Regex.Match(site.Html, "__doPostBack\\(&#39;([^&]*\\$" + id + ")&#39;").Groups[1].Value;
+            Assert.NotEqual(string.Empty, target);
+            return site.Post(Fields("__EVENTTARGET", target));
+        }
+
+        private static string SignedInName(string html)
+        {
+            Match m = Regex.Match(html, "<a href=\"#modRegister\"><span id=\"ctl00_navigation1_lblUsername\">([^<]*)</span></a>");
+            return m.Success ? m.Groups[1].Value : null;
+        }
+
+        [Fact]
+        public void RegisterThenSignInWithIt()
+        {
+            SiteClient site = new SiteClient();
+            string password = "Pw#" + Unique();
+            string email = Register(site, password);
+            Assert.Equal("Reg" + email.Substring(1, 6), SignedInName(site.Html));
+
+            SiteClient again = new SiteClient();
+            string html = SignIn(again, email, password);
+            Assert.Equal("Reg" + email.Substring(1, 6), SignedInName(html));
+            Assert.Contains("lnkLogOut", html);
+        }
+
+        [Fact]
+        public void WrongPasswordIsRefusedWithThePageMessage()
+        {
+            SiteClient site = new SiteClient();
+            string html = SignIn(site, AdminEmail, "wrong-" + Unique());
+            Assert.Contains("Email or password is incorrect...", html);
+            Assert.Null(SignedInName(html));
+        }
+
+        [Fact]
+        public void ForgotPasswordMailResetsThePassword()
+        {
+            SiteClient site = new SiteClient();
+            string email = Register(site, "Old#" + Unique());
+            SiteClient visitor = new SiteClient();
+            visitor.Get("/home");
+            Click(visitor, "lnkForgot");
+            DateTime sent = DateTime.UtcNow;
+            Assert.Contains("Success, we have sent you further instructions.", visitor.Post(Fields("txbResetEmail", email), "btnReset"));
+
+            string mail = SiteClient.MailsSince(sent).Where(m => m.Contains("To: " + email)).Select(Body).Single(m => m.Contains("/reset-me?q="));
+            string link = WebUtility.HtmlDecode(Regex.Match(mail, "href=\"http://127.0.0.1:8080(/reset-me\\?q=[^\"]+)\"").Groups[1].Value);
+            Assert.Contains("name=\"ctl00$Content$txbResetPassword\"", visitor.Get(link));
+            string password = "New#" + Unique();
+            visitor.Post(Fields("txbResetPassword", password, "txbResetPasswordConfirm", password), "btnReset");
+            Assert.EndsWith("/home", visitor.Url);
+            Assert.Contains("This reset link is not valid or has expired.", new SiteClient().Get(link));
+
+            string html = SignIn(new SiteClient(), email, password);
+            Assert.Equal("Reg" + email.Substring(1, 6), SignedInName(html));
+        }
+
+        [Fact]
+        public void ContactFormSendsItsMail()
+        {
+            SiteClient site = new SiteClient();
+            string tag = Unique();
+            site.Get("/home");
+            DateTime sent = DateTime.UtcNow;
+            string html = site.Post(Fields("txtContactName", "Contact " + tag, "txtContactFromEmail", "c" + tag + "@example.com", "txtContactMessage", "Hello " + tag), "btnSendContact");
+            Assert.Contains("alert('Your message has been sent.');", html);
+
+            string mail = SiteClient.MailsSince(sent).Single(m => Body(m).Contains("Hello " + tag));
+            Assert.Contains("To: support@example.com", mail);
+            Assert.Contains("Enquiry from Contact " + tag + " (c" + tag + "@example.com):", Body(mail));
+        }
+
+        [Fact]
+        public void SubscribeThenUnsubscribe()
+        {
+            SiteClient site = new SiteClient();
+            string email = "s" + Unique() + "@example.com";
+            site.Get("/home");
+            Assert.Contains("Thank you for subscribing.", site.Post(Fields("txtNameSubscribe", "Sub", "txbEmailSubscribe", email), "btnSubscribe"));
+
+            site.Get("/unsubscribe-me");
+            Assert.Contains("You have been unsubscribed successfully.", site.Post(Fields("txbEmail", email), "btnUnsubscribe"));
+        }
+
+        [Fact]
+        public void AdministratorReachesAdminAndNormalUserIsSentHome()
+        {
+            SiteClient admin = new SiteClient();
+            string html = AdminSignIn(admin, AdminEmail, AdminPassword);
+            Assert.EndsWith("/Admin.aspx", admin.Url);
+            Assert.Contains("<h2>Administration</h2>", html);
+
+            SiteClient user = new SiteClient();
+            string password = "Pw#" + Unique();
+            string email = Register(user, password);
+            SiteClient normal = new SiteClient();
+            AdminSignIn(normal, email, password);
+            Assert.EndsWith("/home", normal.Url);
+        }
+
+        [Fact]
+        public void AdminPageWithoutSessionRedirectsToSignIn()
+        {
+            SiteClient site = new SiteClient();
+            site.Get("/Admin_Users.aspx");
+            Assert.EndsWith("/admin", site.Url);
+            Assert.Contains("name=\"txtPassword\"", site.Html);
+        }
+
+        [Fact]
+        public void CustomersSendsEvenTheAdministratorAway()
+        {
+            SiteClient site = new SiteClient();
+            AdminSignIn(site, AdminEmail, AdminPassword);
+            string html = site.Get("/Admin_Customers.aspx");
+            // /admin sends a signed-in administrator on to Admin.aspx
+            Assert.EndsWith("/Admin.aspx", site.Url);
+            Assert.DoesNotContain("<h2>Customers</h2>", html);
+        }
+
+        [Fact]
+        public void SetupControlSavesAChangedField()
+        {
+            SiteClient site = new SiteClient();
+            AdminSignIn(site, AdminEmail, AdminPassword);
+            site.Get("/Admin_Setup.aspx");
+            string before = site.FormFields()[site.Name("txtEmailSubjectStatement")];
+            string subject = "Statement " + Unique();
+            Assert.Contains("The setup was saved.", site.Post(Fields("txtEmailSubjectStatement", subject), "btnSave"));
+
+            site.Get("/Admin_Setup.aspx");
+            Assert.Equal(subject, site.FormFields()[site.Name("txtEmailSubjectStatement")]);
+            site.Post(Fields("txtEmailSubjectStatement", before), "btnSave");
+        }
+
+        [Fact]
+        public void LogOutEndsTheSession()
+        {
+            SiteClient site = new SiteClient();
+            Assert.Equal("Site", SignedInName(SignIn(site, AdminEmail, AdminPassword)));
+            string html = Click(site, "lnkLogOut");
+            Assert.Null(SignedInName(html));
+            Assert.Contains("<a href=\"#modLogin\">Login</a>", html);
+
+            site.Get("/Admin.aspx");
+            Assert.EndsWith("/admin", site.Url);
+        }
+
+        // Rules the jobs rest on
+
+        [Fact]
+        public void RegistrationNeedsTheTermsAndAnUnusedEmail()
+        {
+            // the page's check: the Register button is disabled (a browser can't press it) until the terms are accepted
+            SiteClient site = new SiteClient();
+            site.Get("/home");
+            Assert.Contains("disabled", Regex.Match(site.Html, "<input[^>]*btnRegister[^>]*>").Value);
+
+            string email = Register(new SiteClient(), "Pw#" + Unique());
+            SiteClient again = new SiteClient();
+            Register(again, "Pw#" + Unique(), email);
+            Assert.Contains("A user already exists with this email address", again.Html);
+            Assert.Null(SignedInName(again.Html));
+        }
+    }
+}
