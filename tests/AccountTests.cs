@@ -1,31 +1,16 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
+using static tests.SiteClient;
 
 namespace tests
 {
     /// <summary>Issue 4: the account jobs of Core.master, the unsubscribe page and the administration sign-in.</summary>
     public class AccountTests
     {
-        private const string AdminEmail = "admin@example.com", AdminPassword = "PaletteAdmin#2024";
-
-        private static Dictionary<string, string> Fields(params string[] pairs)
-        {
-            Dictionary<string, string> fields = new Dictionary<string, string>();
-            for (int i = 0; i < pairs.Length; i += 2)
-                fields[pairs[i]] = pairs[i + 1];
-            return fields;
-        }
-
-        private static string Unique()
-        {
-            return Guid.NewGuid().ToString("N").Substring(0, 12);
-        }
-
         /// <summary>Registers a new user in the register box of /home (terms accepted first, as the button needs).</summary>
         private static string Register(SiteClient site, string password, string email = null)
         {
@@ -43,25 +28,11 @@ namespace tests
             return site.Post(Fields("txbLoginEmail", email, "txbLoginPassword", password), "btnLogin");
         }
 
-        private static string AdminSignIn(SiteClient site, string email, string password)
-        {
-            site.Get("/admin");
-            return site.Post(Fields("txtEmail", email, "txtPassword", password), "btnLogin");
-        }
-
         /// <summary>The decoded HTML body of an .eml file (the site's mails are UTF-8 in base64).</summary>
         private static string Body(string eml)
         {
             Match b64 = Regex.Match(eml.Replace("\r\n", "\n"), "Content-Transfer-Encoding: base64\n(?:[^\n]+\n)*\n([A-Za-z0-9+/=\n]+)", RegexOptions.IgnoreCase);
             return b64.Success ? Encoding.UTF8.GetString(Convert.FromBase64String(b64.Groups[1].Value.Replace("\n", ""))) : eml;
-        }
-
-        /// <summary>Posts back a link button: it has no name on the page, only its __doPostBack target.</summary>
-        private static string Click(SiteClient site, string id)
-        {
-            string target = Regex.Match(site.Html, "__doPostBack\\(&#39;([^&]*\\$" + id + ")&#39;").Groups[1].Value;
-            Assert.NotEqual(string.Empty, target);
-            return site.Post(Fields("__EVENTTARGET", target));
         }
 
         private static string SignedInName(string html)
@@ -100,7 +71,7 @@ namespace tests
             string email = Register(site, "Old#" + Unique());
             SiteClient visitor = new SiteClient();
             visitor.Get("/home");
-            Click(visitor, "lnkForgot");
+            visitor.Click("lnkForgot");
             DateTime sent = DateTime.UtcNow;
             Assert.Contains("Success, we have sent you further instructions.", visitor.Post(Fields("txbResetEmail", email), "btnReset"));
 
@@ -146,17 +117,14 @@ namespace tests
         [Fact]
         public void AdministratorReachesAdminAndNormalUserIsSentHome()
         {
-            SiteClient admin = new SiteClient();
-            string html = AdminSignIn(admin, AdminEmail, AdminPassword);
+            SiteClient admin = SignInAsAdministrator();
             Assert.EndsWith("/Admin.aspx", admin.Url);
-            Assert.Contains("<h2>Administration</h2>", html);
+            Assert.Contains("<h2>Administration</h2>", admin.Html);
 
             SiteClient user = new SiteClient();
             string password = "Pw#" + Unique();
             string email = Register(user, password);
-            SiteClient normal = new SiteClient();
-            AdminSignIn(normal, email, password);
-            Assert.EndsWith("/home", normal.Url);
+            Assert.EndsWith("/home", SignInAsAdministrator(email, password).Url);
         }
 
         [Fact]
@@ -171,8 +139,7 @@ namespace tests
         [Fact]
         public void CustomersSendsEvenTheAdministratorAway()
         {
-            SiteClient site = new SiteClient();
-            AdminSignIn(site, AdminEmail, AdminPassword);
+            SiteClient site = SignInAsAdministrator();
             string html = site.Get("/Admin_Customers.aspx");
             // /admin sends a signed-in administrator on to Admin.aspx
             Assert.EndsWith("/Admin.aspx", site.Url);
@@ -182,8 +149,7 @@ namespace tests
         [Fact]
         public void SetupControlSavesAChangedField()
         {
-            SiteClient site = new SiteClient();
-            AdminSignIn(site, AdminEmail, AdminPassword);
+            SiteClient site = SignInAsAdministrator();
             site.Get("/Admin_Setup.aspx");
             string before = site.FormFields()[site.Name("txtEmailSubjectStatement")];
             string subject = "Statement " + Unique();
@@ -199,7 +165,7 @@ namespace tests
         {
             SiteClient site = new SiteClient();
             Assert.Equal("Site", SignedInName(SignIn(site, AdminEmail, AdminPassword)));
-            string html = Click(site, "lnkLogOut");
+            string html = site.Click("lnkLogOut");
             Assert.Null(SignedInName(html));
             Assert.Contains("<a href=\"#modLogin\">Login</a>", html);
 

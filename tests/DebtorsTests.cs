@@ -6,8 +6,8 @@ using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using ClosedXML.Excel;
-using Npgsql;
 using Xunit;
+using static tests.SiteClient;
 
 namespace tests
 {
@@ -15,7 +15,6 @@ namespace tests
     /// inserted into the ledger pal_Account.</summary>
     public class DebtorsTests
     {
-        private const string Db = "Host=127.0.0.1;Port=55432;Username=postgres;Database=pal";
         private static readonly Random Numbers = new Random();
 
         /// <summary>A new account (a patient number no one has) with its lines: type, document number, days ago or date, amount.</summary>
@@ -23,43 +22,26 @@ namespace tests
         {
             int patient;
             lock (Numbers) patient = Numbers.Next(100000000, int.MaxValue);
-            using (NpgsqlConnection connection = new NpgsqlConnection(Db))
-            {
-                connection.Open();
-                int sequence = 0;
-                foreach (object[] line in lines)
-                {
-                    NpgsqlCommand insert = new NpgsqlCommand("insert into pal_Account (patientNumber, procedureType, invoiceNo, dateOfService, amount, liableMed, " +
-                        "liablePat, surname, name, patientName, patientSurname, email, isVisible, sequence) values (@p, @t, @n, @d, @a, @m, 0, @s, 'Sipho', 'Sipho', @s, @e, 1, @q)", connection);
-                    DateTime date = line[2] is int ? DateTime.Today.AddDays(-(int)line[2]) : (DateTime)line[2];
-                    insert.Parameters.AddWithValue("p", patient);
-                    insert.Parameters.AddWithValue("t", line[0]);
-                    insert.Parameters.AddWithValue("n", line[1] + "-" + patient);
-                    insert.Parameters.AddWithValue("d", date);
-                    insert.Parameters.AddWithValue("a", Convert.ToDecimal(line[3]));
-                    insert.Parameters.AddWithValue("m", Math.Max(0m, Convert.ToDecimal(line[3])));
-                    insert.Parameters.AddWithValue("s", "Debtor" + patient);
-                    insert.Parameters.AddWithValue("e", email);
-                    insert.Parameters.AddWithValue("q", ++sequence);
-                    insert.ExecuteNonQuery();
-                }
-            }
+            int sequence = 0;
+            foreach (object[] line in lines)
+                Scalar("insert into pal_Account (patientNumber, procedureType, invoiceNo, dateOfService, amount, liableMed, liablePat, surname, name, " +
+                    "patientName, patientSurname, email, isVisible, sequence) values (@p0, @p1, @p2, @p3, @p4, @p5, 0, @p6, 'Sipho', 'Sipho', @p6, @p7, 1, @p8)",
+                    patient, line[0], line[1] + "-" + patient, line[2] is int ? DateTime.Today.AddDays(-(int)line[2]) : (DateTime)line[2],
+                    Convert.ToDecimal(line[3]), Math.Max(0m, Convert.ToDecimal(line[3])), "Debtor" + patient, email, ++sequence);
             return patient;
         }
 
         private static SiteClient Report(string report)
         {
-            SiteClient site = new SiteClient();
-            site.Get("/admin");
-            site.Post(new Dictionary<string, string> { { "txtEmail", "admin@example.com" }, { "txtPassword", "PaletteAdmin#2024" } }, "btnLogin");
+            SiteClient site = SignInAsAdministrator();
             site.Get("/pages/debtors-reports");
-            site.Post(new Dictionary<string, string> { { "ddReportType", report } }, null, "ddReportType");
+            site.Post(Fields("ddReportType", report), null, "ddReportType");
             return site;
         }
 
         private static string Generate(SiteClient site, string from, string to = null)
         {
-            Dictionary<string, string> fields = new Dictionary<string, string> { { "txtFromDate", from } };
+            Dictionary<string, string> fields = Fields("txtFromDate", from);
             if (to != null) fields["txtToDate"] = to;
             string html = site.Post(fields, "btnGenerate");
             Assert.DoesNotContain("/error", site.Url);
@@ -137,8 +119,7 @@ namespace tests
             string folder = Path.Combine(TestDatabase.Root, "site", "upload", "documents");
             DateTime before = DateTime.UtcNow.AddSeconds(-1);
 
-            string link = Regex.Match(site.Html, @"__doPostBack\(&#39;([^&]*\$lnkExportToExcel)&#39;").Groups[1].Value;
-            site.Post(new Dictionary<string, string> { { "__EVENTTARGET", link } });
+            site.Click("lnkExportToExcel");
 
             string file = Directory.GetFiles(folder, "ListingsInvoices_*.xlsx").Single(f => File.GetLastWriteTimeUtc(f) >= before);
             using (XLWorkbook book = new XLWorkbook(file))
@@ -159,7 +140,7 @@ namespace tests
         [Fact]
         public void MonthEndRunMailsAStatementToEachSelectedDebtor()
         {
-            string email = "debtor" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+            string email = "debtor" + Unique() + "@example.com";
             string other = "other" + email;
             int patient = Account(email, new object[] { "TI", "A", 40, 250 });
             Account(other, new object[] { "TI", "A", 20, 90 });
@@ -169,7 +150,7 @@ namespace tests
             Assert.NotEqual(string.Empty, box);
             DateTime before = DateTime.Now;
 
-            site.Post(new Dictionary<string, string> { { box, "on" }, { "txtEmailBodyMessage", "Your statement" } }, "btnModalEmailStatements");
+            site.Post(Fields(box, "on", "txtEmailBodyMessage", "Your statement"), "btnModalEmailStatements");
 
             Assert.Contains("The statements have been emailed.", site.Html);
             string mail = Assert.Single(SiteClient.MailsSince(before), m => m.Contains(email));

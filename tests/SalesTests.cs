@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
-using Npgsql;
 using Xunit;
+using static tests.SiteClient;
 
 namespace tests
 {
@@ -13,57 +12,20 @@ namespace tests
     /// and the sales module (/pages/sales) with the seeded Contacts surface app (db/seed/sales.sql).</summary>
     public class SalesTests
     {
-        private const string Db = "Host=127.0.0.1;Port=55432;Username=postgres;Database=pal";
-
         /// <summary>The seeded contact: the first item of the Contacts surface app.</summary>
         private static readonly string Contact = Scalar("select min(i.recid) from pal_surfaceitem i join pal_surface s on s.recid = i.surfaceid where s.name = 'Contacts'").ToString();
 
-        private static SiteClient SignIn(string page)
-        {
-            SiteClient site = new SiteClient();
-            site.Get("/admin");
-            site.Post(new Dictionary<string, string> { { "txtEmail", "admin@example.com" }, { "txtPassword", "PaletteAdmin#2024" } }, "btnLogin");
-            site.Get(page);
-            return site;
-        }
-
-        /// <summary>Clicks a link button (the first with this ID after the text near, when given).</summary>
-        private static string Click(SiteClient site, string id, string near = null)
-        {
-            int from = near == null ? 0 : site.Html.IndexOf(near, StringComparison.Ordinal);
-            Assert.True(from >= 0, near + " not on the page");
-            Match m = new Regex(@"__doPostBack\(\\?&#39;([^&]*\$" + id + @")\\?&#39;").Match(site.Html, from);
-            Assert.True(m.Success, id + " not on the page");
-            return site.Post(new Dictionary<string, string> { { "__EVENTTARGET", m.Groups[1].Value } });
-        }
-
-        private static object Scalar(string sql, params object[] values)
-        {
-            using (NpgsqlConnection connection = new NpgsqlConnection(Db))
-            using (NpgsqlCommand command = new NpgsqlCommand(sql, connection))
-            {
-                connection.Open();
-                for (int i = 0; i < values.Length; i++) command.Parameters.AddWithValue("p" + i, values[i]);
-                return command.ExecuteScalar();
-            }
-        }
-
-        private static string Tag(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
-        }
-
         private static Dictionary<string, string> Item(string code, string price)
         {
-            return new Dictionary<string, string> { { "txtCode", code }, { "txtDescription", "Item " + code }, { "txtSellPriceExcl", price } };
+            return Fields("txtCode", code, "txtDescription", "Item " + code, "txtSellPriceExcl", price);
         }
 
         /// <summary>A new item with a unique code and its price without VAT, through the products and services list.</summary>
         private static string NewItem(SiteClient site, string priceExcl)
         {
-            string code = Tag("I");
+            string code = Unique("I");
             site.Get("/pages/products-and-services");
-            Click(site, "btnNewItem");
+            site.Click("btnNewItem");
             Assert.Contains("your Item was created successfully.", site.Post(Item(code, priceExcl), "btnSave"));
             return code;
         }
@@ -72,14 +34,14 @@ namespace tests
         private static void NewDocument(SiteClient site, string link)
         {
             site.Get("/pages/sales");
-            Click(site, link);
-            site.Post(new Dictionary<string, string> { { "rcbSalesContacts", Contact } }, null, "rcbSalesContacts");
+            site.Click(link);
+            site.Post(Fields("rcbSalesContacts", Contact), null, "rcbSalesContacts");
         }
 
         private static void AddLine(SiteClient site, string code, string qty)
         {
             site.Post(null, "btnAddItems");
-            site.Post(new Dictionary<string, string> { { "txtBillingCode", code }, { "txtBillingQty", qty } }, "btnAddItem");
+            site.Post(Fields("txtBillingCode", code, "txtBillingQty", qty), "btnAddItem");
         }
 
         private static string Text(SiteClient site, string id)
@@ -92,7 +54,7 @@ namespace tests
         {
             NewDocument(site, "lnkNewInvoice");
             AddLine(site, code, "1");
-            Assert.Contains("Invoice was successfully saved.", site.Post(new Dictionary<string, string> { { "txtReference", reference } }, "btnFinaliseBill"));
+            Assert.Contains("Invoice was successfully saved.", site.Post(Fields("txtReference", reference), "btnFinaliseBill"));
             return (int)Scalar("select max(invoiceno) from pal_sales where itemtype = 'TI' and reference = @p0", reference);
         }
 
@@ -102,7 +64,7 @@ namespace tests
             NewDocument(site, "lnkNewReceipt");
             string row = Regex.Match(site.Html, "name=\"([^\"]*\\$)hfInvoice\"[^>]*value=\"" + invoiceNo + "\"").Groups[1].Value;
             Assert.NotEqual(string.Empty, row);
-            Assert.Contains("Receipt was successfully saved.", site.Post(new Dictionary<string, string> { { "txtPaymentAmount", amount }, { row + "txbAllocateAmount", amount }, { "txtReference", reference } }, "btnFinaliseBill"));
+            Assert.Contains("Receipt was successfully saved.", site.Post(Fields("txtPaymentAmount", amount, row + "txbAllocateAmount", amount, "txtReference", reference), "btnFinaliseBill"));
         }
 
         /// <summary>The balance the sales page shows (only the seeded contact has documents).</summary>
@@ -114,18 +76,19 @@ namespace tests
         [Fact]
         public void ItemsAreAddedEditedAndRemoved()
         {
-            string a = Tag("A"), b = Tag("B");
-            SiteClient site = SignIn("/pages/products-and-services");
-            Click(site, "btnNewItem");
+            string a = Unique("A"), b = Unique("B");
+            SiteClient site = SignInAsAdministrator();
+            site.Get("/pages/products-and-services");
+            site.Click("btnNewItem");
             Assert.Contains("your Item was created successfully.", site.Post(Item(a, "115.00"), "btnSave"));
-            Click(site, "btnNewItem");
+            site.Click("btnNewItem");
             Assert.Contains("your Item was created successfully.", site.Post(Item(b, "57.50"), "btnSave"));
             site.Post(null, "btnCancel");
 
-            Click(site, "lnkEdit", a);
-            Assert.Contains("your changes were updated successfully.", site.Post(new Dictionary<string, string> { { "txtSellPriceIncl", "230.00" } }, "btnSave"));
+            site.Click("lnkEdit", after: a);
+            Assert.Contains("your changes were updated successfully.", site.Post(Fields("txtSellPriceIncl", "230.00"), "btnSave"));
             site.Post(null, "btnCancel");
-            Assert.Contains("the selected Item was deleted successfully.", Click(site, "lnkRemove", b));
+            Assert.Contains("the selected Item was deleted successfully.", site.Click("lnkRemove", after: b));
 
             Assert.Equal(230m, Scalar("select sellpriceincl from pal_salesitem where code = @p0", a));
             Assert.Equal((short)1, Scalar("select isdeleted from pal_salesitem where code = @p0", b));
@@ -135,11 +98,12 @@ namespace tests
         [Fact]
         public void ItemWithAnExistingCodeIsRefused()
         {
-            string code = Tag("D");
-            SiteClient site = SignIn("/pages/products-and-services");
-            Click(site, "btnNewItem");
+            string code = Unique("D");
+            SiteClient site = SignInAsAdministrator();
+            site.Get("/pages/products-and-services");
+            site.Click("btnNewItem");
             site.Post(Item(code, "10.00"), "btnSave");
-            Click(site, "btnNewItem");
+            site.Click("btnNewItem");
             Assert.Contains("An Item with this code already exists on the system", site.Post(Item(code, "20.00"), "btnSave"));
             Assert.Equal(1L, Scalar("select count(*) from pal_salesitem where code = @p0", code));
         }
@@ -147,8 +111,9 @@ namespace tests
         [Fact]
         public void QuoteWithTwoLinesIsAcceptedAndInvoiced()
         {
-            SiteClient site = SignIn("/pages/sales");
-            string a = NewItem(site, "100.00"), b = NewItem(site, "50.00"), reference = Tag("Q");
+            SiteClient site = SignInAsAdministrator();
+            site.Get("/pages/sales");
+            string a = NewItem(site, "100.00"), b = NewItem(site, "50.00"), reference = Unique("Q");
             NewDocument(site, "lnkNewQuote");
             string shownNumber = Regex.Match(site.Html, "name=\"[^\"]*\\$txtNumber\"[^>]*value=\"([^\"]*)\"").Groups[1].Value;
             AddLine(site, a, "2");
@@ -156,14 +121,14 @@ namespace tests
             Assert.Equal("ZAR 250.00", Text(site, "lblTransactionSubTotal"));
             Assert.Equal("ZAR 37.50", Text(site, "lblTransactionVAT"));
             Assert.Equal("ZAR 287.50", Text(site, "lblTransactionTotal"));
-            site.Post(new Dictionary<string, string> { { "txtReference", reference } }, "btnFinaliseBill");
+            site.Post(Fields("txtReference", reference), "btnFinaliseBill");
             int quoteNo = (int)Scalar("select max(invoiceno) from pal_sales where itemtype = 'QT' and reference = @p0", reference);
             Assert.Equal("QTE" + quoteNo.ToString("00000"), shownNumber);
             Assert.Equal(2L, Scalar("select count(*) from pal_sales where itemtype = 'QT' and invoiceno = @p0", quoteNo));
 
             int nextInvoice = (int)Scalar("select coalesce(max(invoiceno), 0) + 1 from pal_sales where itemtype = 'TI'");
-            Click(site, "btnAcceptAndInvoice", ">" + reference + "<");
-            site.Post(new Dictionary<string, string> { { "txtReference", reference } }, "btnFinaliseBill");
+            site.Click("btnAcceptAndInvoice", after: ">" + reference + "<");
+            site.Post(Fields("txtReference", reference), "btnFinaliseBill");
             Assert.Equal(287.50m, Scalar("select sum(amount) from pal_sales where itemtype = 'TI' and reference = @p0 and invoiceno = @p1", reference, nextInvoice));
             Assert.Equal(287.50m, Scalar("select sum(allocated) from pal_sales where itemtype = 'QT' and invoiceno = @p0 and allocatedreference = @p1", quoteNo, nextInvoice.ToString()));
         }
@@ -171,8 +136,9 @@ namespace tests
         [Fact]
         public void ReceiptAllocatedToAnInvoiceLowersTheBalance()
         {
-            SiteClient site = SignIn("/pages/sales");
-            string reference = Tag("R");
+            SiteClient site = SignInAsAdministrator();
+            site.Get("/pages/sales");
+            string reference = Unique("R");
             int invoiceNo = Invoice(site, NewItem(site, "100.00"), reference);
             decimal before = Balance(site);
             Receipt(site, invoiceNo, "80.00", reference);
@@ -184,13 +150,14 @@ namespace tests
         [Fact]
         public void CreditNoteLowersTheBalance()
         {
-            SiteClient site = SignIn("/pages/sales");
-            string reference = Tag("C");
+            SiteClient site = SignInAsAdministrator();
+            site.Get("/pages/sales");
+            string reference = Unique("C");
             int invoiceNo = Invoice(site, NewItem(site, "100.00"), reference);
             decimal before = Balance(site);
             NewDocument(site, "lnkNewCreditNote");
-            site.Post(new Dictionary<string, string> { { "lstRelatedTo", invoiceNo.ToString() } }, null, "lstRelatedTo");
-            Assert.Contains("Credit Note was successfully saved.", site.Post(new Dictionary<string, string> { { "txtReference", reference } }, "btnFinaliseBill"));
+            site.Post(Fields("lstRelatedTo", invoiceNo.ToString()), null, "lstRelatedTo");
+            Assert.Contains("Credit Note was successfully saved.", site.Post(Fields("txtReference", reference), "btnFinaliseBill"));
             Assert.Equal(before - 115m, Balance(site));
             Assert.Equal(-115m, Scalar("select amount from pal_sales where itemtype = 'CN' and reference = @p0", reference));
         }
@@ -198,14 +165,15 @@ namespace tests
         [Fact]
         public void StatementListsTheTransactionsOfTheDateRange()
         {
-            SiteClient site = SignIn("/pages/sales");
-            string reference = Tag("S");
+            SiteClient site = SignInAsAdministrator();
+            site.Get("/pages/sales");
+            string reference = Unique("S");
             int invoiceNo = Invoice(site, NewItem(site, "100.00"), reference);
             Receipt(site, invoiceNo, "115.00", reference);
             site.Get("/pages/sales");
-            site.Post(new Dictionary<string, string> { { "ddFilterContact", Contact } }, null, "ddFilterContact");
-            Click(site, "lnkStatement");
-            site.Post(new Dictionary<string, string> { { "txtStatementDateFrom", DateTime.Now.AddDays(-1).ToString("dd/MM/yyyy") }, { "txtStatementDateTo", DateTime.Now.ToString("dd/MM/yyyy") } }, "btnCreateStatement");
+            site.Post(Fields("ddFilterContact", Contact), null, "ddFilterContact");
+            site.Click("lnkStatement");
+            site.Post(Fields("txtStatementDateFrom", DateTime.Now.AddDays(-1).ToString("dd/MM/yyyy"), "txtStatementDateTo", DateTime.Now.ToString("dd/MM/yyyy")), "btnCreateStatement");
             Assert.Contains("Invoice " + reference, site.Html);
             Assert.Contains("Receipt " + reference, site.Html);
         }
@@ -213,17 +181,18 @@ namespace tests
         [Fact]
         public void DocumentIsPrintedAndMailed()
         {
-            SiteClient site = SignIn("/pages/sales");
-            string reference = Tag("P");
+            SiteClient site = SignInAsAdministrator();
+            site.Get("/pages/sales");
+            string reference = Unique("P");
             int invoiceNo = Invoice(site, NewItem(site, "100.00"), reference);
             site.Get("/pages/sales");
-            Click(site, "btnPrint", ">" + reference + "<");
+            site.Click("btnPrint", after: ">" + reference + "<");
             Assert.Contains("INV" + invoiceNo.ToString("00000"), site.Html);
             Assert.Contains("Demo Contact", site.Html);
 
             DateTime start = DateTime.Now;
             site.Get("/pages/sales");
-            Click(site, "btnSend", ">" + reference + "<");
+            site.Click("btnSend", after: ">" + reference + "<");
             site.Post(null, "btnSendDocument");
             Assert.Contains(SiteClient.MailsSince(start), mail => mail.Contains("To: contact@example.com") && mail.Contains("filename=TaxInvoice_" + invoiceNo + "_"));
         }
@@ -231,10 +200,11 @@ namespace tests
         [Fact]
         public void DocumentWithoutAContactIsRefused()
         {
-            SiteClient site = SignIn("/pages/sales");
-            string reference = Tag("N");
-            Click(site, "lnkNewQuote");
-            Assert.Contains("Please select a Contact.", site.Post(new Dictionary<string, string> { { "txtReference", reference } }, "btnFinaliseBill"));
+            SiteClient site = SignInAsAdministrator();
+            site.Get("/pages/sales");
+            string reference = Unique("N");
+            site.Click("lnkNewQuote");
+            Assert.Contains("Please select a Contact.", site.Post(Fields("txtReference", reference), "btnFinaliseBill"));
             Assert.Equal(0L, Scalar("select count(*) from pal_sales where reference = @p0", reference));
         }
     }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
+using static tests.SiteClient;
 
 namespace tests
 {
@@ -29,7 +30,7 @@ namespace tests
 
         private static Dictionary<string, string> Details(string email)
         {
-            return new Dictionary<string, string> { { "txbCartName", "Ann" }, { "txbCartLastName", "Buyer" }, { "txbCartEmail", email }, { "txbCartTelephone", "0123" } };
+            return Fields("txbCartName", "Ann", "txbCartLastName", "Buyer", "txbCartEmail", email, "txbCartTelephone", "0123");
         }
 
         private static string Body(string mail)
@@ -63,16 +64,16 @@ namespace tests
         [Fact]
         public void CartOrderIsStoredWithItsTotalAndMailed()
         {
-            string email = "buyer" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+            string email = "buyer" + Unique() + "@example.com";
             DateTime start = DateTime.Now;
             SiteClient site = new SiteClient();
             AddToCart(site, "Voucher 100");
             AddToCart(site, "Voucher 250");
             Assert.Contains("350.00", site.Html);
 
-            site.Post(new Dictionary<string, string> { { NameAfter(site, "Voucher 250", "txbQty"), "3" } }, NameAfter(site, "Voucher 250", "btnUpdate"));
+            site.Post(Fields(NameAfter(site, "Voucher 250", "txbQty"), "3"), NameAfter(site, "Voucher 250", "btnUpdate"));
             Assert.Contains("850.00", site.Html);
-            SitePage.Click(site, "lnkRemove", after: "Voucher 100");
+            site.Click("lnkRemove", after: "Voucher 100");
             Assert.DoesNotContain("Voucher 100", site.Html);
 
             Dictionary<string, string> details = Details(email);
@@ -83,8 +84,8 @@ namespace tests
             Assert.Contains("your quote request was sent", site.Html);
 
             const string order = "from pal_Order o join pal_User u on u.recId = o.userId where u.email = @p0 and o.orderSent = 1";
-            Assert.Equal(750.00m, SitePage.Scalar("select o.orderTotal " + order, email));
-            string orderRef = (string)SitePage.Scalar("select o.orderRef " + order, email);
+            Assert.Equal(750.00m, Scalar("select o.orderTotal " + order, email));
+            string orderRef = (string)Scalar("select o.orderRef " + order, email);
             List<string> mails = SiteClient.MailsSince(start).Where(m => m.Contains("[" + orderRef + "]")).ToList();
             Assert.Equal(2, mails.Count);
             string office = Assert.Single(mails, m => m.Contains("To: admin@example.com"));

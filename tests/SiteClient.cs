@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
+using Npgsql;
 
 namespace tests
 {
@@ -12,6 +13,8 @@ namespace tests
     public class SiteClient
     {
         public const string Address = "http://127.0.0.1:8080";
+        public const string Database = "Host=127.0.0.1;Port=55432;Username=postgres;Database=pal";
+        public const string AdminEmail = "admin@example.com", AdminPassword = "PaletteAdmin#2024";
         public static readonly string MailFolder = Path.Combine(TestDatabase.Root, "site", "App_Data", "mail");
         private readonly HttpClient http;
         public string Html { get; private set; }
@@ -99,6 +102,74 @@ namespace tests
             Url = response.RequestMessage.RequestUri.ToString();
             Html = response.Content.ReadAsStringAsync().Result;
             return Html;
+        }
+
+        /// <summary>Posts back the first link (link button or scheduler link) after the text `after` whose __doPostBack target
+        /// is id or ends with $id and whose argument starts with argument, as a click on it does.</summary>
+        public string Click(string id, string argument = "", string after = null, Dictionary<string, string> fields = null)
+        {
+            string[] link = Link(id, argument, after);
+            Dictionary<string, string> form = fields ?? new Dictionary<string, string>();
+            form["__EVENTTARGET"] = link[0];
+            form["__EVENTARGUMENT"] = link[1];
+            return Post(form);
+        }
+
+        /// <summary>The __doPostBack target and argument of that link; plain '...', JS-escaped \'...\' and &amp;#39; quotes.</summary>
+        public string[] Link(string id, string argument = "", string after = null)
+        {
+            string html = WebUtility.HtmlDecode(Html);
+            int from = after == null ? 0 : html.IndexOf(after, StringComparison.Ordinal);
+            if (from < 0) throw new Exception(after + " not on " + Url);
+            foreach (Match m in new Regex(@"__doPostBack\(\\?'([^'\\]+)\\?',\s*\\?'([^'\\]*)\\?'\)").Matches(html, from))
+                if ((m.Groups[1].Value == id || m.Groups[1].Value.EndsWith("$" + id)) && m.Groups[2].Value.StartsWith(argument))
+                    return new[] { m.Groups[1].Value, m.Groups[2].Value };
+            throw new Exception("no link " + id + " " + argument + " on " + Url);
+        }
+
+        /// <summary>The value of the list option whose text is text.</summary>
+        public string OptionValue(string text)
+        {
+            Match m = Regex.Match(Html, "<option[^>]*value=\"([^\"]*)\">" + Regex.Escape(WebUtility.HtmlEncode(text)) + "</option>");
+            if (!m.Success) throw new Exception("no option " + text + " on " + Url);
+            return m.Groups[1].Value;
+        }
+
+        /// <summary>A new client signed in on the administration sign-in /admin (as the administrator unless another account is given).</summary>
+        public static SiteClient SignInAsAdministrator(string email = AdminEmail, string password = AdminPassword)
+        {
+            SiteClient site = new SiteClient();
+            site.Get("/admin");
+            site.Post(Fields("txtEmail", email, "txtPassword", password), "btnLogin");
+            if (site.Html.Contains("Email or password is incorrect")) throw new Exception("sign-in of " + email + " refused");
+            return site;
+        }
+
+        /// <summary>Form fields from name, value pairs.</summary>
+        public static Dictionary<string, string> Fields(params string[] pairs)
+        {
+            Dictionary<string, string> fields = new Dictionary<string, string>();
+            for (int i = 0; i < pairs.Length; i += 2) fields[pairs[i]] = pairs[i + 1];
+            return fields;
+        }
+
+        /// <summary>The first value of the query's first row on the site's database (null if none), values as @p0, @p1...</summary>
+        public static object Scalar(string sql, params object[] values)
+        {
+            using (NpgsqlConnection connection = new NpgsqlConnection(Database))
+            using (NpgsqlCommand command = new NpgsqlCommand(sql, connection))
+            {
+                connection.Open();
+                for (int i = 0; i < values.Length; i++) command.Parameters.AddWithValue("p" + i, values[i]);
+                object value = command.ExecuteScalar();
+                return value is DBNull ? null : value;
+            }
+        }
+
+        /// <summary>A name no one has yet (the database is shared and not reset): prefix and 8 hex digits.</summary>
+        public static string Unique(string prefix = "")
+        {
+            return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
         }
 
         /// <summary>The mails written to the pickup folder after the given time, newest last.</summary>

@@ -49,7 +49,7 @@ namespace tests
         public void UnknownCanvasShowsNoCanvasAndNoErrorPage()
         {
             SiteClient site = new SiteClient();
-            string html = site.Get("/pages/no-such-canvas-" + System.Guid.NewGuid().ToString("N"));
+            string html = site.Get("/pages/no-such-canvas-" + SiteClient.Unique());
 
             Assert.Equal(System.Net.HttpStatusCode.OK, site.Status);
             Assert.EndsWith("/home", site.Url);

@@ -4,8 +4,8 @@ using System.IO;
 using System.Net.Http;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using Npgsql;
 using Xunit;
+using static tests.SiteClient;
 
 namespace tests
 {
@@ -13,56 +13,13 @@ namespace tests
     /// (~/controls/surface/NAME.ascx from the template controls_surface_surface), a canvas shows it on /pages/NAME.</summary>
     public class SurfaceTests
     {
-        private const string Db = "Host=127.0.0.1;Port=55432;Username=postgres;Database=pal";
-
-        private static SiteClient SignIn()
-        {
-            SiteClient site = new SiteClient();
-            site.Get("/admin");
-            site.Post(new Dictionary<string, string> { { "txtEmail", "admin@example.com" }, { "txtPassword", "PaletteAdmin#2024" } }, "btnLogin");
-            return site;
-        }
-
-        private static string Unique(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
-        }
-
-        private static object Scalar(string sql, params object[] values)
-        {
-            using (NpgsqlConnection connection = new NpgsqlConnection(Db))
-            using (NpgsqlCommand command = new NpgsqlCommand(sql, connection))
-            {
-                connection.Open();
-                for (int i = 0; i < values.Length; i++) command.Parameters.AddWithValue("p" + i, values[i]);
-                return command.ExecuteScalar();
-            }
-        }
-
-        /// <summary>The postback name of a link button (the first with this ID after the text near, when given).</summary>
-        private static string Target(SiteClient site, string id, string near = null)
-        {
-            int from = near == null ? 0 : site.Html.IndexOf(near, StringComparison.Ordinal);
-            Assert.True(from >= 0, near + " not on the page");
-            Match m = new Regex(@"__doPostBack\(\\?&#39;([^&]*\$" + Regex.Escape(id) + @")\\?&#39;").Match(site.Html, from);
-            Assert.True(m.Success, id + " not on the page");
-            return m.Groups[1].Value;
-        }
-
-        private static string Click(SiteClient site, string id, string near = null, Dictionary<string, string> fields = null)
-        {
-            fields = fields ?? new Dictionary<string, string>();
-            fields["__EVENTTARGET"] = Target(site, id, near);
-            return site.Post(fields);
-        }
-
         /// <summary>Posts the last page's form (with a file under the field file, when given) and returns the raw answer,
         /// leaving the client on that page (SiteClient posts url-encoded text only).</summary>
         private static byte[] Raw(SiteClient site, string eventTarget, string file = null, byte[] content = null)
         {
             MultipartFormDataContent form = new MultipartFormDataContent();
             Dictionary<string, string> fields = site.FormFields();
-            fields["__EVENTTARGET"] = Target(site, eventTarget);
+            fields["__EVENTTARGET"] = site.Link(eventTarget)[0];
             foreach (KeyValuePair<string, string> field in fields) form.Add(new StringContent(field.Value), field.Key);
             if (file != null) form.Add(new ByteArrayContent(content), site.Name(file), "data.xlsx");
             HttpClient http = (HttpClient)typeof(SiteClient).GetField("http", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(site);
@@ -72,15 +29,15 @@ namespace tests
         /// <summary>A field of the app in the designer: type, then parent, display and the rest, saved.</summary>
         private static void Field(SiteClient site, int type, string parent, string display, Dictionary<string, string> more = null)
         {
-            Click(site, "btnNewField");
-            site.Post(new Dictionary<string, string> { { "ddFieldTypes", type.ToString() } }, null, "ddFieldTypes");
+            site.Click("btnNewField");
+            site.Post(Fields("ddFieldTypes", type.ToString()), null, "ddFieldTypes");
             Dictionary<string, string> fields = more ?? new Dictionary<string, string>();
             if (parent != null)
                 fields["ddParentFields"] = Regex.Match(site.Html, "<option[^>]*value=\"(\\d+)\">" + parent + "<").Groups[1].Value;
             fields["txtDisplay"] = display;
             fields["chkActiveField"] = "on";
-            Assert.Contains("your surface field was created successfully.", Click(site, "btnSaveSurfaceField", null, fields));
-            Click(site, "btnCancelSurfaceField");
+            Assert.Contains("your surface field was created successfully.", site.Click("btnSaveSurfaceField", fields: fields));
+            site.Click("btnCancelSurfaceField");
         }
 
         /// <summary>An app named name with a tab, a group and a text, a date and a drop-down (Title picklist) field,
@@ -88,24 +45,24 @@ namespace tests
         private static int NewApp(SiteClient site, string name, bool required = false, Action<SiteClient> more = null)
         {
             site.Get("/Admin_Surface.aspx");
-            Click(site, "btnNewSurface");
-            site.Post(new Dictionary<string, string> { { "txtSurface", name } });
+            site.Click("btnNewSurface");
+            site.Post(Fields("txtSurface", name));
             Field(site, 1, null, "Main");
             Field(site, 2, "Main", "Details");
-            Dictionary<string, string> text = new Dictionary<string, string> { { "chkGridActive", "on" } };
+            Dictionary<string, string> text = Fields("chkGridActive", "on");
             if (required) text["chkRequired"] = "on";
             Field(site, 3, "Details", "Full Name", text);
-            Field(site, 7, "Details", "Born", new Dictionary<string, string> { { "ddSurfaceDateType", "1" } });
-            Field(site, 6, "Details", "Title", new Dictionary<string, string> { { "ddLookupCategory", "2" } });
+            Field(site, 7, "Details", "Born", Fields("ddSurfaceDateType", "1"));
+            Field(site, 6, "Details", "Title", Fields("ddLookupCategory", "2"));
             if (more != null) more(site);
-            Assert.Contains("your changes were updated successfully.", Click(site, "btnSave", null, new Dictionary<string, string> { { "chkActive", "on" }, { "chkPublished", "on" } }));
+            Assert.Contains("your changes were updated successfully.", site.Click("btnSave", fields: Fields("chkActive", "on", "chkPublished", "on")));
             return (int)Scalar("select recId from pal_Surface where name = @p0", name);
         }
 
         [Fact]
         public void AdministratorBuildsAnApp()
         {
-            SiteClient site = SignIn();
+            SiteClient site = SignInAsAdministrator();
             string name = Unique("App");
             int id = NewApp(site, name);
             Assert.Equal(5L, Scalar("select count(*) from pal_SurfaceField where surfaceId = @p0", id));
@@ -113,7 +70,7 @@ namespace tests
             Assert.Contains("<asp:TextBox ID=\"Main_Details_FullName\"", ascx);
             Assert.Contains("<asp:TextBox ID=\"Main_Details_Born\"", ascx);
             Assert.Contains("<asp:DropDownList ID=\"Main_Details_Title\"", ascx);
-            Click(site, "lnkPreview");
+            site.Click("lnkPreview");
             Assert.Contains(name, site.Html.Substring(site.Html.IndexOf("id=\"modPreview\"", StringComparison.Ordinal)));
         }
 
@@ -131,31 +88,31 @@ namespace tests
 
         private static void SaveItem(SiteClient site, string fullName, string born, string button = "ctl00$btnSaveBack", string at = "ctl00$")
         {
-            Click(site, button, null, new Dictionary<string, string> { { at + "Main_Details_FullName", fullName }, { at + "Main_Details_Born", born }, { at + "Main_Details_Title", "4" } });
+            site.Click(button, fields: Fields(at + "Main_Details_FullName", fullName, at + "Main_Details_Born", born, at + "Main_Details_Title", "4"));
         }
 
         [Fact]
         public void ItemsOnACanvasAreAddedEditedViewedAndRemoved()
         {
-            SiteClient site = SignIn();
+            SiteClient site = SignInAsAdministrator();
             string app = Unique("App");
             site.Get("/pages/" + Canvas(NewApp(site, app)));
-            Click(site, "btnNew");
+            site.Click("btnNew");
             SaveItem(site, "Ann Smith", "01/02/1980");
-            Click(site, "btnNew");
+            site.Click("btnNew");
             SaveItem(site, "Bob Jones", "03/04/1990");
             Assert.Contains("Ann Smith", site.Html);
             Assert.Contains("Bob Jones", site.Html);
-            Click(site, "lnkEdit", "Ann Smith");
+            site.Click("lnkEdit", after: "Ann Smith");
             Assert.Contains("value=\"Ann Smith\"", site.Html);
             SaveItem(site, "Ann Brown", "01/02/1980");
-            Click(site, "lnkView", "Ann Brown");
+            site.Click("lnkView", after: "Ann Brown");
             string view = site.Html.Substring(site.Html.IndexOf("lblvMain_Details_FullName", StringComparison.Ordinal));
             Assert.Contains("Ann Brown", view);
             Assert.Contains("01/02/1980", view);
             Assert.Contains("Mrs", view);
-            Click(site, "btnClose");
-            Assert.Contains("the selected item was deleted successfully.", Click(site, "lnkRemove", "Bob Jones"));
+            site.Click("btnClose");
+            Assert.Contains("the selected item was deleted successfully.", site.Click("lnkRemove", after: "Bob Jones"));
             Assert.DoesNotContain("Bob Jones", site.Html);
             Assert.Contains("Ann Brown", site.Html);
         }
@@ -164,11 +121,11 @@ namespace tests
         [Fact]
         public void ARequiredValueLeftEmptyIsRefused()
         {
-            SiteClient site = SignIn();
+            SiteClient site = SignInAsAdministrator();
             string app = Unique("App");
             int id = NewApp(site, app, true);
             site.Get("/pages/" + Canvas(id));
-            Click(site, "btnNew");
+            site.Click("btnNew");
             SaveItem(site, string.Empty, "01/02/1980");
             Assert.Equal(0L, Scalar("select count(*) from pal_SurfaceItem where surfaceId = @p0", id));
             Assert.Matches("valSumSurface[^>]*>\\s*<ul><li>Full Name is required.</li>", site.Html);
@@ -177,33 +134,33 @@ namespace tests
         [Fact]
         public void AChildAppShowsInsideItsParentsItem()
         {
-            SiteClient site = SignIn();
+            SiteClient site = SignInAsAdministrator();
             string child = Unique("Kid"), parent = Unique("Par");
             NewApp(site, child);
-            int parentId = NewApp(site, parent, false, s => Field(s, 11, "Details", "Children", new Dictionary<string, string> { { "ddSurfaceApps", child } }));
+            int parentId = NewApp(site, parent, false, s => Field(s, 11, "Details", "Children", Fields("ddSurfaceApps", child)));
             string canvas = Canvas(parentId), inner = child + Scalar("select recId from pal_SurfaceField where surfaceId = @p0 and surfaceFieldTypeId = 11", parentId) + "$";
             site.Get("/pages/" + canvas);
-            Click(site, "ctl00$btnNew");
+            site.Click("ctl00$btnNew");
             SaveItem(site, "Parent One", "01/02/1980", "ctl00$btnSave");
-            Click(site, inner + "btnNew");
+            site.Click(inner + "btnNew");
             SaveItem(site, "Child One", "05/06/2010", inner + "btnSaveBack", inner);
             site.Get("/pages/" + canvas);
             Assert.DoesNotContain("Child One", site.Html);
-            Click(site, "lnkEdit", "Parent One");
+            site.Click("lnkEdit", after: "Parent One");
             Assert.Matches("id=\"[^\"]*" + inner.TrimEnd('$') + "_rptSurfaceGrid_ctl01_lblMain_Details_FullName[^\"]*\">Child One<", site.Html);
         }
 
         [Fact]
         public void ItemsAreExportedAndImportedAsXlsx()
         {
-            SiteClient site = SignIn();
+            SiteClient site = SignInAsAdministrator();
             string app = Unique("App");
             int id = NewApp(site, app);
             site.Get("/pages/" + Canvas(id));
-            Click(site, "btnNew");
+            site.Click("btnNew");
             SaveItem(site, "Ann Smith", "01/02/1980");
             site.Get("/Admin_Surface.aspx");
-            Click(site, "lnkEdit", ">" + app + "<");
+            site.Click("lnkEdit", after: ">" + app + "<");
             byte[] xlsx = Raw(site, "lnkExport");
             Assert.Equal("PK", System.Text.Encoding.ASCII.GetString(xlsx, 0, 2));
             string answer = System.Text.Encoding.UTF8.GetString(Raw(site, "lnkUpload", "radDataUpload", xlsx));
@@ -217,7 +174,7 @@ namespace tests
         [Fact]
         public void ACompositeCanvasShowsItsParts()
         {
-            SiteClient site = SignIn();
+            SiteClient site = SignInAsAdministrator();
             string first = Unique("App"), second = Unique("App");
             int firstId = NewApp(site, first), secondId = NewApp(site, second);
             string composite = Canvas(0);
@@ -236,17 +193,17 @@ namespace tests
         [Fact]
         public void AHealthHistoryIsReadBackWithItsItem()
         {
-            SiteClient site = SignIn();
-            string app = Unique("App"), serious = "Asthma " + Guid.NewGuid().ToString("N").Substring(0, 6);
-            int id = NewApp(site, app, false, s => Field(s, 28, "Details", "History", new Dictionary<string, string> { { "ddControls", "16" } }));
+            SiteClient site = SignInAsAdministrator();
+            string app = Unique("App"), serious = Unique("Asthma ");
+            int id = NewApp(site, app, false, s => Field(s, 28, "Details", "History", Fields("ddControls", "16")));
             site.Get("/pages/" + Canvas(id));
-            Click(site, "btnNew");
-            Click(site, "ctl00$btnSave", null, new Dictionary<string, string> { { "ctl00$Main_Details_FullName", "Pat One" } });
-            Click(site, "ctl00$btnSaveBack", null, new Dictionary<string, string> { { "txtHistorySeriousConditions", serious }, { "familyConditions$4", "Cancer" }, { "familyTreated", "Yes" } });
+            site.Click("btnNew");
+            site.Click("ctl00$btnSave", fields: Fields("ctl00$Main_Details_FullName", "Pat One"));
+            site.Click("ctl00$btnSaveBack", fields: Fields("txtHistorySeriousConditions", serious, "familyConditions$4", "Cancer", "familyTreated", "Yes"));
             Assert.Equal(1L, Scalar("select count(*) from pal_MedicalPatientHistory h join pal_SurfaceItem i on i.recId = h.surfaceItemId " +
                 "where i.surfaceId = @p0 and h.seriousConditions = @p1 and h.familyTreated = 'Yes'", id, serious));
             site.Get("/pages/" + site.Url.Substring(site.Url.LastIndexOf('/') + 1));
-            Click(site, "lnkEdit", "Pat One");
+            site.Click("lnkEdit", after: "Pat One");
             Assert.Matches("name=\"[^\"]*txtHistorySeriousConditions\"[^>]*value=\"" + serious + "\"", site.Html);
             Assert.Matches("<input[^>]*familyConditions_4\"[^>]*checked", site.Html);
             Assert.Matches("<input[^>]*familyTreated_0\"[^>]*checked", site.Html);
