@@ -18,6 +18,17 @@ echo "building..."
 dotnet build "$ROOT/site/site.csproj" -nologo -v q -clp:ErrorsOnly
 dotnet build "$ROOT/stubs/MediswitchGateway/MediswitchGateway.csproj" -nologo -v q -clp:ErrorsOnly -o "$RUN/gateway"
 
+# The browser libraries that the pages' scripts call ($(...).modal, .datepicker): jQuery, Bootstrap's JavaScript
+# and bootstrap-datepicker, from the npm registry into site/lib.
+LIB="$ROOT/site/lib"
+if [ ! -f "$LIB/bootstrap-datepicker.min.js" ]; then
+    npm install --silent --no-save --no-package-lock --prefix "$RUN/npm" jquery@2.2.4 bootstrap@3.3.6 bootstrap-datepicker@1.10.1
+    mkdir -p "$LIB"
+    cp "$RUN/npm/node_modules/jquery/dist/jquery.min.js" "$RUN/npm/node_modules/bootstrap/dist/js/bootstrap.min.js" \
+       "$RUN/npm/node_modules/bootstrap-datepicker/dist/js/bootstrap-datepicker.min.js" \
+       "$RUN/npm/node_modules/bootstrap-datepicker/dist/css/bootstrap-datepicker3.min.css" "$LIB/"
+fi
+
 # PostgreSQL: the project's own cluster, run as the postgres user (root can't run it).
 PG_BIN=$(ls -d /usr/lib/postgresql/*/bin | sort -V | tail -1)
 PGDATA="$RUN/pg"; PGSOCK="$RUN/pgsock"
