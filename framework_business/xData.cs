@@ -173,42 +173,43 @@ namespace framework_business
         public static ArrayList ToObjects(Type type, DataTable table)
         {
             ArrayList list = new ArrayList();
-            PropertyInfo[] columns = Columns(type);
+            List<KeyValuePair<DataColumn, PropertyInfo>> matches = Matches(type, table).Where(m => m.Value != null).ToList();
             foreach (DataRow row in table.Rows)
             {
                 object item = Activator.CreateInstance(type);
-                foreach (DataColumn column in table.Columns)
-                {
-                    PropertyInfo p = columns.FirstOrDefault(x => string.Equals(x.Name, column.ColumnName, StringComparison.OrdinalIgnoreCase));
-                    if (p != null)
-                        p.SetValue(item, FromDb(row[column], p.PropertyType), null);
-                }
+                foreach (KeyValuePair<DataColumn, PropertyInfo> match in matches)
+                    match.Value.SetValue(item, FromDb(row[match.Key], match.Value.PropertyType), null);
                 list.Add(item);
             }
             return list;
+        }
+
+        /// <summary>Each column of the table with the property of its name (without case), or null when the type has none.</summary>
+        private static Dictionary<DataColumn, PropertyInfo> Matches(Type type, DataTable table)
+        {
+            PropertyInfo[] columns = Columns(type);
+            return table.Columns.Cast<DataColumn>().ToDictionary(c => c,
+                c => columns.FirstOrDefault(p => string.Equals(p.Name, c.ColumnName, StringComparison.OrdinalIgnoreCase)));
         }
 
         /// <summary>A table with the business object's property names and types, plus any other column the query returned.</summary>
         public static DataTable ToTypedTable(Type type, DataTable raw)
         {
             DataTable table = new DataTable(type.Name);
-            PropertyInfo[] columns = Columns(type);
-            foreach (PropertyInfo p in columns)
+            foreach (PropertyInfo p in Columns(type))
                 table.Columns.Add(p.Name, Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType);
-            List<DataColumn> extra = raw.Columns.Cast<DataColumn>()
-                .Where(c => !columns.Any(p => string.Equals(p.Name, c.ColumnName, StringComparison.OrdinalIgnoreCase))).ToList();
-            foreach (DataColumn c in extra)
+            Dictionary<DataColumn, PropertyInfo> matches = Matches(type, raw);
+            foreach (DataColumn c in matches.Where(m => m.Value == null).Select(m => m.Key))
                 table.Columns.Add(c.ColumnName, c.DataType);
             foreach (DataRow row in raw.Rows)
             {
                 DataRow target = table.NewRow();
-                foreach (DataColumn c in raw.Columns)
+                foreach (KeyValuePair<DataColumn, PropertyInfo> match in matches)
                 {
-                    PropertyInfo p = columns.FirstOrDefault(x => string.Equals(x.Name, c.ColumnName, StringComparison.OrdinalIgnoreCase));
-                    if (p != null)
-                        target[p.Name] = FromDb(row[c], p.PropertyType) ?? DBNull.Value;
+                    if (match.Value != null)
+                        target[match.Value.Name] = FromDb(row[match.Key], match.Value.PropertyType) ?? DBNull.Value;
                     else
-                        target[c.ColumnName] = row[c];
+                        target[match.Key.ColumnName] = row[match.Key];
                 }
                 table.Rows.Add(target);
             }

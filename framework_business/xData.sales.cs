@@ -19,43 +19,35 @@ namespace framework_business
         /// <summary>The next invoice number of the type: "TI" for tax invoices, "CN" for credit notes.</summary>
         public static int GetInvoiceNoSales(string itemType, bool isCoreDatabase = false)
         {
-            return NextSalesNumber("invoiceNo", itemType, itemType == "CN" ? "salecrnnextnum" : "saleinvnextnum", isCoreDatabase);
+            oSetup setup = handler.ReturnSetup(isCoreDatabase);
+            return NextSalesNumber("invoiceNo", itemType, itemType == "CN" ? setup.saleCRNNextNum : setup.saleINVNextNum, isCoreDatabase);
         }
 
         /// <summary>The next quote number.</summary>
         public static int GetQuoteNoSales(bool isCoreDatabase = false)
         {
-            return NextSalesNumber("invoiceNo", "QT", "saleqtenextnum", isCoreDatabase);
+            return NextSalesNumber("invoiceNo", "QT", handler.ReturnSetup(isCoreDatabase).saleQTENextNum, isCoreDatabase);
         }
 
         /// <summary>The next receipt number (receipts and their reversals share the numbers).</summary>
         public static int GetNextRecNoSales(bool isCoreDatabase = false)
         {
-            return NextSalesNumber("receiptNo", null, "salerctnextnum", isCoreDatabase);
+            return NextSalesNumber("receiptNo", null, handler.ReturnSetup(isCoreDatabase).saleRCTNextNum, isCoreDatabase);
         }
 
         /// <summary>
         /// One more than the highest number given so far (deleted documents included, so that no
-        /// number is given twice), but not below the next number the setup row holds, which lets
-        /// the set-up choose where a numbering starts.
+        /// number is given twice), but not below the next number the setup row holds (fromSetup),
+        /// which lets the set-up choose where a numbering starts.
         /// </summary>
-        private static int NextSalesNumber(string numberColumn, string itemType, string setupColumn, bool isCoreDatabase)
+        private static int NextSalesNumber(string numberColumn, string itemType, int fromSetup, bool isCoreDatabase)
         {
             using (NpgsqlConnection connection = OpenConnection(isCoreDatabase))
             {
                 NpgsqlCommand last = new NpgsqlCommand("SELECT COALESCE(MAX(" + Quote(numberColumn) + "), 0) FROM pal_Sales"
                     + (itemType == null ? string.Empty : " WHERE itemType = @itemType"), connection);
                 if (itemType != null) last.Parameters.AddWithValue("itemType", itemType);
-                int next = Convert.ToInt32(last.ExecuteScalar()) + 1;
-
-                // Read through jsonb so that the column may be text or a number.
-                NpgsqlCommand setup = new NpgsqlCommand("SELECT to_jsonb(s) ->> @column FROM pal_Setup s"
-                    + " WHERE COALESCE(s.isActive, 0) = 1 ORDER BY s.recId LIMIT 1", connection);
-                setup.Parameters.AddWithValue("column", setupColumn);
-                int fromSetup;
-                if (int.TryParse(Convert.ToString(setup.ExecuteScalar(), CultureInfo.InvariantCulture), NumberStyles.Integer, CultureInfo.InvariantCulture, out fromSetup))
-                    next = Math.Max(next, fromSetup);
-                return next;
+                return Math.Max(Convert.ToInt32(last.ExecuteScalar()) + 1, fromSetup);
             }
         }
 

@@ -206,9 +206,12 @@ namespace framework_business
             Dictionary<int, oSurfaceField> byId = new Dictionary<int, oSurfaceField>();
             foreach (oSurfaceField field in fields) byId[field.recId] = field;
 
-            foreach (DataRow source in fieldData.Rows)
+            ArrayList values = ToObjects(typeof(oSurfaceFieldData), fieldData);
+            for (int i = 0; i < values.Count; i++)
             {
-                int itemId = IntOf(source["surfaceItemId"]);
+                DataRow source = fieldData.Rows[i];
+                oSurfaceFieldData value = (oSurfaceFieldData)values[i];
+                int itemId = value.surfaceItemId;
                 if (itemId <= 0) continue;
                 DataRow row;
                 if (!rows.TryGetValue(itemId, out row))
@@ -222,29 +225,13 @@ namespace framework_business
                     grid.Rows.Add(row);
                 }
                 oSurfaceField valueField;
-                if (!byId.TryGetValue(IntOf(source["surfaceFieldID"]), out valueField)) continue;
+                if (!byId.TryGetValue(value.surfaceFieldID, out valueField)) continue;
                 // The first stored row of a field is its value, as the form reads it.
                 if (row[valueField.surfaceFieldName].ToString().Length > 0) continue;
-                oSurfaceFieldData value = DataOf(source);
                 row[valueField.surfaceFieldName] = storedAddress && valueField.surfaceFieldTypeId == (int)pNums.FieldType.Address
                     ? value.surfaceFieldValueChar : SurfaceFieldValueText(valueField, value, lookupTexts);
             }
             return grid;
-        }
-
-        private static oSurfaceFieldData DataOf(DataRow row)
-        {
-            oSurfaceFieldData data = new oSurfaceFieldData();
-            data.surfaceFieldID = IntOf(row["surfaceFieldID"]);
-            data.surfaceItemId = IntOf(row["surfaceItemId"]);
-            data.surfaceFieldLookupID = IntOf(row["surfaceFieldLookupID"]);
-            data.surfaceFieldValueNum = IntOf(row["surfaceFieldValueNum"]);
-            object flag = row["surfaceFieldValueBool"];
-            data.surfaceFieldValueBool = flag is bool ? (bool)flag : IntOf(flag) != 0;
-            data.surfaceFieldValueChar = row["surfaceFieldValueChar"] == DBNull.Value ? string.Empty : Convert.ToString(row["surfaceFieldValueChar"], CultureInfo.InvariantCulture);
-            data.surfaceFieldValueDecimal = row["surfaceFieldValueDecimal"] == DBNull.Value ? 0 : Convert.ToDecimal(row["surfaceFieldValueDecimal"], CultureInfo.InvariantCulture);
-            data.surfaceFieldValueDate = row["surfaceFieldValueDate"] == DBNull.Value ? DateTime.MinValue : Convert.ToDateTime(row["surfaceFieldValueDate"], CultureInfo.InvariantCulture);
-            return data;
         }
 
         private static int IntOf(object value)
