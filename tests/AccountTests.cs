@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Net;
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 using static tests.SiteClient;
@@ -26,13 +25,6 @@ namespace tests
         {
             site.Get("/home");
             return site.Post(Fields("txbLoginEmail", email, "txbLoginPassword", password), "btnLogin");
-        }
-
-        /// <summary>The decoded HTML body of an .eml file (the site's mails are UTF-8 in base64).</summary>
-        private static string Body(string eml)
-        {
-            Match b64 = Regex.Match(eml.Replace("\r\n", "\n"), "Content-Transfer-Encoding: base64\n(?:[^\n]+\n)*\n([A-Za-z0-9+/=\n]+)", RegexOptions.IgnoreCase);
-            return b64.Success ? Encoding.UTF8.GetString(Convert.FromBase64String(b64.Groups[1].Value.Replace("\n", ""))) : eml;
         }
 
         private static string SignedInName(string html)
@@ -75,7 +67,7 @@ namespace tests
             DateTime sent = DateTime.UtcNow;
             Assert.Contains("Success, we have sent you further instructions.", visitor.Post(Fields("txbResetEmail", email), "btnReset"));
 
-            string mail = SiteClient.MailsSince(sent).Where(m => m.Contains("To: " + email)).Select(Body).Single(m => m.Contains("/reset-me?q="));
+            string mail = SiteClient.MailsSince(sent).Where(m => m.Contains("To: " + email)).Select(MailBody).Single(m => m.Contains("/reset-me?q="));
             string link = WebUtility.HtmlDecode(Regex.Match(mail, "href=\"http://127.0.0.1:8080(/reset-me\\?q=[^\"]+)\"").Groups[1].Value);
             Assert.Contains("name=\"ctl00$Content$txbResetPassword\"", visitor.Get(link));
             string password = "New#" + Unique();
@@ -97,9 +89,9 @@ namespace tests
             string html = site.Post(Fields("txtContactName", "Contact " + tag, "txtContactFromEmail", "c" + tag + "@example.com", "txtContactMessage", "Hello " + tag), "btnSendContact");
             Assert.Contains("alert('Your message has been sent.');", html);
 
-            string mail = SiteClient.MailsSince(sent).Single(m => Body(m).Contains("Hello " + tag));
+            string mail = SiteClient.MailsSince(sent).Single(m => MailBody(m).Contains("Hello " + tag));
             Assert.Contains("To: support@example.com", mail);
-            Assert.Contains("Enquiry from Contact " + tag + " (c" + tag + "@example.com):", Body(mail));
+            Assert.Contains("Enquiry from Contact " + tag + " (c" + tag + "@example.com):", MailBody(mail));
         }
 
         [Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 using static tests.SiteClient;
@@ -31,11 +30,6 @@ namespace tests
         private static Dictionary<string, string> Details(string email)
         {
             return Fields("txbCartName", "Ann", "txbCartLastName", "Buyer", "txbCartEmail", email, "txbCartTelephone", "0123");
-        }
-
-        private static string Body(string mail)
-        {
-            return Encoding.UTF8.GetString(Convert.FromBase64String(mail.Substring(mail.IndexOf("\r\n\r\n", StringComparison.Ordinal)).Trim()));
         }
 
         [Fact]
@@ -90,8 +84,8 @@ namespace tests
             Assert.Equal(2, mails.Count);
             string office = Assert.Single(mails, m => m.Contains("To: admin@example.com"));
             Assert.Single(mails, m => m.Contains("To: " + email));
-            Assert.Contains("Voucher 250", Body(office));
-            Assert.Contains("750.00", Body(office));
+            Assert.Contains("Voucher 250", MailBody(office));
+            Assert.Contains("750.00", MailBody(office));
         }
 
         [Fact]

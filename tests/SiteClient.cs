@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Text;
 using System.Text.RegularExpressions;
 using Npgsql;
 
@@ -170,6 +171,13 @@ namespace tests
         public static string Unique(string prefix = "")
         {
             return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+        }
+
+        /// <summary>The decoded HTML body of an .eml file (the site's mails are UTF-8 in base64).</summary>
+        public static string MailBody(string eml)
+        {
+            Match b64 = Regex.Match(eml.Replace("\r\n", "\n"), "Content-Transfer-Encoding: base64\n(?:[^\n]+\n)*\n([A-Za-z0-9+/=\n]+)", RegexOptions.IgnoreCase);
+            return b64.Success ? Encoding.UTF8.GetString(Convert.FromBase64String(b64.Groups[1].Value.Replace("\n", ""))) : eml;
         }
 
         /// <summary>The mails written to the pickup folder after the given time, newest last.</summary>
