@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text;
-using System.Web;
-using System.Web.Hosting;
 
 namespace framework_business
 {
@@ -30,16 +27,8 @@ namespace framework_business
             if (!surfaceHandler.IsControlId(composite.name))
                 throw new ArgumentException("The composite name '" + composite.name + "' cannot name a control file.");
 
-            string templateFile = MapPath(templatePath);
-            string targetFile = MapPath(compositePath + composite.name + ".ascx");
-            if (string.Equals(Path.GetFullPath(templateFile), Path.GetFullPath(targetFile), StringComparison.OrdinalIgnoreCase))
-                throw new ArgumentException("The composite '" + composite.name + "' would overwrite the template control " + templatePath + ".");
-            if (!overwrite && File.Exists(targetFile)) return;
-
-            string markup = BuildCompositeMarkup(composite, File.ReadAllText(templateFile));
-            if (File.Exists(targetFile) && File.ReadAllText(targetFile) == markup) return;
-            Directory.CreateDirectory(Path.GetDirectoryName(targetFile));
-            File.WriteAllText(targetFile, markup, new UTF8Encoding(false));
+            surfaceHandler.WriteControl("composite '" + composite.name + "'", templatePath, compositePath + composite.name + ".ascx", overwrite,
+                template => BuildCompositeMarkup(composite, template));
         }
 
         /// <summary>The template markup with a slot per child canvas of the composite's canvas.</summary>
@@ -60,12 +49,6 @@ namespace framework_business
                 .Replace(MarkerTitle, surfaceHandler.Attr(surfaceHandler.Html(composite.composite)))
                 .Replace(MarkerSlots, "<%-- Composite \"" + surfaceHandler.Comment(composite.composite) + "\" (" + composite.name
                     + "), written by compositeHandler.BuildCompositeTemplate from the template. --%>\r\n" + slots);
-        }
-
-        private static string MapPath(string virtualPath)
-        {
-            if (HttpContext.Current != null) return HttpContext.Current.Server.MapPath(virtualPath);
-            return HostingEnvironment.MapPath(virtualPath);
         }
     }
 }

@@ -52,13 +52,24 @@ namespace framework_business
             if (!controlId.IsMatch(surface.name))
                 throw new ArgumentException("The surface app name '" + surface.name + "' cannot name a control file.");
 
+            WriteControl("surface app '" + surface.name + "'", templatePath, surfacePath + surface.name + ".ascx", overwrite,
+                template => BuildSurfaceAppMarkup(surface, template));
+        }
+
+        /// <summary>
+        /// Writes the control targetPath from the template at templatePath (both virtual paths) with
+        /// build; an existing file only when overwrite is true and its content changes. what names
+        /// the control in the error when it would overwrite its template.
+        /// </summary>
+        internal static void WriteControl(string what, string templatePath, string targetPath, bool overwrite, Func<string, string> build)
+        {
             string templateFile = MapPath(templatePath);
-            string targetFile = MapPath(surfacePath + surface.name + ".ascx");
+            string targetFile = MapPath(targetPath);
             if (string.Equals(Path.GetFullPath(templateFile), Path.GetFullPath(targetFile), StringComparison.OrdinalIgnoreCase))
-                throw new ArgumentException("The surface app '" + surface.name + "' would overwrite the template control " + templatePath + ".");
+                throw new ArgumentException("The " + what + " would overwrite the template control " + templatePath + ".");
             if (!overwrite && File.Exists(targetFile)) return;
 
-            string markup = BuildSurfaceAppMarkup(surface, File.ReadAllText(templateFile));
+            string markup = build(File.ReadAllText(templateFile));
             if (File.Exists(targetFile) && File.ReadAllText(targetFile) == markup) return;
             Directory.CreateDirectory(Path.GetDirectoryName(targetFile));
             File.WriteAllText(targetFile, markup, new UTF8Encoding(false));
