@@ -290,13 +290,8 @@ namespace framework_library
             string anonymousId = context.Request.AnonymousID;
             if (string.IsNullOrEmpty(anonymousId) || anonymousId.Contains(",")) return false;
 
-            oSetup setup = null;
-            foreach (oSetup item in xData.GetTypedCollection("recId", typeof(oSetup), "", xConstants.palDatabase, false))
-            {
-                setup = item;
-                break;
-            }
-            if (setup == null || setup.code.Contains(",")) return false;
+            oSetup setup = handler.ReturnSetup(false);
+            if (setup.recId == 0 || setup.code.Contains(",")) return false;
 
             foreach (oUser user in xData.GetTypedByCriteriaSpecific("recId", typeof(oUser), "cookieId,customerCode",
                          anonymousId + "," + setup.code, "", xConstants.palDatabase, true))
