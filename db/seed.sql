@@ -36,7 +36,7 @@ insert into pal_Module (recId, module, control, objectName, isActive, isPicklist
     (12, 'Calendar', 'module/calendar.ascx', '', 1, 0, 0, '', ''),
     (13, 'Cart', 'module/cart.ascx', '', 1, 0, 0, '', ''),
     (14, 'Debtors Reports', 'module/debtorsReports.ascx', '', 1, 0, 0, '', ''),
-    (15, 'Health Symptoms', 'module/healthSymptoms.ascx', '', 1, 0, 0, '', ''),
+    (15, 'Health Symptoms', 'module/healthSymptoms.ascx', 'healthSymptoms', 1, 0, 1, '', ''),
     (16, 'Health History', 'module/healthHistory.ascx', 'healthHistory', 1, 0, 1, '', ''),
     (17, 'Health Listings', 'module/healthListings.ascx', 'healthListings', 1, 0, 1, '', ''),
     (18, 'Health Subjectives', 'module/healthSubjectives.ascx', 'healthSubjectives', 1, 0, 1, '', '');
@@ -376,3 +376,9 @@ insert into pal_SurfaceLookup (categoryId, display, wantsReason) values
 insert into pal_Module (recId, module, control, objectName, isActive, isPicklist, isSurfaceField, valueField, displayField)
 values (1, 'Surface', 'surface/surface.ascx', '', 1, 0, 0, '', '')
 on conflict (recId) do nothing;
+
+-- The mail the administrator gets when a user who registered on the site saves a surface item
+-- (controls/surface/surface.ascx SendRegistrationEmail fills these tokens).
+insert into pal_Template (templateName, templateTypeId, templateContent) values
+    ('Patient Registration Notification', 1,
+     '<p>A new patient has registered on {WebAddress}:</p><p>{FirstName} {Surname}<br/>E-mail: {Email}<br/>Patient number: {PatientNumber}<br/>Contact number: {ContactNumber}<br/>Registered: {RegistrationDate}</p>');

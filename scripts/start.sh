@@ -8,7 +8,7 @@ PG_PORT=${PG_PORT:-55432}; FCGI_PORT=${FCGI_PORT:-9123}; WEB_PORT=${WEB_PORT:-80
 GATEWAY_PORT=${GATEWAY_PORT:-8091}; LICENCE_PORT=${LICENCE_PORT:-8092}
 export MONO_IOMAP=all
 MAIL="$ROOT/site/App_Data/mail"
-mkdir -p "$RUN" "$MAIL"
+mkdir -p "$RUN" "$MAIL" "$ROOT/site/upload/tasks"
 cat >"$ROOT/site/App_Data/smtp.config" <<CONF
 <smtp deliveryMethod="SpecifiedPickupDirectory" from="noreply@example.com"><specifiedPickupDirectory pickupDirectoryLocation="$MAIL" /></smtp>
 CONF
@@ -19,13 +19,14 @@ dotnet build "$ROOT/site/site.csproj" -nologo -v q -clp:ErrorsOnly
 dotnet build "$ROOT/stubs/MediswitchGateway/MediswitchGateway.csproj" -nologo -v q -clp:ErrorsOnly -o "$RUN/gateway"
 
 # The browser libraries that the pages' scripts call ($(...).modal, .datepicker): jQuery, Bootstrap's JavaScript
-# and bootstrap-datepicker, from the npm registry into site/lib.
+# bootstrap-datepicker and html2canvas (Add Task's picture of the page), from the npm registry into site/lib.
 LIB="$ROOT/site/lib"
-if [ ! -f "$LIB/bootstrap-datepicker.min.js" ]; then
-    npm install --silent --no-save --no-package-lock --prefix "$RUN/npm" jquery@2.2.4 bootstrap@3.3.6 bootstrap-datepicker@1.10.1
+if [ ! -f "$LIB/html2canvas.min.js" ]; then
+    npm install --silent --no-save --no-package-lock --prefix "$RUN/npm" jquery@2.2.4 bootstrap@3.3.6 bootstrap-datepicker@1.10.1 html2canvas@1.4.1
     mkdir -p "$LIB"
     cp "$RUN/npm/node_modules/jquery/dist/jquery.min.js" "$RUN/npm/node_modules/bootstrap/dist/js/bootstrap.min.js" \
        "$RUN/npm/node_modules/bootstrap-datepicker/dist/js/bootstrap-datepicker.min.js" \
+       "$RUN/npm/node_modules/html2canvas/dist/html2canvas.min.js" \
        "$RUN/npm/node_modules/bootstrap-datepicker/dist/css/bootstrap-datepicker3.min.css" "$LIB/"
 fi
 
@@ -44,11 +45,11 @@ if ! $PSQL -tAc "select 1 from pg_database where datname='pal'" | grep -q 1; the
 fi
 
 # Stand-ins: the MediSwitch gateway and the licence server.
-(cd "$RUN" && nohup mono "$RUN/gateway/MediswitchGateway.exe" "$GATEWAY_PORT" >"$RUN/gateway.log" 2>&1 & echo $! >"$RUN/gateway.pid")
+(cd "$RUN"; nohup mono "$RUN/gateway/MediswitchGateway.exe" "$GATEWAY_PORT" >"$RUN/gateway.log" 2>&1 & echo $! >"$RUN/gateway.pid")
 (nohup python3 "$ROOT/stubs/licence_server.py" "$LICENCE_PORT" >"$RUN/licence.log" 2>&1 & echo $! >"$RUN/licence.pid")
 
 # The site: fastcgi-mono-server4 behind nginx.
-(cd "$ROOT/site" && nohup fastcgi-mono-server4 /applications=/:"$ROOT/site" /socket=tcp:127.0.0.1:$FCGI_PORT \
+(cd "$ROOT/site"; nohup fastcgi-mono-server4 /applications=/:"$ROOT/site" /socket=tcp:127.0.0.1:$FCGI_PORT \
     /logfile="$RUN/fastcgi.log" /loglevels=Standard >"$RUN/fastcgi.out" 2>&1 & echo $! >"$RUN/fastcgi.pid")
 cat >"$RUN/nginx.conf" <<CONF
 worker_processes 1;

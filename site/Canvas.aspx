@@ -25,6 +25,7 @@
             </asp:Panel>
         </div>
     </div>
+    <script type="text/javascript" src="/lib/html2canvas.min.js"></script>
     <script type="text/javascript">
         // Called after "Add Task": saves a picture of the page (when the html2canvas script is on the
         // page) through the page method SaveOverlayToFile, then opens the task overlay.

@@ -11,7 +11,7 @@ namespace tests
     public class AccountTests
     {
         /// <summary>Registers a new user in the register box of /home (terms accepted first, as the button needs).</summary>
-        private static string Register(SiteClient site, string password, string email = null)
+        internal static string Register(SiteClient site, string password, string email = null)
         {
             email = email ?? "u" + Unique() + "@example.com";
             site.Get("/home");
@@ -21,7 +21,7 @@ namespace tests
             return email;
         }
 
-        private static string SignIn(SiteClient site, string email, string password)
+        internal static string SignIn(SiteClient site, string email, string password)
         {
             site.Get("/home");
             return site.Post(Fields("txbLoginEmail", email, "txbLoginPassword", password), "btnLogin");
@@ -120,12 +120,18 @@ namespace tests
         }
 
         [Fact]
-        public void AdminPageWithoutSessionRedirectsToSignIn()
+        public void AdminUsersSendsAVisitorToSignInAndANonAdministratorOn()
         {
             SiteClient site = new SiteClient();
             site.Get("/Admin_Users.aspx");
             Assert.EndsWith("/admin", site.Url);
             Assert.Contains("name=\"txtPassword\"", site.Html);
+
+            // a signed-in user without the permission is sent on to Admin.aspx (which sends them home), not to the error page
+            string password = "Pw#" + Unique();
+            SignIn(site, Register(site, password), password);
+            site.Get("/Admin_Users.aspx");
+            Assert.EndsWith("/home", site.Url);
         }
 
         [Fact]

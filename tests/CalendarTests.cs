@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using Xunit;
 using static tests.SiteClient;
 
@@ -9,12 +10,13 @@ namespace tests
     {
         private static readonly long Nine = DateTime.Today.AddHours(9).Ticks;
 
-        /// <summary>Creates a calendar on the page (restricted or not), selects it and shows today.</summary>
-        private static void NewCalendar(SiteClient site, string name, bool restricted)
+        /// <summary>Creates a calendar on the page (restricted to its creator and the listed user, or not), selects it and shows today.</summary>
+        private static void NewCalendar(SiteClient site, string name, bool restricted, int listed = 0)
         {
             site.Get("/Admin_Calendar.aspx");
             site.Click("btnNew");
             if (restricted) site.Post(Fields("chkIsAccessRestricted", "on"), eventTarget: "chkIsAccessRestricted");
+            if (listed > 0) site.Post(Fields("rcbCalendarUsers", listed.ToString()), eventTarget: "rcbCalendarUsers");
             site.Post(Fields("txtCalendarName", name, "txtInterval", "30"), "btnSaveCalendar");
             Assert.Contains("your calendar was created successfully.", site.Html);
             site.Post(null, "btnCancelCalendar");
@@ -44,10 +46,14 @@ namespace tests
             site.Post(null, "btnCloseEventType");
             site.Post(Fields("ddRoom", "Manage"), eventTarget: "ddRoom");
             site.Click("btnNewRoom");
-            site.Post(Fields("txtRoom", "Room " + tag, "chkActive", "on"), "btnSave");
+            // The room is kept for the new type (not the first in the list), so the event form lists it for that type only.
+            Match onlyNewType = Regex.Match(site.Html, "name=\"([^\"]*lstEventTypes\\$\\d+)\" value=\"(\\d+)\" />\\s*<label[^>]*>Type " + tag + "<");
+            site.Post(Fields("txtRoom", "Room " + tag, "chkActive", "on", onlyNewType.Groups[1].Value, onlyNewType.Groups[2].Value), "btnSave");
             Assert.Contains("your Location was created successfully.", site.Html);
             site.Post(null, "btnCloseRoom");
-            string type = site.OptionValue("Type " + tag), room = site.OptionValue("Room " + tag);
+            string type = site.OptionValue("Type " + tag);
+            site.Post(Fields("ddEventType", type), eventTarget: "ddEventType");
+            string room = site.OptionValue("Room " + tag);
             site.Post(null, "btnClose");
 
             SaveEvent(site, type, "First " + tag, "09:00", room);
@@ -69,25 +75,38 @@ namespace tests
             Assert.DoesNotContain("Second " + tag, site.Html);
         }
 
-        [Fact]
-        public void RestrictedCalendarShowsOnlyToItsUsers()
+        /// <summary>A second administrator (the seeded one's password) with this e-mail; its recId.</summary>
+        private static int NewAdministrator(string email)
         {
-            string tag = Unique();
-            SiteClient admin = SignInAsAdministrator();
-            NewCalendar(admin, "Private " + tag, true);
-
-            string email = "other" + tag + "@example.com";
             Scalar("insert into pal_User (cookieId, customerCode, dateCreated, dateLoggedOn, dateUpdated, email, isActive, isReset, isSetup,"
                 + " isTermsAccepted, name, password, resetCode, surname, tel, userType) select cookieId, customerCode, dateCreated, dateLoggedOn,"
-                + " dateUpdated, @p0, isActive, isReset, isSetup, isTermsAccepted, 'Other', password, resetCode, @p1, tel, userType"
-                + " from pal_User where email = 'admin@example.com'", email, tag);
-            SiteClient other = SignInAsAdministrator(email);
-            other.Get("/Admin_Calendar.aspx");
-            Assert.Contains("radCalendar", other.Html);
-            Assert.DoesNotContain("Private " + tag, other.Html);
+                + " dateUpdated, @p0, isActive, isReset, isSetup, isTermsAccepted, 'Other', password, resetCode, surname, tel, userType"
+                + " from pal_User where email = 'admin@example.com'", email);
+            return (int)Scalar("select recId from pal_User where email = @p0", email);
+        }
+
+        [Fact]
+        public void RestrictedCalendarShowsOnlyToItsListedUsers()
+        {
+            string tag = Unique(), listed = "listed" + tag + "@example.com", other = "other" + tag + "@example.com";
+            int listedId = NewAdministrator(listed);
+            NewAdministrator(other);
+            SiteClient admin = SignInAsAdministrator();
+            NewCalendar(admin, "Private " + tag, true, listedId);
+
+            SiteClient otherSite = SignInAsAdministrator(other);
+            otherSite.Get("/Admin_Calendar.aspx");
+            Assert.Contains("radCalendar", otherSite.Html);
+            Assert.DoesNotContain("Private " + tag, otherSite.Html);
+
+            SiteClient listedSite = SignInAsAdministrator(listed);
+            listedSite.Get("/Admin_Calendar.aspx");
+            Assert.Contains("Private " + tag, listedSite.Html);
 
             admin.Get("/Admin_Calendar.aspx");
-            Assert.Contains("Private " + tag, admin.Html);
+            admin.Post(Fields("ddCalendar", admin.OptionValue("Private " + tag)), eventTarget: "ddCalendar");
+            admin.Click("btnEditCalendar");
+            Assert.Contains(listed, admin.Html);
         }
 
         [Fact]

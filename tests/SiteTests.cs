@@ -70,6 +70,24 @@ namespace tests
             Assert.DoesNotContain("/pages/sign-in", TopNavigation(html));
         }
 
+        [Fact]
+        public void SearchFromTheNavigationFindsACanvasByAWordOfItsKeywords()
+        {
+            string word = SiteClient.Unique("kw"), name = SiteClient.Unique("c");
+            SiteClient.Scalar("insert into pal_Canvas (name, display, externalPath, seoTitle, seoKeywords, seoDescription, isActive, isVisible, isVisibleFooter, " +
+                "isRightAligned, isPanelShown, isAccessible, isComposite, isDefaultToForm, isExternal, hideNavigation, isSecureLandingPage, parentId, sequence) " +
+                "values (@p0, 'Found page', '', 'Found', @p1, '', 1, 0, 0, 0, 1, 1, 0, 0, 0, 0, 0, 0, 60)", name, "one, " + word + ", two");
+            SiteClient site = new SiteClient();
+            site.Get("/home");
+            site.Post(SiteClient.Fields("txtSearch", word.ToUpper()), "btnSearch");
+            Assert.EndsWith("/search", site.Url);
+            Assert.Contains("<a href=\"/pages/" + name + "\">Found page</a>", site.Html);
+
+            site.Post(SiteClient.Fields("txtSearch", SiteClient.Unique("none")), "btnSearch");
+            Assert.Contains("Nothing matches", site.Html);
+            Assert.DoesNotContain("/pages/" + name, site.Html);
+        }
+
         // Rules the jobs rest on
 
         [Fact]

@@ -117,6 +117,50 @@ namespace tests
             Assert.Contains("Ann Brown", site.Html);
         }
 
+        /// <summary>The grid's Popup option (pal_SurfaceGridOptions, edit type 2): Edit turns the row into boxes, the text field's among them.</summary>
+        [Fact]
+        public void APopupRowEditSavesItsTextField()
+        {
+            SiteClient site = SignInAsAdministrator();
+            int id = NewApp(site, Unique("App"));
+            string canvas = Canvas(id);
+            site.Get("/pages/" + canvas);
+            site.Click("btnNew");
+            SaveItem(site, "Ann Smith", "01/02/1980");
+            Scalar("insert into pal_SurfaceGridOptions (surfaceId, surfaceGridEditTypeId, isTabbed) values (@p0, 2, 0)", id);
+            site.Get("/pages/" + canvas);
+            site.Click("lnkEdit", after: "Ann Smith");
+            Match box = Regex.Match(site.Html, "<input[^>]*name=\"([^\"]*rptSurfaceGrid[^\"]*Main_Details_FullName)\"[^>]*>");
+            Assert.True(box.Value.Contains("value=\"Ann Smith\"") && !box.Value.Contains("noShow"));
+            site.Click("lnkSaveRow", fields: Fields(box.Groups[1].Value, "Ann Brown"));
+            Assert.Equal(1L, Scalar("select count(*) from pal_SurfaceFieldData where surfaceId = @p0 and surfaceFieldValueChar = 'Ann Brown'", id));
+        }
+
+        /// <summary>An item saved by a user who registered on the site sends the administrator the registration notice.</summary>
+        [Fact]
+        public void ARegisteredPatientsItemNotifiesTheAdministrator()
+        {
+            SiteClient admin = SignInAsAdministrator();
+            string app = Unique("Reg"), first = Unique("Pat"), password = "Secret#" + Unique();
+            admin.Get("/Admin_Surface.aspx");
+            admin.Click("btnNewSurface");
+            admin.Post(Fields("txtSurface", app));
+            Field(admin, 1, null, "Patient Information");
+            Field(admin, 2, "Patient Information", "Patient Details");
+            Field(admin, 3, "Patient Details", "First Names", Fields("chkGridActive", "on"));
+            Field(admin, 3, "Patient Details", "Surname");
+            admin.Click("btnSave", fields: Fields("chkActive", "on", "chkPublished", "on"));
+            string canvas = Canvas((int)Scalar("select recId from pal_Surface where name = @p0", app));
+
+            SiteClient patient = new SiteClient();
+            AccountTests.SignIn(patient, AccountTests.Register(patient, password), password);
+            DateTime since = DateTime.Now;
+            patient.Get("/pages/" + canvas);
+            patient.Click("btnNew");
+            patient.Click("ctl00$btnSaveBack", fields: Fields("ctl00$PatientInformation_PatientDetails_FirstNames", first, "ctl00$PatientInformation_PatientDetails_Surname", "Tester"));
+            Assert.Contains(MailsSince(since), mail => MailBody(mail).Contains(first + " Tester"));
+        }
+
         /// <summary>The form's RequiredFieldValidator is checked on the server too: the item is not stored.</summary>
         [Fact]
         public void ARequiredValueLeftEmptyIsRefused()
@@ -186,27 +230,89 @@ namespace tests
             Assert.Contains("Both apps", site.Html);
             Assert.Contains("<h3 class=\"surface-title\">" + first + "</h3>", site.Html);
             Assert.Contains("<h3 class=\"surface-title\">" + second + "</h3>", site.Html);
+            // A click inside a part posts back into the parts, which are there again.
+            site.Click("btnNew");
+            Assert.Contains("<h3 class=\"surface-title\">" + second + "</h3>", site.Html);
+            Assert.Matches("<input[^>]*name=\"[^\"]*Main_Details_FullName\"", site.Html);
         }
 
-        /// <summary>Issue 8: the health history module (pal_Module 16) as a controls field of an app: what the patient
-        /// enters is saved with the item (SaveControlData) and shown again when the item is opened (ReloadControl).</summary>
+        /// <summary>Whether the wizard shows the page (the group's li_f item carries no display: none).</summary>
+        private static bool Shown(SiteClient site, string page)
+        {
+            Match item = Regex.Match(site.Html, "<li id=\"[^\"]*li_fMain_" + page + "\"[^>]*>");
+            return item.Success && !item.Value.Contains("display: none");
+        }
+
         [Fact]
-        public void AHealthHistoryIsReadBackWithItsItem()
+        public void AWizardIsSteppedThroughItsPagesToFinish()
         {
             SiteClient site = SignInAsAdministrator();
-            string app = Unique("App"), serious = Unique("Asthma ");
-            int id = NewApp(site, app, false, s => Field(s, 28, "Details", "History", Fields("ddControls", "16")));
+            string name = Unique("Wiz");
+            site.Get("/Admin_Surface.aspx");
+            site.Click("btnNewSurface");
+            site.Post(Fields("txtSurface", name));
+            Field(site, 1, null, "Main");
+            foreach (string page in new[] { "One", "Two", "Three" })
+            {
+                Field(site, 2, "Main", page);
+                Field(site, 3, page, "Text" + page, page == "One" ? Fields("chkGridActive", "on", "chkRequired", "on") : null);
+            }
+            site.Click("btnSave", fields: Fields("chkActive", "on", "chkPublished", "on", "chkIsWizzard", "on"));
+            int id = (int)Scalar("select recId from pal_Surface where name = @p0", name);
             site.Get("/pages/" + Canvas(id));
             site.Click("btnNew");
-            site.Click("ctl00$btnSave", fields: Fields("ctl00$Main_Details_FullName", "Pat One"));
-            site.Click("ctl00$btnSaveBack", fields: Fields("txtHistorySeriousConditions", serious, "familyConditions$4", "Cancer", "familyTreated", "Yes"));
+            Assert.True(Shown(site, "One") && !Shown(site, "Two"));
+
+            // Next checks the page shown: its required field left empty keeps the wizard there.
+            site.Click("btnNext");
+            Assert.True(Shown(site, "One") && !Shown(site, "Two"));
+            site.Click("btnNext", fields: Fields("ctl00$Main_One_TextOne", "Page one"));
+            Assert.True(!Shown(site, "One") && Shown(site, "Two") && !Shown(site, "Three"));
+            site.Click("btnNext", fields: Fields("ctl00$Main_Two_TextTwo", "Page two"));
+            Assert.True(!Shown(site, "Two") && Shown(site, "Three"));
+            site.Click("btnPrevious");
+            Assert.True(Shown(site, "Two") && !Shown(site, "Three"));
+            site.Click("btnNext");
+            Assert.True(Shown(site, "Three"));
+            site.Click("btnFinish", fields: Fields("ctl00$Main_Three_TextThree", "Page three"));
+
+            Assert.Equal(1L, Scalar("select count(*) from pal_SurfaceItem where surfaceId = @p0 and isWizardCompleted = 1", id));
+            Assert.Equal(3L, Scalar("select count(*) from pal_SurfaceFieldData where surfaceId = @p0 and surfaceFieldValueChar like 'Page %'", id));
+        }
+
+        /// <summary>Issue 8: the health history (pal_Module 16) and health symptoms (15) modules as controls fields of an app:
+        /// what a new patient enters is saved with the item on its first save (SaveControlData, one row shared by both),
+        /// shown again when the item is opened (ReloadControl), and never on the next new patient's form.</summary>
+        [Fact]
+        public void HealthHistoriesOfTwoNewPatientsStayTheirOwn()
+        {
+            SiteClient site = SignInAsAdministrator();
+            string app = Unique("App"), first = Unique("Asthma "), second = Unique("Gout ");
+            int id = NewApp(site, app, false, s =>
+            {
+                Field(s, 28, "Details", "History", Fields("ddControls", "16"));
+                Field(s, 28, "Details", "Symptoms", Fields("ddControls", "15"));
+            });
+            string canvas = Canvas(id);
+            site.Get("/pages/" + canvas);
+            site.Click("btnNew");
+            site.Click("ctl00$btnSaveBack", fields: Fields("ctl00$Main_Details_FullName", "Pat One", "txtHistorySeriousConditions", first,
+                "familyConditions$4", "Cancer", "familyTreated", "Yes", "txtDrugsTaken", "Aspirin"));
+            site.Click("btnNew");
+            Assert.Matches("name=\"[^\"]*txtHistorySeriousConditions\"[^>]*value=\"\"", site.Html);
+            site.Click("ctl00$btnSaveBack", fields: Fields("ctl00$Main_Details_FullName", "Pat Two", "txtHistorySeriousConditions", second));
+
             Assert.Equal(1L, Scalar("select count(*) from pal_MedicalPatientHistory h join pal_SurfaceItem i on i.recId = h.surfaceItemId " +
-                "where i.surfaceId = @p0 and h.seriousConditions = @p1 and h.familyTreated = 'Yes'", id, serious));
-            site.Get("/pages/" + site.Url.Substring(site.Url.LastIndexOf('/') + 1));
+                "where i.surfaceId = @p0 and h.seriousConditions = @p1 and h.familyTreated = 'Yes' and h.drugsTaken = 'Aspirin'", id, first));
+            Assert.Equal(2L, Scalar("select count(*) from pal_MedicalPatientHistory h join pal_SurfaceItem i on i.recId = h.surfaceItemId where i.surfaceId = @p0", id));
+            site.Get("/pages/" + canvas);
             site.Click("lnkEdit", after: "Pat One");
-            Assert.Matches("name=\"[^\"]*txtHistorySeriousConditions\"[^>]*value=\"" + serious + "\"", site.Html);
+            Assert.Matches("name=\"[^\"]*txtHistorySeriousConditions\"[^>]*value=\"" + first + "\"", site.Html);
             Assert.Matches("<input[^>]*familyConditions_4\"[^>]*checked", site.Html);
             Assert.Matches("<input[^>]*familyTreated_0\"[^>]*checked", site.Html);
+            site.Get("/pages/" + canvas);
+            site.Click("lnkEdit", after: "Pat Two");
+            Assert.Matches("name=\"[^\"]*txtHistorySeriousConditions\"[^>]*value=\"" + second + "\"", site.Html);
         }
     }
 }

@@ -441,6 +441,7 @@ public partial class controls_module_calendar : System.Web.UI.UserControl
                 SaveCalendarFormValues(ref calendar);
                 if (xData.UpdateTyped("recId", calendar.recId.ToString(), typeof(oCalendar), calendar, "pal_", false) == true)
                 {
+                    SaveRestrictedAccessUsers(calendar);
                     Session["calendar"] = calendar;
                     BindCalendarList();
                     BindCalendar(Convert.ToInt32(ddCalendar.SelectedItem.Value));
@@ -456,6 +457,7 @@ public partial class controls_module_calendar : System.Web.UI.UserControl
                     calendar.recId = xData.SaveTyped("recId", typeof(oCalendar), calendar, "pal_", false);
                     if (calendar.recId > 0)
                     {
+                        SaveRestrictedAccessUsers(calendar);
                         Session["calendar"] = calendar;
                         BindCalendarList();
                         BindCalendar(Convert.ToInt32(ddCalendar.SelectedItem.Value));
@@ -474,6 +476,20 @@ public partial class controls_module_calendar : System.Web.UI.UserControl
         {
             exception.HandleException("Calendar:", System.Reflection.MethodBase.GetCurrentMethod().Name, ex.Message, this.Session["user"]);
             Response.Redirect("/error", false);
+        }
+    }
+    /// <summary>Replaces the calendar's access list (pal_CalendarUser) with the one built in Session["tempRestrictedAccessUsers"].</summary>
+    private void SaveRestrictedAccessUsers(oCalendar calendar)
+    {
+        foreach (oCalendarUser cu in xData.GetTypedByCriteriaSpecific("recId", typeof(oCalendarUser), "calendarId", calendar.recId.ToString(), "", "pal_", false))
+            xData.DeleteTyped("recId", cu.recId.ToString(), typeof(oCalendarUser), "pal_", false);
+        if (utils.verifySession("tempRestrictedAccessUsers"))
+        {
+            foreach (oCalendarUser cu in (ArrayList)Session["tempRestrictedAccessUsers"])
+            {
+                cu.calendarId = calendar.recId;
+                xData.SaveTyped("recId", typeof(oCalendarUser), cu, "pal_", false);
+            }
         }
     }
     protected void btnCancelCalendar_Click(object sender, EventArgs e)

@@ -542,6 +542,8 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
             {
                 ddEventType.ClearSelection();
                 ddEventType.Items.FindByValue(_event.calendarEventTypeId.ToString()).Selected = true;
+                // The rooms are listed for the event's own type before its room is selected.
+                BindEventTypeRooms();
             }
 
             // Selected Location

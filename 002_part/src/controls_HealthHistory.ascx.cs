@@ -65,8 +65,10 @@ public partial class controls_module_healthHistory : System.Web.UI.UserControl
             // If the query returns several records, the last one wins; if it returns none, mph
             // stays a new object with only surfaceItemId set, so its recId stays at its default
             // and the save inserts.
-            foreach (oMedicalPatientHistory tmpMPH in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientHistory), "surfaceItemId", controlFieldData.surfaceItemId.ToString(), "", "pal_", false))
-                mph = tmpMPH;
+            // A new item (id 0) has no history of its own yet: rows stored under 0 belong to no one.
+            if (controlFieldData.surfaceItemId > 0)
+                foreach (oMedicalPatientHistory tmpMPH in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientHistory), "surfaceItemId", controlFieldData.surfaceItemId.ToString(), "", "pal_", false))
+                    mph = tmpMPH;
 
             MedicalPatientHistory = mph;
             SetupControl(MedicalPatientHistory);
@@ -85,6 +87,13 @@ public partial class controls_module_healthHistory : System.Web.UI.UserControl
     {
         try
         {
+            // One row per item, shared by the Health History and Health Symptoms controls: read again
+            // here, so each writes its own fields onto the other's. A new item (id 0) is stored when the
+            // surface hands its module fields over again with the item's id.
+            if (_surfaceFieldData.surfaceItemId <= 0) return;
+            foreach (oMedicalPatientHistory stored in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientHistory), "surfaceItemId", _surfaceFieldData.surfaceItemId.ToString(), "", "pal_", false))
+                MedicalPatientHistory = stored;
+
             SetHfSpefiedConditions();
             SetHfFamily();
             SetHfTreated();

@@ -38,8 +38,10 @@ public partial class controls_module_healthSymptoms : System.Web.UI.UserControl
             oMedicalPatientHistory mph = new oMedicalPatientHistory();
             mph.surfaceItemId = controlFieldData.surfaceItemId;
 
-            foreach (oMedicalPatientHistory m in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientHistory), "surfaceItemId", controlFieldData.surfaceItemId.ToString()))
-                mph = m;
+            // A new item (id 0) has no history of its own yet: rows stored under 0 belong to no one.
+            if (controlFieldData.surfaceItemId > 0)
+                foreach (oMedicalPatientHistory m in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientHistory), "surfaceItemId", controlFieldData.surfaceItemId.ToString()))
+                    mph = m;
 
             this.MedicalPatientHistory = mph;
 
@@ -61,6 +63,13 @@ public partial class controls_module_healthSymptoms : System.Web.UI.UserControl
     {
         try
         {
+            // One row per item, shared by the Health History and Health Symptoms controls: read again
+            // here, so each writes its own fields onto the other's. A new item (id 0) is stored when the
+            // surface hands its module fields over again with the item's id.
+            if (_surfaceFieldData.surfaceItemId <= 0) return;
+            foreach (oMedicalPatientHistory stored in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalPatientHistory), "surfaceItemId", _surfaceFieldData.surfaceItemId.ToString()))
+                MedicalPatientHistory = stored;
+
             //symptoms
             SetHfSymptoms();
             MedicalPatientHistory.generalSymptoms = hfSymptoms.Text;

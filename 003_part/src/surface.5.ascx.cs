@@ -80,6 +80,7 @@ public partial class controls_surface_surface : ISurfaceBase {
 
                         switch (type)
                         {
+                            case pNums.FieldType.TextBox:
                             case pNums.FieldType.Currency:
                                 TextBox txtC = (TextBox)item.FindControl(field.surfaceFieldName);
                                 if (txtC != null)
@@ -315,6 +316,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                                 break;
                             case pNums.FieldType.Label:
                                 break;
+                            case pNums.FieldType.TextBox:
                             case pNums.FieldType.Currency:
                                 TextBox txtC = (TextBox)repeaterItem.FindControl(field.surfaceFieldName);
                                 if (txtC != null)

@@ -347,6 +347,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                 // new id has to be stamped on each row before they are inserted.
                                 sfd.surfaceItemId = oSI.recId;
                             }
+                            SaveModuleFieldsOfNewItem(oSI, surfaceDataRecords);
 
                             xData.SaveTypedCollection("recId", typeof(oSurfaceFieldData), surfaceDataRecords, "pal_");
                             result = true;
@@ -627,6 +628,23 @@ public partial class controls_surface_surface : ISurfaceBase
             exception.HandleException("surface:", MethodInfo.GetCurrentMethod().Name, ex.Message, Session["user"]);
             Response.Redirect("/error",false);
         }
+    }
+
+    /// <summary>
+    /// Hands the module fields' data, now stamped with the new item's id, to their controls again, so
+    /// that a control keeping its own rows by item id (health history, symptoms) stores them under it.
+    /// </summary>
+    private void SaveModuleFieldsOfNewItem(oSurfaceItem item, ArrayList surfaceDataRecords)
+    {
+        foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId", item.surfaceId + "," + (int)pNums.FieldType.Module, "", "pal_"))
+            foreach (oModule mod in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", field.controlledValue, "", "pal_", false))
+                foreach (oSurfaceFieldData data in surfaceDataRecords)
+                {
+                    dynamic control = this.FindControl(mod.objectName);
+                    oSurfaceFieldData fieldData = data;
+                    if (data.surfaceFieldID == field.recId && mod.module != "BodyMap" && control != null)
+                        control.SaveControlData(ref fieldData);
+                }
     }
 
     /// <summary>

@@ -36,11 +36,8 @@ public class controls_composite_composite : ICompositeBase
     }
     protected void Page_Load(object sender, EventArgs e)
     {
-        // Controls are added only on the first request; on postback they are not re-created here.
-        if (!IsPostBack)
-        {
-            LoadControls();
-        }
+        // The parts are loaded on every request, so that a postback has controls to raise its events into.
+        LoadControls();
     }
     #endregion
     #region Methods

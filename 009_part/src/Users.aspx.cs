@@ -25,6 +25,11 @@ public partial class Admin_Users : System.Web.UI.Page
                 }
             }
         }
+        catch (System.Threading.ThreadAbortException)
+        {
+            // Let the redirect's ThreadAbortException pass instead of logging it.
+            throw;
+        }
         catch (Exception ex)
         {
             framework_library.exception.HandleException("Admin_Users:", MethodBase.GetCurrentMethod().Name, ex.Message, Session["user"]);

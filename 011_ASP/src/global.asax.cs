@@ -71,6 +71,12 @@ namespace ASP
 
         }
 
+        void Application_BeginRequest(object sender, EventArgs e)
+        {
+            // Re-adds the item once it has been removed (the request RemovedCallback posts, or any other).
+            AddItemToCache(sender, e);
+        }
+
         void Application_End(object sender, EventArgs e)
         {
             //  Code that runs on application shutdown
@@ -163,8 +169,8 @@ namespace ASP
             if (HttpContext.Current.Cache[DummyCacheItemKey] == null)
             {
                 // Absolute expiration 60 minutes out with no sliding window, so the item is
-                // evicted about an hour after it is added and RemovedCallback runs. Nothing shown
-                // re-adds the item afterwards.
+                // evicted about an hour after it is added and RemovedCallback runs.
+                // Application_BeginRequest adds it again on the request that follows.
                 HttpContext.Current.Cache.Add(DummyCacheItemKey, "Value", null, DateTime.Now.AddMinutes(60), Cache.NoSlidingExpiration, CacheItemPriority.AboveNormal, onRemove);
             }
         }

@@ -24,8 +24,6 @@ namespace framework_business
             Tab = 1,
             TAB = 1,
             HEADER = 1,
-            TabbedSection = 1,
-            PageBreak = 1,
             sectionHeading = 1,
             AccordionBegin = 1,
             /// <summary>The parent list of a group offers tabs (see FileSystem).</summary>
@@ -38,6 +36,9 @@ namespace framework_business
             AddEdit_SubHeader = 2,
             /// <summary>The parent list of an input field offers groups.</summary>
             FileSystem = 2,
+            /// <summary>A wizard page: Next and Previous step through the groups.</summary>
+            TabbedSection = 2,
+            PageBreak = 2,
 
             /// <summary>Single-line text (TextBox, surfaceFieldValueChar).</summary>
             TextBox = 3,
