@@ -638,13 +638,16 @@ public partial class controls_surface_surface : ISurfaceBase
     {
         foreach (oSurfaceField field in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,surfaceFieldTypeId", item.surfaceId + "," + (int)pNums.FieldType.Module, "", "pal_"))
             foreach (oModule mod in xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", field.controlledValue, "", "pal_", false))
+            {
+                dynamic control = this.FindControl(mod.objectName);
+                if (mod.module == "BodyMap" || control == null) continue;
                 foreach (oSurfaceFieldData data in surfaceDataRecords)
                 {
-                    dynamic control = this.FindControl(mod.objectName);
                     oSurfaceFieldData fieldData = data;
-                    if (data.surfaceFieldID == field.recId && mod.module != "BodyMap" && control != null)
+                    if (data.surfaceFieldID == field.recId)
                         control.SaveControlData(ref fieldData);
                 }
+            }
     }
 
     /// <summary>
