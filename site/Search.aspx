@@ -9,7 +9,7 @@
         System.Collections.Generic.List<oCanvas> found = new System.Collections.Generic.List<oCanvas>();
         if (text != string.Empty)
             foreach (oCanvas canvas in xData.GetTypedByCriteriaSpecific("recId", typeof(oCanvas), "isActive", "1", "sequence", "pal_", false))
-                if (handler.validateCanvas(canvas) && (canvas.display + "\n" + canvas.seoTitle + "\n" + canvas.seoKeywords + "\n" + canvas.seoDescription).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
+                if ((canvas.display + "\n" + canvas.seoTitle + "\n" + canvas.seoKeywords + "\n" + canvas.seoDescription).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0 && handler.validateCanvas(canvas))
                     found.Add(canvas);
         rptResults.DataSource = found;
         rptResults.DataBind();
