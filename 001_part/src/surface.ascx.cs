@@ -573,6 +573,16 @@ public partial class controls_admin_surface : UserControl
                 else
                     ddSurfaceDateType.SelectedIndex = 0;
             }
+            if (_SurfaceField.surfaceFieldTypeId == 29)
+            {
+                if (ddLabelSurface.Items.FindByValue(_SurfaceField.relationalSurface) != null)
+                {
+                    ddLabelSurface.SelectedValue = _SurfaceField.relationalSurface;
+                    BindLabelSourceFields(_SurfaceField.relationalSurface);
+                    if (ddLabelSource.Items.FindByValue(_SurfaceField.relationalFields) != null)
+                        ddLabelSource.SelectedValue = _SurfaceField.relationalFields;
+                }
+            }
 
         }
         catch (Exception ex)
@@ -791,7 +801,7 @@ public partial class controls_admin_surface : UserControl
                 // Saving a grid field also makes sure the linked surface carries a hidden
                 // ParentSurfaceItemId field. This happens before the grid field itself is stored,
                 // and any exception thrown there is caught by SaveFieldFormValues.
-                if (_SurfaceField.surfaceFieldTypeId == 11)
+                if (_SurfaceField.surfaceFieldTypeId == 11 && !(utils.verifySession("surface") && ((oSurface)Session["surface"]).name == relationalSurfaceName))
                     SaveGridFieldSurfaceLink(relationalSurfaceName);
             }
             _SurfaceField.relationalSurface = relationalSurfaceName;
@@ -858,6 +868,7 @@ public partial class controls_admin_surface : UserControl
         {
             exception.HandleException("surface:", MethodBase.GetCurrentMethod().Name, ex.Message, 0);
             Response.Redirect("/error", false);
+            throw;
         }
     }
     private void ToggleFieldTypes()
@@ -1065,6 +1076,8 @@ public partial class controls_admin_surface : UserControl
                     break;
                 case pNums.FieldType.LabelValue:
                     labelSurfaceGroup.Visible = true;
+                    if (ddLabelSurface.SelectedIndex > 0)
+                        labelSourceGroup.Visible = true;
                     break;
             }
 
