@@ -368,10 +368,13 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
                 rule.Range.Start = _event.start;
                 rule.Range.EventDuration = _event.end - _event.start;
 
-                // If the recurrence editor has no rule, the stored rule is kept, but all single
+                // If the recurrence editor has no rule, the stored rule is cleared and all single
                 // changed occurrences are removed.
                 if (eventRecurrence == null || eventRecurrence.RecurrenceRule == null)
+                {
                     DeleteRecurrenceExceptions(_event);
+                    _event.recurrenceRule = "";
+                }
                 else
                 {
                     RecurrenceRule updateRule;
@@ -446,12 +449,14 @@ public partial class controls_module_calendarEvent : System.Web.UI.UserControl
             }
 
             // dispose temp sessions
-            utils.disposeSession("tempUsers");
+            if (dtEnd >= dtStart)
+                utils.disposeSession("tempUsers");
         }
         catch (Exception ex)
         {
             framework_library.exception.HandleException("CalendarEvent:", MethodBase.GetCurrentMethod().Name, ex.Message, Session["user"]);
             Response.Redirect("/error", false);
+            throw;
         }
     }
 
