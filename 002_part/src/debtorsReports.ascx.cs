@@ -147,10 +147,9 @@ public partial class controls_module_debtorsReports : System.Web.UI.UserControl
             decimal d30 = drs.Sum(r => utils.DecimalParse(r["d30"]));
             decimal d60 = drs.Sum(r => utils.DecimalParse(r["d60"]));
             decimal d90 = drs.Sum(r => utils.DecimalParse(r["d90"]));
-            // Only the 120+ column sums absolute values, so a row of -50 adds 50 to this total.
-            // The grid footer and the summary export sum d120 with its sign, so the totals can
-            // differ when any row is negative.
-            decimal d120 = drs.Sum(r => Math.Abs(utils.DecimalParse(r["d120"])));
+            // The 120+ column is summed with its sign, as in the grid footer and the summary
+            // export, so a row of -50 reduces this total by 50.
+            decimal d120 = drs.Sum(r => utils.DecimalParse(r["d120"]));
             // This is a count of rows, not of distinct patient numbers. The parsed value is
             // discarded, so duplicate or unparsable patient numbers are still counted.
             int patientNumber = drs.Select(r => utils.DecimalParse(r["PatientNum"])).Count();
