@@ -341,6 +341,7 @@ public partial class controls_module_sales : ICanvasBase
         rcbSalesContacts.Enabled = true;
         ddPaymentMethod.Enabled = true;
         txtPaymentAmount.Disabled = false;
+        txtReference.Disabled = false;
         // Switching type resets the payment, the reference, the date and the cached number in
         // ViewState, so nothing carries over from the previous document type.
         txtPaymentAmount.Value = "0.00";
