@@ -255,9 +255,9 @@ public partial class controls_module_sales : ICanvasBase
                         {
                             case "PM":
                                 SaveExtraNote((int)framework_business.pNums.DocumentType.Receipt, _Sales.receiptNo);
-                                // The remainder starts at the allocated total and is reduced by
+                                // The remainder starts at the unallocated part of the payment and is reduced by
                                 // each allocation entered. If it reaches 0, the loop stops early.
-                                unallocatedAmount = allocatedSoFarTotal;
+                                unallocatedAmount = Math.Abs(_Sales.amount) - _Sales.allocated;
                                 foreach (RepeaterItem item in rptInvoiceLines.Items)
                                 {
                                     HiddenField hfDocument = item.FindControl("hfInvoice") as HiddenField;
@@ -390,7 +390,7 @@ public partial class controls_module_sales : ICanvasBase
                                         }
                                     }
                                     // The check is exact, so it only ends the loop when the
-                                    // allocations sum precisely to the allocated total.
+                                    // allocations sum precisely to the unallocated part of the payment.
                                     if (unallocatedAmount == 0)
                                         break;
                                 }
@@ -801,8 +801,8 @@ public partial class controls_module_sales : ICanvasBase
             _Sales.dateOfCapture = System.DateTime.Now;
 
             decimal total = 0;
-            // The total uses the quantity as parsed, before the default of 1 above is applied.
-            total = qty * unitFee;
+            // The total uses the stored quantity, after the default of 1 above is applied.
+            total = _Sales.qty * unitFee;
 
             //in the event of a change in VAt, update the total amounts of the sales lines
             if (total > _Sales.amount)
