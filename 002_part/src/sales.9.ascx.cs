@@ -120,6 +120,7 @@ public partial class controls_module_sales : ICanvasBase, IControlBase
             {
                 pnlResultStatement.Visible = true;
                 lblResultStatement.Text = invalidEmail;
+                ViewState["SendStatement"] = sale;
                 // The result panel sits in an update panel, so it must be refreshed explicitly on
                 // a partial postback.
                 upStatement.Update();
@@ -282,6 +283,7 @@ public partial class controls_module_sales : ICanvasBase, IControlBase
             {
                 pnlSendDocumentResult.Visible = true;
                 lblSendDocumentResult.Text = invalidEmail;
+                ViewState["SendSale"] = sale;
                 // Unlike the statement path, no update panel refresh is forced here before
                 // returning.
                 return;
