@@ -31,6 +31,7 @@ public partial class controls_surface_surface : ISurfaceBase
 			chkHiddenWizzard.Checked = _SurfaceField.isHiddenFromWizzard;
 			chkReadOnlyField.Checked = _SurfaceField.isReadOnly;
 			chkUnique.Checked = _SurfaceField.isUnique;
+			chkDefaultCurrent.Checked = _SurfaceField.defaultToCurrent;
 			txtLength.Value = _SurfaceField.length.ToString();
 			txtDisplay.Value = _SurfaceField.surfaceFieldDisplay;
 			txtPlaceholder.Value = _SurfaceField.placeholder;
@@ -294,6 +295,7 @@ public partial class controls_surface_surface : ISurfaceBase
 		{
 			exception.HandleException("surface:", MethodBase.GetCurrentMethod().Name, ex.Message, 0);
 			Response.Redirect("/error", false);
+			throw;
 		}
 	}
 
