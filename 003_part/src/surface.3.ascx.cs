@@ -182,11 +182,11 @@ public partial class controls_surface_surface : ISurfaceBase
                                                 else
                                                 {
 
-                                                    // For plain lookups the saved lookup id is assigned
-                                                    // directly with no existence check. A value that is
-                                                    // not in the list throws and is sent to the error
-                                                    // handler.
-                                                    ddl.SelectedValue = _fieldData.surfaceFieldLookupID.ToString();
+                                                    // For plain lookups the saved lookup id is selected
+                                                    // only when it is still in the list. Otherwise the
+                                                    // selection stays cleared.
+                                                    if (ddl.Items.FindByValue(_fieldData.surfaceFieldLookupID.ToString()) != null)
+                                                        ddl.SelectedValue = _fieldData.surfaceFieldLookupID.ToString();
                                                     if (reason != null)
                                                     {
                                                         reason.Text = _fieldData.surfaceFieldValueChar;
@@ -344,10 +344,9 @@ public partial class controls_surface_surface : ISurfaceBase
                                                 // This one field also switches two linked sections.
                                                 // "Yes" shows the employer details and hides the
                                                 // medical aid section. The panels are refreshed so
-                                                // partial postbacks draw the change. SelectedItem is
-                                                // null if the saved id was not found above, which
-                                                // throws.
-                                                if (rb.ID == "PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_InjuryOnDuty")
+                                                // partial postbacks draw the change. The sections are
+                                                // left as they are if the saved id was not found above.
+                                                if (rb.ID == "PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_InjuryOnDuty" && rb.SelectedItem != null)
                                                 {
                                                     Control details = (Control)this.pnlSurfaceForm.FindControl("divfPatientInformation_EmployerDetailsInjuryonDuty");
                                                     if (details != null)
@@ -529,12 +528,12 @@ public partial class controls_surface_surface : ISurfaceBase
                                         // Character 1 of each entry must equal its 1-based
                                         // position, for example "[2]x" in position 2 fills name2
                                         // with "x". The value starts at index 3. An entry shorter
-                                        // than 3 characters throws in Substring.
+                                        // than 3 characters is skipped.
                                         foreach (string _valuepair in _fieldData.surfaceFieldValueChar.Split(new string[] { "~|~" }, StringSplitOptions.None))
                                         {
                                             ControlInt = ControlInt + 1;
                                             TextBox txtRange = (TextBox)pnlSurfaceForm.FindControl(_field.surfaceFieldName + ControlInt);
-                                            if (txtRange != null && _valuepair.Substring(1, 1) == ControlInt.ToString())
+                                            if (txtRange != null && _valuepair.Length >= 3 && _valuepair.Substring(1, 1) == ControlInt.ToString())
                                                 txtRange.Text = _valuepair.Substring(3);
                                             // Only the range boxes that have a stored entry have
                                             // their lock state set. Other boxes keep their
@@ -580,6 +579,7 @@ public partial class controls_surface_surface : ISurfaceBase
                                     Panel pnl = (Panel)pnlSurfaceForm.FindControl(_field.surfaceFieldName);
                                     if (pnl != null)
                                     {
+                                        ClearPanelCheckBoxes(pnl);
                                         if (surfaceFieldData != null && surfaceFieldData.Count > 0)
                                         {
                                             foreach (oSurfaceFieldData _fieldData in surfaceFieldData)
@@ -605,8 +605,8 @@ public partial class controls_surface_surface : ISurfaceBase
                                                         CheckBox cb = (CheckBox)pnl.FindControl(_field.surfaceFieldName + "_" + val);
                                                         if (cb != null)
                                                         {
-                                                            // Only stored values are ticked. Boxes left unticked
-                                                            // from an earlier postback are not cleared here.
+                                                            // Only stored values are ticked. All boxes in the
+                                                            // panel were unticked above.
                                                             cb.Checked = true;
                                                             TextBox tb = (TextBox)cb.Parent.FindControl(cb.ID + "Text");
                                                             if (tb != null)
@@ -761,6 +761,17 @@ public partial class controls_surface_surface : ISurfaceBase
         {
             exception.HandleException("surface:", System.Reflection.MethodInfo.GetCurrentMethod().Name, ex.Message, Session["user"]);
             Response.Redirect("/error", false);
+        }
+    }
+
+    private void ClearPanelCheckBoxes(Control parent)
+    {
+        foreach (Control c in parent.Controls)
+        {
+            CheckBox cb = c as CheckBox;
+            if (cb != null)
+                cb.Checked = false;
+            ClearPanelCheckBoxes(c);
         }
     }
 
