@@ -121,7 +121,8 @@ public partial class controls_surface_surface : ISurfaceBase {
                                 {
                                     if (editMode)
                                     {
-                                        ddl.SelectedItem.Text = lbl.Text;
+                                        ListItem match = lbl != null ? ddl.Items.FindByText(lbl.Text) : null;
+                                        if (match != null) ddl.SelectedValue = match.Value;
                                         ddl.RemoveCssClass("noShow");
                                     }
                                     else
@@ -285,7 +286,9 @@ public partial class controls_surface_surface : ISurfaceBase {
                 row.Clear();
                 data.AsEnumerable().Where(dr => dr.Field<int>("surfaceFieldID") == field.recId).CopyToDataTable(row, LoadOption.OverwriteChanges);
                 // Data row will always be one - convert back to object to use in results property
-                foreach (oSurfaceFieldData fieldRow in utils.ConvertDataTableToList(row, typeof(oSurfaceFieldData)))
+                ArrayList fieldRows = utils.ConvertDataTableToList(row, typeof(oSurfaceFieldData));
+                if (fieldRows.Count == 0) fieldRows.Add(new oSurfaceFieldData());
+                foreach (oSurfaceFieldData fieldRow in fieldRows)
                 {
                     fieldRow.surfaceFieldID = field.recId;
                     fieldRow.surfaceId = surfaceItem.surfaceId;
@@ -396,7 +399,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                                         ddl.RemoveCssClass("noShow");
                                         string ddlVal = string.Empty;
                                         if (row.Rows.Count > 0) ddlVal = row.Rows[0]["surfaceFieldLookupID"].ToString();
-                                        ddl.SelectedValue = ddlVal;
+                                        if (ddl.Items.FindByValue(ddlVal) != null) ddl.SelectedValue = ddlVal;
                                         lblToSort.Text = ddl.SelectedItem.Text;
                                         lblSort.Text = ddl.SelectedItem.Text;
                                     }
