@@ -222,15 +222,15 @@ public partial class controls_surface_surface : ISurfaceBase
                 if (item.surname.Length > 1) item.surname = item.surname.Substring(0, 1).ToUpper() + item.surname.Substring(1).ToLower();
                 // Initials come from the first character of the first names, upper-cased: "john"
                 // gives "J".
-                item.initials = r.Table.Columns.Contains("PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_FirstNames") ? r["PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_FirstNames"].ToString().Substring(0, 1).ToUpper() : string.Empty;
+                item.initials = r.Table.Columns.Contains("PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_FirstNames") && r["PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_FirstNames"].ToString().Length > 0 ? r["PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_FirstNames"].ToString().Substring(0, 1).ToUpper() : string.Empty;
                 item.idNumber = r.Table.Columns.Contains("PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_IDPassportNumber") ? r["PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_IDPassportNumber"].ToString() : string.Empty;
                 item.gender = r.Table.Columns.Contains("PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_Gender") ? r["PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_Gender"].ToString() : string.Empty;
                 item.postalAddress = r.Table.Columns.Contains("PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_PostalAddress") ? r["PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_PostalAddress"].ToString() : string.Empty;
                 // With no date-of-birth column, birthDate is set to DateTime.MinValue.
-                DateTime dob = r.Table.Columns.Contains("PatientInformation_PatientDetails_DateofBirth") ? DateTime.Parse(r["PatientInformation_PatientDetails_DateofBirth"].ToString()) : DateTime.MinValue;
+                DateTime dob = r.Table.Columns.Contains("PatientInformation_PatientDetails_DateofBirth") && r["PatientInformation_PatientDetails_DateofBirth"].ToString() != "" ? DateTime.Parse(r["PatientInformation_PatientDetails_DateofBirth"].ToString()) : DateTime.MinValue;
                 item.birthDate = dob;
                 item.email = r.Table.Columns.Contains("PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_EmailAddress") ? r["PatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid_EmailAddress"].ToString() : string.Empty;
-                item.patientNumber = r.Table.Columns.Contains("PatientInformation_PatientDetails_PatientNumber") ? int.Parse(r["PatientInformation_PatientDetails_PatientNumber"].ToString()) : 0;
+                item.patientNumber = r.Table.Columns.Contains("PatientInformation_PatientDetails_PatientNumber") && r["PatientInformation_PatientDetails_PatientNumber"].ToString() != "" ? int.Parse(r["PatientInformation_PatientDetails_PatientNumber"].ToString()) : 0;
                 // The title is upper-cased first and then recased below, so "MR" ends up as "Mr".
                 item.patientTitle = r.Table.Columns.Contains("PatientInformation_PatientDetails_Title") ? r["PatientInformation_PatientDetails_Title"].ToString().ToUpper() : string.Empty;
                 if (item.patientTitle.Length > 1) item.patientTitle = item.patientTitle.Substring(0, 1).ToUpper() + item.patientTitle.Substring(1).ToLower();
@@ -238,7 +238,7 @@ public partial class controls_surface_surface : ISurfaceBase
                 if (item.patientName.Length > 1) item.patientName = item.patientName.Substring(0, 1).ToUpper() + item.patientName.Substring(1).ToLower();
                 item.patientSurname = r.Table.Columns.Contains("PatientInformation_PatientDetails_Surname") ? r["PatientInformation_PatientDetails_Surname"].ToString() : string.Empty;
                 if (item.patientSurname.Length > 1) item.patientSurname = item.patientSurname.Substring(0, 1).ToUpper() + item.patientSurname.Substring(1).ToLower();
-                item.patientInitials = r.Table.Columns.Contains("PatientInformation_PatientDetails_FirstNames") ? r["PatientInformation_PatientDetails_FirstNames"].ToString().Substring(0, 1).ToUpper() : string.Empty;
+                item.patientInitials = r.Table.Columns.Contains("PatientInformation_PatientDetails_FirstNames") && r["PatientInformation_PatientDetails_FirstNames"].ToString().Length > 0 ? r["PatientInformation_PatientDetails_FirstNames"].ToString().Substring(0, 1).ToUpper() : string.Empty;
                 item.medAidNumber = r.Table.Columns.Contains("PatientInformation_MedicalAidIfapplicable_MembershipNumber") ? r["PatientInformation_MedicalAidIfapplicable_MembershipNumber"].ToString() : string.Empty;
                 item.patientCode = r.Table.Columns.Contains("PatientInformation_MedicalAidIfapplicable_DependantCode") ? r["PatientInformation_MedicalAidIfapplicable_DependantCode"].ToString() : string.Empty;
                 item.medCode = r.Table.Columns.Contains("PatientInformation_MedicalAidIfapplicable_MedicalAidSchemeName") ? r["PatientInformation_MedicalAidIfapplicable_MedicalAidSchemeName"].ToString() : string.Empty;
@@ -274,18 +274,18 @@ public partial class controls_surface_surface : ISurfaceBase
                 if (item.name.Length > 1) item.name = item.name.Substring(0, 1).ToUpper() + item.name.Substring(1).ToLower();
                 item.surname = r.Table.Columns.Contains("PatientInformation_PersonResponsibleforAccountPayment_Surname") ? r["PatientInformation_PersonResponsibleforAccountPayment_Surname"].ToString() : string.Empty;
                 if (item.surname.Length > 1) item.surname = item.surname.Substring(0, 1).ToUpper() + item.surname.Substring(1).ToLower();
-                item.initials = r.Table.Columns.Contains("PatientInformation_PersonResponsibleforAccountPayment_FirstNames") ? r["PatientInformation_PersonResponsibleforAccountPayment_FirstNames"].ToString().Substring(0, 1).ToUpper() : string.Empty;
+                item.initials = r.Table.Columns.Contains("PatientInformation_PersonResponsibleforAccountPayment_FirstNames") && r["PatientInformation_PersonResponsibleforAccountPayment_FirstNames"].ToString().Length > 0 ? r["PatientInformation_PersonResponsibleforAccountPayment_FirstNames"].ToString().Substring(0, 1).ToUpper() : string.Empty;
                 item.idNumber = r.Table.Columns.Contains("PatientInformation_PersonResponsibleforAccountPayment_IDPassportNumber") ? r["PatientInformation_PersonResponsibleforAccountPayment_IDPassportNumber"].ToString() : string.Empty;
                 item.postalAddress = r.Table.Columns.Contains("PatientInformation_PersonResponsibleforAccountPayment_PostalAddress") ? r["PatientInformation_PersonResponsibleforAccountPayment_PostalAddress"].ToString() : string.Empty;
                 item.email = r.Table.Columns.Contains("PatientInformation_PersonResponsibleforAccountPayment_EmailAddress") ? r["PatientInformation_PersonResponsibleforAccountPayment_EmailAddress"].ToString() : string.Empty;
-                item.patientNumber = r.Table.Columns.Contains("PatientInformation_PatientDetails_PatientNumber") ? int.Parse(r["PatientInformation_PatientDetails_PatientNumber"].ToString()) : 0;
+                item.patientNumber = r.Table.Columns.Contains("PatientInformation_PatientDetails_PatientNumber") && r["PatientInformation_PatientDetails_PatientNumber"].ToString() != "" ? int.Parse(r["PatientInformation_PatientDetails_PatientNumber"].ToString()) : 0;
                 item.patientTitle = r.Table.Columns.Contains("PatientInformation_PatientDetails_Title") ? r["PatientInformation_PatientDetails_Title"].ToString().ToUpper() : string.Empty;
                 if (item.patientTitle.Length > 1) item.patientTitle = item.patientTitle.Substring(0, 1).ToUpper() + item.patientTitle.Substring(1).ToLower();
                 item.patientName = r.Table.Columns.Contains("PatientInformation_PatientDetails_FirstNames") ? r["PatientInformation_PatientDetails_FirstNames"].ToString() : string.Empty;
                 if (item.patientName.Length > 1) item.patientName = item.patientName.Substring(0, 1).ToUpper() + item.patientName.Substring(1).ToLower();
                 item.patientSurname = r.Table.Columns.Contains("PatientInformation_PatientDetails_Surname") ? r["PatientInformation_PatientDetails_Surname"].ToString() : string.Empty;
                 if (item.patientSurname.Length > 1) item.patientSurname = item.patientSurname.Substring(0, 1).ToUpper() + item.patientSurname.Substring(1).ToLower();
-                item.patientInitials = r.Table.Columns.Contains("PatientInformation_PatientDetails_FirstNames") ? r["PatientInformation_PatientDetails_FirstNames"].ToString().Substring(0, 1).ToUpper() : string.Empty;
+                item.patientInitials = r.Table.Columns.Contains("PatientInformation_PatientDetails_FirstNames") && r["PatientInformation_PatientDetails_FirstNames"].ToString().Length > 0 ? r["PatientInformation_PatientDetails_FirstNames"].ToString().Substring(0, 1).ToUpper() : string.Empty;
                 item.medAidNumber = r.Table.Columns.Contains("PatientInformation_MedicalAidifapplicable_MembershipNumber") ? r["PatientInformation_MedicalAidifapplicable_MembershipNumber"].ToString() : string.Empty;
                 item.medCode = r.Table.Columns.Contains("PatientInformation_MedicalAidifapplicable_MedicalAidName") ? r["PatientInformation_MedicalAidifapplicable_MedicalAidName"].ToString() : string.Empty;
 
