@@ -381,6 +381,7 @@ public partial class controls_surface_surface : ISurfaceBase
             }
             catch (Exception ex)
             {
+                exception.HandleException("surface:", MethodBase.GetCurrentMethod().Name, ex.Message, Session["user"]);
                 return false;
             }
         }
