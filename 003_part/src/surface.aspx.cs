@@ -244,10 +244,10 @@ public partial class controls_surface_surface : ISurfaceBase
                             // empty when this is the only action.
                             continue;
                         }
-                        // Convert.ToDecimal throws a FormatException on text that is not a number.
-                        // This handler has no try/catch, so the exception reaches the page's own
-                        // error handling instead of the "/error" redirect the other handlers use.
-                        decimal textVal = Convert.ToDecimal(t.Text); // check if number
+                        // Text that is not a number is skipped like an unregistered practice, so
+                        // the target box keeps newTextValue as it stood before this action.
+                        decimal textVal;
+                        if (!decimal.TryParse(t.Text, out textVal)) continue; // check if number
                         newTextValue = utils.CalculateVAT(s.vatRate, textVal, false).ToString("N2");
 
                         break;
@@ -498,10 +498,10 @@ public partial class controls_surface_surface : ISurfaceBase
                 HtmlTextArea patientResidentialAddress = (HtmlTextArea)pnlSurfaceForm.FindControl("PatientInformation_PatientDetails_ResidentialAddress");
                 spouseResidentialAddress.Value = patientResidentialAddress.Value;
                 spousePostalAddress.Value = patientPostalAddress.Value;
-                // Both addresses are written before the patient details panel is refreshed, so one
+                // Both addresses are written before the spouse details panel is refreshed, so one
                 // partial postback shows both copies.
-                UpdatePanel updPatientDetails = (UpdatePanel)(pnlSurfaceForm.FindControl("upPatientInformation_PatientDetails"));
-                updPatientDetails.Update();
+                UpdatePanel updSpouseDetails = (UpdatePanel)(pnlSurfaceForm.FindControl("upPatientInformation_SpouseDetailsIfapplicable"));
+                updSpouseDetails.Update();
 
                 break;
             case "PatientInformation_PatientDetails_CopyResidentialToPostal":
@@ -631,9 +631,9 @@ public partial class controls_surface_surface : ISurfaceBase
                 TextBox tbEmpNameSpouse = (TextBox)pnlSurfaceForm.FindControl("PatientInformation_SpouseDetailsIfapplicable_EmployerName");
                 tbEmpNamePMM2.Text = tbEmpNameSpouse.Text;
             
-                // This case refreshes the spouse details panel.
-                UpdatePanel upSpouse = (UpdatePanel)(pnlSurfaceForm.FindControl("upPatientInformation_SpouseDetailsIfapplicable"));
-                upSpouse.Update();
+                // This case refreshes the payer panel.
+                UpdatePanel upPayer = (UpdatePanel)(pnlSurfaceForm.FindControl("upPatientInformation_PersonResponsibleforAccountPaymentMainMemberofMedicalAid"));
+                upPayer.Update();
 
 
                 break;
@@ -685,10 +685,10 @@ public partial class controls_surface_surface : ISurfaceBase
                     }
                     break;
                 case framework_business.pNums.FieldType.DropDownList:
-                    // A DropDownList field is still found and cast as a TextBox here. The cast
-                    // throws unless the control with this ID really is a TextBox.
+                    // A DropDownList field is copied by position, so the source and target lists
+                    // must have their items in the same order.
                     if (onClickFieldAction == "Copy" && pnlSurfaceForm.FindControl(onClickID) != null && pnlSurfaceForm.FindControl(onClickID) != null)
-                        ((TextBox)pnlSurfaceForm.FindControl(onClickID)).Text = ((TextBox)pnlSurfaceForm.FindControl(onClickFieldActionSource)).Text;
+                        ((DropDownList)pnlSurfaceForm.FindControl(onClickID)).SelectedIndex = ((DropDownList)pnlSurfaceForm.FindControl(onClickFieldActionSource)).SelectedIndex;
                     else
                     {
                         continue;
