@@ -381,9 +381,9 @@ public partial class controls_sales_items : System.Web.UI.UserControl
                 ArrayList _ItemList = xData.GetTypedByCriteriaSpecific("recId", typeof(oSalesItem), "code", txtCode.Value.Trim(), "", "pal_", false);                
                 foreach (oSalesItem __Item in _ItemList)
                 {
-                    // Any other record holding the same code stops the save before anything is
-                    // written.
-                    if (__Item.recId != _Item.recId)
+                    // Any other record holding the same non-blank code stops the save before
+                    // anything is written.
+                    if (__Item.recId != _Item.recId && txtCode.Value.Trim() != "")
                     {
                         pnlResult.Visible = true;
                         lblResult.Text = "An Item with this code already exists on the system";
