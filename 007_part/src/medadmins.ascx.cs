@@ -62,6 +62,7 @@ public partial class controls_medical_medadmins : System.Web.UI.UserControl {
         } catch (Exception ex) {
             framework_library.exception.HandleException("MedicalAdmins:", System.Reflection.MethodBase.GetCurrentMethod().Name, ex.Message, 0);
             Response.Redirect("/error", false);
+            throw;
         }
     }
 
