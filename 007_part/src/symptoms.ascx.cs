@@ -228,6 +228,8 @@ public class controls_medical_symptoms : System.Web.UI.UserControl
                 // Type, text and active flag are replaced from the form.
                 _Symptom = (oMedicalSymptom)Session["Symptom"];
                 SavePageFormValues(ref _Symptom);
+                if (Response.IsRequestBeingRedirected)
+                    return;
                 // Edits skip the duplicate check, so renaming a symptom to an existing text is
                 // allowed.
                 if (xData.UpdateTyped("recId", _Symptom.recId.ToString(), typeof(oMedicalSymptom), _Symptom, "pal_", false))
@@ -246,6 +248,8 @@ public class controls_medical_symptoms : System.Web.UI.UserControl
                 if (!xData.VerifyExists("recId", typeof(oMedicalSymptom), "symptom", txtSymptom.Value, "", "pal_", false))
                 {
                     SavePageFormValues(ref _Symptom);
+                    if (Response.IsRequestBeingRedirected)
+                        return;
                     _Symptom.recId = xData.SaveTyped("recId", typeof(oMedicalSymptom), _Symptom, "pal_", false);
                     // A recId of zero or less means the insert failed. No message is shown, and
                     // the next save tries to insert again.
