@@ -113,7 +113,7 @@ public partial class Canvas : System.Web.UI.Page
 
                     foreach (oComposite comp in xData.GetTypedByCriteriaSpecific("recId", typeof(oComposite), "canvasId", canvas.recId.ToString(), "", "pal_"))
                     {
-                        if (!System.IO.File.Exists(Server.MapPath(surfacePath + comp.name + ".ascx.cs")))
+                        if (!System.IO.File.Exists(Server.MapPath(compositePath + comp.name + ".ascx")))
                             compositeHandler.BuildCompositeTemplate(comp, "~/controls/composite/composite.ascx", compositePath, true);
 
                         plcComposite.Controls.Clear();
@@ -313,6 +313,8 @@ public partial class Canvas : System.Web.UI.Page
     {
         try
         {
+            if (!utils.verifySession("user"))
+                throw new UnauthorizedAccessException("Session is not valid.");
             string baseDir = System.IO.Path.GetFullPath(System.Web.HttpContext.Current.Server.MapPath(taskImagePath));
             if (!baseDir.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
                 baseDir += System.IO.Path.DirectorySeparatorChar;
@@ -442,6 +444,10 @@ public partial class Canvas : System.Web.UI.Page
     {
         try
         {
+            if (!utils.verifySession("user"))
+                throw new UnauthorizedAccessException("Session is not valid.");
+            itemId = int.Parse(itemId).ToString();
+            fieldId = int.Parse(fieldId).ToString();
             String bodyPartList = String.Empty;
             Boolean first = true;
             #region Build Body Part List
