@@ -820,6 +820,7 @@ public class MediSwitch
             bool getMore = false;
             do
             {
+                getMore = false;
                 MediswitchWebService.fetchResponse fResponse = GetDelayedResponses();
 
                 // If a response was received log and process it.
@@ -835,9 +836,8 @@ public class MediSwitch
                             case "509":
                                 Process509(fResponse);
                                 break;
-                            // Queued claim and reversal replies are handled the same way.
-                            // processClaimResponse is called without the reversal flag, so both
-                            // mark the lines as claimed.
+                            // Queued claim and reversal replies share one handler, which passes
+                            // the reversal flag for 303 so reversed lines are cleared.
                             case "302":
                                 GetRelatedClaimAndProcess(fResponse);
                                 break;
@@ -882,7 +882,7 @@ public class MediSwitch
 
             // This uses the response lists from the current instance. In a separate polling run
             // they are null, so each T line updates only the account line it names.
-            string invoiceNo = ProcessClaimResponse(logClaim);
+            string invoiceNo = ProcessClaimResponse(logClaim, fResponse.feedbackType == "303");
 
             //send email
             string patientName = "";
@@ -2288,6 +2288,21 @@ public class MediSwitch
                                             }
                                         }
                                         break;
+                                    case "0014":
+                                        // mod 0014
+                                        if (mod0014IdList == null)
+                                        {
+                                            invoiceNo = UpdateTreatmentAccountItem(isReversal, msResponse, accItem);
+                                            break;
+                                        }
+                                        foreach (int relatedId in mod0014IdList)
+                                        {
+                                            foreach (oAccount item in xData.GetTypedByCriteriaSpecific("recId", typeof(oAccount), "recId", relatedId.ToString(), "", "pal_", false))
+                                            {
+                                                invoiceNo = UpdateTreatmentAccountItem(isReversal, msResponse, item);
+                                            }
+                                        }
+                                        break;
                                     default:
                                         invoiceNo = UpdateTreatmentAccountItem(isReversal, msResponse, accItem);
                                         break;
@@ -2429,14 +2444,14 @@ public class MediSwitch
             string[] lineArray = line.Split('|');
 
             // Field length decides the format: 8 characters is a date, 12 is date and time with a
-            // 12-hour clock, and anything else becomes the 19000101 placeholder.
+            // 24-hour clock, and anything else becomes the 19000101 placeholder.
             switch (lineArray[1].Length)
             {
                 case 8:
                     msResponseTreatment.treatmentStartDate = DateTime.ParseExact(lineArray[1], "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None);
                     break;
                 case 12:
-                    msResponseTreatment.treatmentStartDate = DateTime.ParseExact(lineArray[1], "yyyyMMddhhmm", CultureInfo.InvariantCulture, DateTimeStyles.None);
+                    msResponseTreatment.treatmentStartDate = DateTime.ParseExact(lineArray[1], "yyyyMMddHHmm", CultureInfo.InvariantCulture, DateTimeStyles.None);
                     break;
                 default:
                     msResponseTreatment.treatmentStartDate = new DateTime(1900, 1, 1);
@@ -2448,7 +2463,7 @@ public class MediSwitch
                     msResponseTreatment.treatmentEndDate = DateTime.ParseExact(lineArray[2], "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None);
                     break;
                 case 12:
-                    msResponseTreatment.treatmentEndDate = DateTime.ParseExact(lineArray[2], "yyyyMMddhhmm", CultureInfo.InvariantCulture, DateTimeStyles.None);
+                    msResponseTreatment.treatmentEndDate = DateTime.ParseExact(lineArray[2], "yyyyMMddHHmm", CultureInfo.InvariantCulture, DateTimeStyles.None);
                     break;
                 default:
                     msResponseTreatment.treatmentEndDate = new DateTime(1900, 1, 1);
