@@ -58,13 +58,13 @@ namespace tests
             return (int)Scalar("select max(invoiceno) from pal_sales where itemtype = 'TI' and reference = @p0", reference);
         }
 
-        /// <summary>A receipt of the amount allocated to the invoice.</summary>
-        private static void Receipt(SiteClient site, int invoiceNo, string amount, string reference)
+        /// <summary>A receipt of the amount, allocated to the invoice (all of it, unless allocated is given).</summary>
+        private static void Receipt(SiteClient site, int invoiceNo, string amount, string reference, string allocated = null)
         {
             NewDocument(site, "lnkNewReceipt");
             string row = Regex.Match(site.Html, "name=\"([^\"]*\\$)hfInvoice\"[^>]*value=\"" + invoiceNo + "\"").Groups[1].Value;
             Assert.NotEqual(string.Empty, row);
-            Assert.Contains("Receipt was successfully saved.", site.Post(Fields("txtPaymentAmount", amount, row + "txbAllocateAmount", amount, "txtReference", reference), "btnFinaliseBill"));
+            Assert.Contains("Receipt was successfully saved.", site.Post(Fields("txtPaymentAmount", amount, row + "txbAllocateAmount", allocated ?? amount, "txtReference", reference), "btnFinaliseBill"));
         }
 
         /// <summary>The balance the sales page shows (only the seeded contact has documents).</summary>
@@ -148,6 +148,20 @@ namespace tests
         }
 
         [Fact]
+        public void ReceiptLargerThanItsAllocationKeepsTheRestAsASecondReceipt()
+        {
+            SiteClient site = SignInAsAdministrator();
+            site.Get("/pages/sales");
+            string reference = Unique("R");
+            int invoiceNo = Invoice(site, NewItem(site, "100.00"), reference);
+            decimal before = Balance(site);
+            Receipt(site, invoiceNo, "150.00", reference, "115.00");
+            Assert.Equal(before - 150m, Balance(site));
+            Assert.Equal(-115m, Scalar("select amount from pal_sales where itemtype = 'PM' and reference = @p0 and allocated = 115", reference));
+            Assert.Equal(-35m, Scalar("select amount from pal_sales where itemtype = 'PM' and reference = @p0 and allocated = 0", reference));
+        }
+
+        [Fact]
         public void CreditNoteLowersTheBalance()
         {
             SiteClient site = SignInAsAdministrator();
@@ -194,6 +208,21 @@ namespace tests
             site.Get("/pages/sales");
             site.Click("btnSend", after: ">" + reference + "<");
             site.Post(null, "btnSendDocument");
+            Assert.Contains(SiteClient.MailsSince(start), mail => mail.Contains("To: contact@example.com") && mail.Contains("filename=TaxInvoice_" + invoiceNo + "_"));
+        }
+
+        [Fact]
+        public void DocumentIsMailedOnceAnInvalidAddressIsCorrected()
+        {
+            SiteClient site = SignInAsAdministrator();
+            site.Get("/pages/sales");
+            string reference = Unique("P");
+            int invoiceNo = Invoice(site, NewItem(site, "100.00"), reference);
+            DateTime start = DateTime.Now;
+            site.Get("/pages/sales");
+            site.Click("btnSend", after: ">" + reference + "<");
+            Assert.Contains("Invalid email: To.", site.Post(Fields("txtField2", "contact.example.com"), "btnSendDocument"));
+            site.Post(Fields("txtField2", "contact@example.com"), "btnSendDocument");
             Assert.Contains(SiteClient.MailsSince(start), mail => mail.Contains("To: contact@example.com") && mail.Contains("filename=TaxInvoice_" + invoiceNo + "_"));
         }
 

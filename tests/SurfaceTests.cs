@@ -136,6 +136,56 @@ namespace tests
             Assert.Equal(1L, Scalar("select count(*) from pal_SurfaceFieldData where surfaceId = @p0 and surfaceFieldValueChar = 'Ann Brown'", id));
         }
 
+        [Fact]
+        public void APopupRowEditSavesAFieldAddedAfterTheItem()
+        {
+            SiteClient site = SignInAsAdministrator();
+            string app = Unique("App");
+            int id = NewApp(site, app);
+            string canvas = Canvas(id);
+            site.Get("/pages/" + canvas);
+            site.Click("btnNew");
+            SaveItem(site, "Ann Smith", "01/02/1980");
+            site.Get("/Admin_Surface.aspx");
+            site.Click("lnkEdit", after: ">" + app + "<");
+            Field(site, 3, "Details", "Nickname", Fields("chkGridActive", "on"));
+            site.Click("btnSave", fields: Fields("chkActive", "on", "chkPublished", "on"));
+            Scalar("insert into pal_SurfaceGridOptions (surfaceId, surfaceGridEditTypeId, isTabbed) values (@p0, 2, 0)", id);
+            // Mono notices the rebuilt template a moment after it is written.
+            for (int tries = 0; !site.Get("/pages/" + canvas).Contains("Main_Details_Nickname") && tries < 20; tries++)
+                System.Threading.Thread.Sleep(500);
+            site.Click("lnkEdit", after: "Ann Smith");
+            Match box = Regex.Match(site.Html, "<input[^>]*name=\"([^\"]*rptSurfaceGrid[^\"]*Main_Details_Nickname)\"[^>]*>");
+            Assert.True(box.Success && !box.Value.Contains("noShow"));
+            site.Click("lnkSaveRow", fields: Fields(box.Groups[1].Value, "Annie"));
+            Assert.Equal(1L, Scalar("select count(*) from pal_SurfaceFieldData where surfaceId = @p0 and surfaceFieldValueChar = 'Annie'", id));
+        }
+
+        [Fact]
+        public void ALabelFieldKeepsItsSourceWhenEditedAndSavedAgain()
+        {
+            SiteClient site = SignInAsAdministrator();
+            string contacts = Scalar("select recId from pal_Surface where name = 'Contacts'").ToString();
+            string source = Scalar("select min(recId) from pal_SurfaceField where surfaceId = @p0 and surfaceFieldTypeId = 3", int.Parse(contacts)).ToString();
+            string app = Unique("App");
+            int id = NewApp(site, app, more: designer =>
+            {
+                designer.Click("btnNewField");
+                designer.Post(Fields("ddFieldTypes", "29"), null, "ddFieldTypes");
+                designer.Post(Fields("ddLabelSurface", contacts), null, "ddLabelSurface");
+                string details = Regex.Match(designer.Html, "<option[^>]*value=\"(\\d+)\">Details<").Groups[1].Value;
+                Assert.Contains("your surface field was created successfully.", designer.Click("btnSaveSurfaceField",
+                    fields: Fields("ddParentFields", details, "txtDisplay", "Contact name", "chkActiveField", "on", "ddLabelSource", source)));
+                designer.Click("btnCancelSurfaceField");
+            });
+            site.Get("/Admin_Surface.aspx");
+            site.Click("lnkEdit", after: ">" + app + "<");
+            site.Click("lnkEditField", after: ">Contact name<");
+            Assert.Contains("your changes were updated successfully.", site.Click("btnSaveSurfaceField"));
+            Assert.Equal(new object[] { contacts, source }, new[] { Scalar("select relationalSurface from pal_SurfaceField where surfaceId = @p0 and surfaceFieldTypeId = 29", id),
+                Scalar("select relationalFields from pal_SurfaceField where surfaceId = @p0 and surfaceFieldTypeId = 29", id) });
+        }
+
         /// <summary>An item saved by a user who registered on the site sends the administrator the registration notice.</summary>
         [Fact]
         public void ARegisteredPatientsItemNotifiesTheAdministrator()
