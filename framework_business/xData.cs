@@ -161,11 +161,12 @@ namespace framework_business
             }
         }
 
-        private static DataTable Select(Type type, string fields, string values, string orderBy, string prefix, bool begins, bool isCoreDatabase)
+        /// <summary>Rows that tie on orderBy come in key order, as SQL Server gives them from a table clustered on its key.</summary>
+        private static DataTable Select(string keyField, Type type, string fields, string values, string orderBy, string prefix, bool begins, bool isCoreDatabase)
         {
             NpgsqlCommand command = new NpgsqlCommand();
             command.CommandText = "SELECT * FROM " + TableName(type, prefix) + BuildCriteria(type, fields, values, begins, command)
-                + (string.IsNullOrEmpty(orderBy) ? string.Empty : " ORDER BY " + orderBy);
+                + (string.IsNullOrEmpty(orderBy) ? string.Empty : " ORDER BY " + orderBy + ", " + Quote(keyField));
             return Query(command, isCoreDatabase);
         }
 
@@ -218,28 +219,28 @@ namespace framework_business
 
         public static ArrayList GetTypedByCriteriaSpecific(string keyField, Type type, string fields, string values, string orderBy = "", string prefix = xConstants.palDatabase, bool isCoreDatabase = false)
         {
-            return ToObjects(type, Select(type, fields, values, orderBy, prefix, false, isCoreDatabase));
+            return ToObjects(type, Select(keyField, type, fields, values, orderBy, prefix, false, isCoreDatabase));
         }
 
         public static DataTable GetTypedByCriteriaSpecificTable(string keyField, Type type, string fields = "", string values = "", string orderBy = "", string prefix = xConstants.palDatabase, bool isCoreDatabase = false)
         {
-            return ToTypedTable(type, Select(type, fields, values, orderBy, prefix, false, isCoreDatabase));
+            return ToTypedTable(type, Select(keyField, type, fields, values, orderBy, prefix, false, isCoreDatabase));
         }
 
         /// <summary>Like GetTypedByCriteriaSpecific, but a text value matches the start of the field.</summary>
         public static ArrayList GetTypedByCriteriaBegins(string keyField, Type type, string fields, string values, string orderBy = "", string prefix = xConstants.palDatabase, bool isCoreDatabase = false)
         {
-            return ToObjects(type, Select(type, fields, values, orderBy, prefix, true, isCoreDatabase));
+            return ToObjects(type, Select(keyField, type, fields, values, orderBy, prefix, true, isCoreDatabase));
         }
 
         public static DataTable GetTypedByCriteriaBeginsTable(string keyField, Type type, string fields, string values, string orderBy = "", string prefix = xConstants.palDatabase, bool isCoreDatabase = false)
         {
-            return ToTypedTable(type, Select(type, fields, values, orderBy, prefix, true, isCoreDatabase));
+            return ToTypedTable(type, Select(keyField, type, fields, values, orderBy, prefix, true, isCoreDatabase));
         }
 
         public static ArrayList GetTypedCollection(string keyField, Type type, string orderBy = "", string prefix = xConstants.palDatabase, bool isCoreDatabase = false)
         {
-            return ToObjects(type, Select(type, string.Empty, string.Empty, orderBy, prefix, false, isCoreDatabase));
+            return ToObjects(type, Select(keyField, type, string.Empty, string.Empty, orderBy, prefix, false, isCoreDatabase));
         }
 
         /// <summary>The rows of the criteria with only the named columns (all of them when none are named).</summary>
@@ -339,7 +340,7 @@ namespace framework_business
 
         public static bool VerifyExists(string keyField, Type type, string fields, string values, string orderBy = "", string prefix = xConstants.palDatabase, bool isCoreDatabase = false)
         {
-            return Select(type, fields, values, orderBy, prefix, false, isCoreDatabase).Rows.Count > 0;
+            return Select(keyField, type, fields, values, orderBy, prefix, false, isCoreDatabase).Rows.Count > 0;
         }
 
         /// <summary>Inserts every object of the collection in one transaction, setting each one's key.</summary>
