@@ -134,7 +134,7 @@ insert into pal_TariffPlan (code, name) values
     ('STD', 'Standard');
 
 -- ---- mediswitch ----
--- MediSwitch (010_part/src/MediSwitch.cs): the one setup row every gateway call and payload header reads
+-- MediSwitch (site/MediSwitch.cs): the one setup row every gateway call and payload header reads
 -- (the switch login, the practice's PCNS number and name, the name of this software), and the two e-mail
 -- templates the class mails with (pNums.TemplateType.EMAIL = 1): the scheme list changes (a name with
 -- "509", {changeTable}) and a queued claim answer processed later ("email queued response").

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace tests
 {
-    /// <summary>The MediSwitch class (010_part) as its callers use it, against the gateway stand-in (port 8091).</summary>
+    /// <summary>The MediSwitch class (site/MediSwitch.cs) as its callers use it, against the gateway stand-in (port 8091).</summary>
     public class MediSwitchTests : IClassFixture<TestDatabase>
     {
         /// <summary>Outside a web host, Mono's System.Web (first used by the SOAP proxy) swaps the configuration system for

@@ -1,6 +1,6 @@
 // Stand-in for the MediSwitch claims gateway, written for this project: the payload rules behind submitOperation and fetchOperation.
 //
-// Payloads are the pipe-delimited line files that 010_part/src/MediSwitch.cs writes and reads; every
+// Payloads are the pipe-delimited line files that site/MediSwitch.cs writes and reads; every
 // answer is worked out from the payload (and earlier payloads) it gets. State is kept in memory only.
 //
 // submitOperation, by txType:

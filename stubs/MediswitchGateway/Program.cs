@@ -1,6 +1,6 @@
 // Stand-in for the MediSwitch claims gateway (SOAP echoOperation, submitOperation, fetchOperation), written for this project.
 // Usage: mono MediswitchGateway.exe [PORT]   (default 8091; listens on http://127.0.0.1:PORT/, any path)
-// The SOAP shape follows 005_MediswitchWebService/src/Reference.cs: RPC/literal, operation elements in
+// The SOAP shape follows site/MediswitchWebService/Reference.cs: RPC/literal, operation elements in
 // namespace http://gateway.switchonline.co.za/MediswitchGateway/v2, parameters and the <response> part
 // (with its status/swref/... children) unqualified. The payload rules live in Gateway.cs.
 using System;
