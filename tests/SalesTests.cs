@@ -221,8 +221,8 @@ namespace tests
             DateTime start = DateTime.Now;
             site.Get("/pages/sales");
             site.Click("btnSend", after: ">" + reference + "<");
-            Assert.Contains("Invalid email: To.", site.Post(Fields("txtField2", "contact.example.com"), "btnSendDocument"));
-            site.Post(Fields("txtField2", "contact@example.com"), "btnSendDocument");
+            Assert.Contains("Invalid email: To.", site.Post(Fields("txtDocumentEmailTo", "contact.example.com"), "btnSendDocument"));
+            site.Post(Fields("txtDocumentEmailTo", "contact@example.com"), "btnSendDocument");
             Assert.Contains(SiteClient.MailsSince(start), mail => mail.Contains("To: contact@example.com") && mail.Contains("filename=TaxInvoice_" + invoiceNo + "_"));
         }
 

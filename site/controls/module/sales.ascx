@@ -511,10 +511,10 @@
                 <asp:Panel ID="pnlSendDocumentResult" runat="server" Visible="false" CssClass="alert alert-info">
                     <asp:Label ID="lblSendDocumentResult" runat="server" />
                 </asp:Panel>
-                <p><label>Subject</label> <asp:TextBox ID="txtField1" runat="server" /></p>
-                <p><label>To</label> <input type="text" id="txtField2" runat="server" /></p>
-                <p><label>Cc</label> <input type="text" id="txtField3" runat="server" /></p>
-                <p><label>Bcc</label> <input type="text" id="txtField4" runat="server" /></p>
+                <p><label>Subject</label> <asp:TextBox ID="txtDocumentEmailSubject" runat="server" /></p>
+                <p><label>To</label> <input type="text" id="txtDocumentEmailTo" runat="server" /></p>
+                <p><label>Cc</label> <input type="text" id="txtDocumentEmailCc" runat="server" /></p>
+                <p><label>Bcc</label> <input type="text" id="txtDocumentEmailBcc" runat="server" /></p>
                 <asp:Panel ID="pnlEmailBody" runat="server">
                     <telerik:RadEditor ID="edEmailBody" runat="server" />
                 </asp:Panel>

@@ -161,10 +161,10 @@ public partial class controls_module_sales
         protected global::System.Web.UI.WebControls.ValidationSummary ValidationSummary9;
         protected global::System.Web.UI.WebControls.Label lblSendDocumentResult;
         protected global::System.Web.UI.WebControls.Panel pnlSendDocumentResult;
-        protected global::System.Web.UI.WebControls.TextBox txtField1;
-        protected global::System.Web.UI.HtmlControls.HtmlInputText txtField2;
-        protected global::System.Web.UI.HtmlControls.HtmlInputText txtField3;
-        protected global::System.Web.UI.HtmlControls.HtmlInputText txtField4;
+        protected global::System.Web.UI.WebControls.TextBox txtDocumentEmailSubject;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtDocumentEmailTo;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtDocumentEmailCc;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtDocumentEmailBcc;
         protected global::Telerik.Web.UI.RadEditor edEmailBody;
         protected global::System.Web.UI.WebControls.Panel pnlEmailBody;
         protected global::System.Web.UI.WebControls.Button btnSendDocument;

@@ -290,11 +290,11 @@ public partial class controls_module_sales : ICanvasBase, IControlBase
                 bcc = bcc + ";" + oSale.emailCC;
 
             lblSendDocumentTitle.Text = subject;
-            txtField1.Text = subject;
-            txtField2.Value = email;
-            txtField3.Value = bcc;
-            txtField4.Value = adminBcc;
-            txtField1.Focus();
+            txtDocumentEmailSubject.Text = subject;
+            txtDocumentEmailTo.Value = email;
+            txtDocumentEmailCc.Value = bcc;
+            txtDocumentEmailBcc.Value = adminBcc;
+            txtDocumentEmailSubject.Focus();
 
 
             // The chosen line is kept in ViewState so the postback that sends the e-mail can reach
@@ -652,10 +652,10 @@ public partial class controls_module_sales : ICanvasBase, IControlBase
 
 
             lblSendDocumentTitle.Text = subject;
-            txtField1.Text = subject;
-            txtField2.Value = email;
-            txtField3.Value = bcc;
-            txtField4.Value = adminBcc;
+            txtDocumentEmailSubject.Text = subject;
+            txtDocumentEmailTo.Value = email;
+            txtDocumentEmailCc.Value = bcc;
+            txtDocumentEmailBcc.Value = adminBcc;
 
             ViewState["SendSale"] = oSale;
 

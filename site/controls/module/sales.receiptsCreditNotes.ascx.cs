@@ -230,10 +230,10 @@ public partial class controls_module_sales : ICanvasBase, IControlBase
                 strCc = strCc + ";" + newObj.emailCC;
 
             lblSendDocumentTitle.Text = strTitle;
-            txtField1.Text = strTitle;
-            txtField2.Value = strTo;
-            txtField3.Value = strCc;
-            txtField4.Value = strBcc;
+            txtDocumentEmailSubject.Text = strTitle;
+            txtDocumentEmailTo.Value = strTo;
+            txtDocumentEmailCc.Value = strCc;
+            txtDocumentEmailBcc.Value = strBcc;
             // The record is kept in ViewState so the send action on postback has the receipt, and
             // oSales must be serializable for this to work.
             ViewState["SendSale"] = newObj;
@@ -685,10 +685,10 @@ public partial class controls_module_sales : ICanvasBase, IControlBase
                 strCc = strCc + ";" + newObj.emailCC;
 
             lblSendDocumentTitle.Text = strTitle;
-            txtField1.Text = strTitle;
-            txtField2.Value = strTo;
-            txtField3.Value = strCc;
-            txtField4.Value = strBcc;
+            txtDocumentEmailSubject.Text = strTitle;
+            txtDocumentEmailTo.Value = strTo;
+            txtDocumentEmailCc.Value = strCc;
+            txtDocumentEmailBcc.Value = strBcc;
             ViewState["SendSale"] = newObj;
             ScriptManager.RegisterStartupScript(Page, Page.GetType(), "mySendDocumentModal", "$('#modSendDocument').modal();", true);
         }

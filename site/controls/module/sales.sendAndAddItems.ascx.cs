@@ -222,14 +222,14 @@ public partial class controls_module_sales : ICanvasBase, IControlBase
 
             DateTime prepareDate = DateTime.Now.Date;
 
-            string subject = txtField1.Text;
+            string subject = txtDocumentEmailSubject.Text;
             string docTo = "";
             string docCc = "";
             string docBcc = "";
             string docBody = edEmailBody.Content;
             string invalidEmail = "";
 
-            string toEmails = txtField2.Value;
+            string toEmails = txtDocumentEmailTo.Value;
             foreach (string docEmail in toEmails.Split(';'))
                 if (docEmail.Trim() != string.Empty)
                 {
@@ -247,7 +247,7 @@ public partial class controls_module_sales : ICanvasBase, IControlBase
                         docTo += ";" + docEmail;
                 }
 
-            string ccEmails = txtField3.Value;
+            string ccEmails = txtDocumentEmailCc.Value;
             foreach (string ccEmail in ccEmails.Split(';'))
                 if (ccEmail.Trim() != string.Empty)
                 {
@@ -263,7 +263,7 @@ public partial class controls_module_sales : ICanvasBase, IControlBase
                         docCc += ";" + ccEmail;
                 }
 
-            string bccEmails = txtField4.Value;
+            string bccEmails = txtDocumentEmailBcc.Value;
             foreach (string bccEmail in bccEmails.Split(';'))
                 if (bccEmail.Trim() != string.Empty)
                 {
