@@ -7,7 +7,7 @@ using static tests.SiteClient;
 
 namespace tests
 {
-    /// <summary>Issue 4: the account jobs of Core.master, the unsubscribe page and the administration sign-in.</summary>
+    /// <summary>The account jobs of Core.master, the unsubscribe page and the administration sign-in.</summary>
     public class AccountTests
     {
         /// <summary>Registers a new user in the register box of /home (terms accepted first, as the button needs).</summary>

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace tests
 {
-    /// <summary>Issue 3: the public pages of the running site, built from the seeded canvases (db/seed.sql).</summary>
+    /// <summary>The public pages of the running site, built from the seeded canvases (db/seed.sql).</summary>
     public class SiteTests
     {
         private static string TopNavigation(string html)

@@ -9,7 +9,7 @@ using static tests.SiteClient;
 
 namespace tests
 {
-    /// <summary>The surface apps (issue 5) through the running site: the designer on /Admin_Surface.aspx builds an app
+    /// <summary>The surface apps through the running site: the designer on /Admin_Surface.aspx builds an app
     /// (~/controls/surface/NAME.ascx from the template controls_surface_surface), a canvas shows it on /pages/NAME.</summary>
     public class SurfaceTests
     {
@@ -330,7 +330,7 @@ namespace tests
             Assert.Equal(3L, Scalar("select count(*) from pal_SurfaceFieldData where surfaceId = @p0 and surfaceFieldValueChar like 'Page %'", id));
         }
 
-        /// <summary>Issue 8: the health history (pal_Module 16) and health symptoms (15) modules as controls fields of an app:
+        /// <summary>The health history (pal_Module 16) and health symptoms (15) modules as controls fields of an app:
         /// what a new patient enters is saved with the item on its first save (SaveControlData, one row shared by both),
         /// shown again when the item is opened (ReloadControl), and never on the next new patient's form.</summary>
         [Fact]
