@@ -175,7 +175,7 @@ public class MediSwitch
                 if (patientDOB == "")
                 {
                     // The casts to int and GetHashCode both yield the enum's numeric value.
-                    logMSV.operationType = ((int)pNums.MediswitchOperationType.MSV).GetHashCode();
+                    logMSV.operationType = (int)pNums.MediswitchOperationType.MSV;
                     logMSV.requestDate = DateTime.Now;
                     // The log row is saved before the payload is built because its new recId is
                     // the transaction id in the H and E lines and in the submit call.
@@ -568,7 +568,7 @@ public class MediSwitch
                 // Among email templates, the last one whose name contains "509" wins. With none,
                 // the body is empty apart from any text the Replace adds, and since empty content
                 // has no {changeTable} the email is sent with an empty body.
-                foreach (oTemplate templateItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oTemplate), "templateTypeId", ((int)pNums.TemplateType.EMAIL).GetHashCode().ToString(), "templateName", "pal_", false))
+                foreach (oTemplate templateItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oTemplate), "templateTypeId", ((int)pNums.TemplateType.EMAIL).ToString(), "templateName", "pal_", false))
                 {
                     if (templateItem.templateName.ToLower().Contains("509"))
                     {
@@ -624,7 +624,7 @@ public class MediSwitch
             }
             int mCounter = 1;
             oMSLog logClaim = new oMSLog();
-            logClaim.operationType = ((int)pNums.MediswitchOperationType.CLAIM).GetHashCode();
+            logClaim.operationType = (int)pNums.MediswitchOperationType.CLAIM;
             logClaim.requestDate = DateTime.Now;
             // The log row is saved first so its recId can serve as the transaction id inside the
             // payload.
@@ -736,7 +736,7 @@ public class MediSwitch
             int mCounter = 1;
 
             oMSLog logClaim = new oMSLog();
-            logClaim.operationType = ((int)pNums.MediswitchOperationType.REVERSAL).GetHashCode();
+            logClaim.operationType = (int)pNums.MediswitchOperationType.REVERSAL;
             logClaim.requestDate = DateTime.Now;
             logClaim.recId = xData.SaveTyped("recId", typeof(oMSLog), logClaim, "pal_", false);
             // transactionId is reassigned to the new log id, so the first value, the claim log id,
@@ -896,7 +896,7 @@ public class MediSwitch
             }
 
             string templateContent = string.Empty;
-            foreach (oTemplate templateItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oTemplate), "templateTypeId", ((int)pNums.TemplateType.EMAIL).GetHashCode().ToString(), "templateName", "pal_", false))
+            foreach (oTemplate templateItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oTemplate), "templateTypeId", ((int)pNums.TemplateType.EMAIL).ToString(), "templateName", "pal_", false))
             {
                 // The last email template whose name contains "email queued response" wins.
                 // Matching is case-insensitive because only the template name is lowered.
@@ -1158,7 +1158,7 @@ public class MediSwitch
             // one.
             if (account.referringDocNo != string.Empty && account.referringDocNo != "0")
             {
-                sb.AppendLine(GetPayloadClaimDR(account, ((int)enumDrTypeCode_DR.Referring_Doctor).GetHashCode(), msClaim.recId, 0));
+                sb.AppendLine(GetPayloadClaimDR(account, (int)enumDrTypeCode_DR.Referring_Doctor, msClaim.recId, 0));
             }
 
             // lines
@@ -1207,14 +1207,14 @@ public class MediSwitch
 
                     sb.AppendLine(GetPayloadClaimT(accountItem, ref msTreatment, reversalRef));
                     msTreatment.recId = xData.SaveTyped("recId", typeof(oMSClaimTreatment), msTreatment, "pal_", false);
-                    sb.AppendLine(GetPayloadClaimDR(accountItem, ((int)enumDrTypeCode_DR.Attending_Treating_Prescribing_Doctor).GetHashCode(), 0, msTreatment.recId));
+                    sb.AppendLine(GetPayloadClaimDR(accountItem, (int)enumDrTypeCode_DR.Attending_Treating_Prescribing_Doctor, 0, msTreatment.recId));
 
                     // assisting doctor if mod 0008
                     if (accountItem.modifier1 == "0008" || accountItem.modifier1 == "0009")
                     {
                         if (accountItem.modifier2 != string.Empty)
                         {
-                            sb.AppendLine(GetPayloadClaimDR(accountItem, ((int)enumDrTypeCode_DR.Assisting_Doctor).GetHashCode(), 0, msTreatment.recId));
+                            sb.AppendLine(GetPayloadClaimDR(accountItem, (int)enumDrTypeCode_DR.Assisting_Doctor, 0, msTreatment.recId));
                         }
                     }
 
@@ -1368,14 +1368,14 @@ public class MediSwitch
 
                     sb.AppendLine(GetPayloadClaimT(accountItem, ref msTreatment, reversalRef));
                     msTreatment.recId = xData.SaveTyped("recId", typeof(oMSClaimTreatment), msTreatment, "pal_", false);
-                    sb.AppendLine(GetPayloadClaimDR(accountItem, ((int)enumDrTypeCode_DR.Attending_Treating_Prescribing_Doctor).GetHashCode(), 0, msTreatment.recId));
+                    sb.AppendLine(GetPayloadClaimDR(accountItem, (int)enumDrTypeCode_DR.Attending_Treating_Prescribing_Doctor, 0, msTreatment.recId));
 
                     // assisting doctor if mod 0008
                     if (accountItem.modifier1 == "0008" || accountItem.modifier1 == "0009")
                     {
                         if (accountItem.modifier2 != string.Empty)
                         {
-                            sb.AppendLine(GetPayloadClaimDR(accountItem, ((int)enumDrTypeCode_DR.Assisting_Doctor).GetHashCode(), 0, msTreatment.recId));
+                            sb.AppendLine(GetPayloadClaimDR(accountItem, (int)enumDrTypeCode_DR.Assisting_Doctor, 0, msTreatment.recId));
                         }
                     }
 
@@ -1485,14 +1485,14 @@ public class MediSwitch
 
         payloadBuilder.AppendLine(GetPayloadClaimT(modAccount, ref msTreatment, reversalRef));
         msTreatment.recId = xData.SaveTyped("recId", typeof(oMSClaimTreatment), msTreatment, "pal_", false);
-        payloadBuilder.AppendLine(GetPayloadClaimDR(modAccount, ((int)enumDrTypeCode_DR.Attending_Treating_Prescribing_Doctor).GetHashCode(), 0, msTreatment.recId));
+        payloadBuilder.AppendLine(GetPayloadClaimDR(modAccount, (int)enumDrTypeCode_DR.Attending_Treating_Prescribing_Doctor, 0, msTreatment.recId));
 
         // assisting doctor if mod 0008
         if (modAccount.modifier1 == "0008" || modAccount.modifier1 == "0009")
         {
             if (modAccount.modifier2 != string.Empty)
             {
-                payloadBuilder.AppendLine(GetPayloadClaimDR(modAccount, ((int)enumDrTypeCode_DR.Assisting_Doctor).GetHashCode(), 0, msTreatment.recId));
+                payloadBuilder.AppendLine(GetPayloadClaimDR(modAccount, (int)enumDrTypeCode_DR.Assisting_Doctor, 0, msTreatment.recId));
             }
         }
 
@@ -1776,7 +1776,7 @@ public class MediSwitch
             // The enum value is sent as two digits, so Attending_Treating_Prescribing_Doctor (1)
             // becomes "01".
             msDoctor.doctorTypeCode = ((int)(enumDrTypeCode_DR)drType).GetHashCode().ToString().PadLeft(2, '0');
-            msDoctor.doctorCMSTypeInd = ((int)enumCMSDrType.HPCSA).GetHashCode().ToString().PadLeft(2, '0');
+            msDoctor.doctorCMSTypeInd = ((int)enumCMSDrType.HPCSA).ToString().PadLeft(2, '0');
             msDoctor.dispensingDocLicenseNo = "";
             msDoctor.designatedServiceProviderInd = false;
             msDoctor.doctorTrackingNo = "";
@@ -1850,14 +1850,14 @@ public class MediSwitch
             msDiag.treatmentID = treatmentId;
             // The doctor type and code type are fixed, so every diagnosis goes out as an ICD-10
             // code from the attending doctor.
-            msDiag.doctorTypeCode = ((int)enumDrTypeCode_D.Attending_Doctor_Prescribing).GetHashCode().ToString().PadLeft(2, '0'); ;
-            msDiag.diagnosisCodeType = ((int)enumDiagnosisCodeType.ICD10).GetHashCode().ToString().PadLeft(2, '0');
+            msDiag.doctorTypeCode = ((int)enumDrTypeCode_D.Attending_Doctor_Prescribing).ToString().PadLeft(2, '0'); ;
+            msDiag.diagnosisCodeType = ((int)enumDiagnosisCodeType.ICD10).ToString().PadLeft(2, '0');
             // No code passed means the primary diagnosis from icd1; a passed code is marked
             // secondary.
             msDiag.diagnosisCode = (icd10Item != "" ? icd10Item : account.icd1);
             msDiag.extendedDiagnosis = icd10Item != "" ? 
-                                        ((int)enumExterdedDiagnosis.Secondary).GetHashCode().ToString().PadLeft(2, '0') :
-                                        ((int)enumExterdedDiagnosis.Primary).GetHashCode().ToString().PadLeft(2, '0');
+                                        ((int)enumExterdedDiagnosis.Secondary).ToString().PadLeft(2, '0') :
+                                        ((int)enumExterdedDiagnosis.Primary).ToString().PadLeft(2, '0');
 
             // The description comes from the ICD-10 table, and the last matching row wins. An
             // unknown code leaves it unset.
@@ -1914,19 +1914,19 @@ public class MediSwitch
             // The account line recId goes out as the claim line number. The response T line echoes
             // it back, and that is how the reply is matched to account lines.
             msTreatment.claimLineNo = account.recId.ToString();
-            msTreatment.treatmentTypeInd = ((int)enumTreatmentTypeInd.Tariff).GetHashCode().ToString().PadLeft(2, '0');
+            msTreatment.treatmentTypeInd = ((int)enumTreatmentTypeInd.Tariff).ToString().PadLeft(2, '0');
             msTreatment.qty = account.qty;
-            msTreatment.qtyTypeInd = ((int)enumQtyUnitTypeInd.Unit).GetHashCode().ToString().PadLeft(2, '0');
+            msTreatment.qtyTypeInd = ((int)enumQtyUnitTypeInd.Unit).ToString().PadLeft(2, '0');
             // A consumable code takes priority over the procedure code.
             msTreatment.code = (account.consumableCode != string.Empty ? account.consumableCode : account.procedureCode);
-            msTreatment.codeType = ((int)enumTariffTypeCode.NHRPL).GetHashCode().ToString().PadLeft(2, '0');
+            msTreatment.codeType = ((int)enumTariffTypeCode.NHRPL).ToString().PadLeft(2, '0');
             msTreatment.modifierType = "";
             msTreatment.nappiCode = account.procedureNAPPI;
-            msTreatment.traiffInd = ((int)enumServiceRateInd.NHRPL).GetHashCode().ToString().PadLeft(2, '0');
+            msTreatment.traiffInd = ((int)enumServiceRateInd.NHRPL).ToString().PadLeft(2, '0');
             msTreatment.description = account.procedureDescription;
             msTreatment.registeredPMB = false;
             msTreatment.scriptWrittenDate = new DateTime(1900, 1, 1);
-            msTreatment.benefitTypeInd = ((int)enumBenefitTypeInd.Acute).GetHashCode().ToString().PadLeft(2, '0');
+            msTreatment.benefitTypeInd = ((int)enumBenefitTypeInd.Acute).ToString().PadLeft(2, '0');
             msTreatment.hospitalTariffType = "";
             msTreatment.labPCNS = "";
             msTreatment.labRefNo = "";
@@ -1940,9 +1940,9 @@ public class MediSwitch
             // whose description comes from the procedure table.
             if (account.modifier1.Length > 0)
             {
-                msTreatment.treatmentTypeInd = ((int)enumTreatmentTypeInd.Modifier).GetHashCode().ToString().PadLeft(2, '0');
+                msTreatment.treatmentTypeInd = ((int)enumTreatmentTypeInd.Modifier).ToString().PadLeft(2, '0');
                 msTreatment.code = account.modifier1;
-                msTreatment.modifierType = ((int)enumModifierType.AddModifier).GetHashCode().ToString().PadLeft(2, '0');
+                msTreatment.modifierType = ((int)enumModifierType.AddModifier).ToString().PadLeft(2, '0');
                 foreach (oMedicalProcedure procItem in xData.GetTypedByCriteriaSpecific("recId", typeof(oMedicalProcedure), "code", account.modifier1, "", "pal_", false))
                 {
                     msTreatment.description = procItem.description;
@@ -1999,7 +1999,7 @@ public class MediSwitch
             // unset.
             if (account.modifier4 == "0005")
             {
-                msModifier.modifierType = ((int)enumModifierType.ReductionModifier).GetHashCode().ToString().PadLeft(2, '0');
+                msModifier.modifierType = ((int)enumModifierType.ReductionModifier).ToString().PadLeft(2, '0');
             }
             msModifier.modifierCode = account.modifier4;
             xData.SaveTyped("recId", typeof(oMSClaimModifier), msModifier, "pal_", false);

@@ -93,7 +93,7 @@ public partial class controls_admin_surface : UserControl
     /// </summary>
     static private void BuildControl(oSurface surface)
     {
-        ArrayList parents = xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", ((int)pNums.Module.Surface).GetHashCode().ToString(), "", "pal_", false);
+        ArrayList parents = xData.GetTypedByCriteriaSpecific("recId", typeof(oModule), "recId", ((int)pNums.Module.Surface).ToString(), "", "pal_", false);
         foreach (oModule parent in parents)
         {
             surfaceHandler.BuildSurfaceAppTemplate(surface, controlPath + parent.control, surfacePath, true);
@@ -230,7 +230,7 @@ public partial class controls_admin_surface : UserControl
                 string surfaceFieldTypeIdString = "2|16";
                 // Casting an int to int and calling GetHashCode returns the same number, so this
                 // compares the enum's numeric value directly.
-                if ((int.Parse(ddFieldTypes.SelectedValue) == ((int)pNums.FieldType.Surface).GetHashCode()) || int.Parse(ddFieldTypes.SelectedValue) == ((int)pNums.FieldType.MultiSelectActions).GetHashCode())
+                if ((int.Parse(ddFieldTypes.SelectedValue) == (int)pNums.FieldType.Surface) || int.Parse(ddFieldTypes.SelectedValue) == (int)pNums.FieldType.MultiSelectActions)
                 {
                     surfaceFieldTypeIdString = "1";
                 }
@@ -356,7 +356,7 @@ public partial class controls_admin_surface : UserControl
         {
             // Only these display-capable types can be chosen as a label source. The ids are joined
             // with commas into the criteria list.
-            string displayFieldTypes = ((int)pNums.FieldType.TextBox).GetHashCode().ToString() + "," + ((int)pNums.FieldType.DropDown).GetHashCode().ToString() + "," + ((int)pNums.FieldType.Numeric).GetHashCode().ToString() + "," + ((int)pNums.FieldType.Date).GetHashCode().ToString() + "," + ((int)pNums.FieldType.CheckBoxList).GetHashCode().ToString() + "," + ((int)pNums.FieldType.TextArea).GetHashCode().ToString();
+            string displayFieldTypes = ((int)pNums.FieldType.TextBox).ToString() + "," + ((int)pNums.FieldType.DropDown).ToString() + "," + ((int)pNums.FieldType.Numeric).ToString() + "," + ((int)pNums.FieldType.Date).ToString() + "," + ((int)pNums.FieldType.CheckBoxList).ToString() + "," + ((int)pNums.FieldType.TextArea).ToString();
             DataTable surfaceFields = xData.GetTypedByCriteriaSpecificTable("recId", typeof(oSurfaceField), "isActive,surfaceId,surfaceFieldTypeId", "1," + surfaceId + ",~()" + displayFieldTypes, "recId", "pal_", false);
             ddLabelSource.DataSource = surfaceFields;
             ddLabelSource.DataTextField = "surfaceFieldName";
@@ -611,13 +611,13 @@ public partial class controls_admin_surface : UserControl
                 switch (action)
                 {
                     case "VAT":
-                        BindActionSource(((int)pNums.FieldType.Numeric).GetHashCode().ToString());
+                        BindActionSource(((int)pNums.FieldType.Numeric).ToString());
                         break;
                     case "Age":
-                        BindActionSource(((int)pNums.FieldType.Date).GetHashCode().ToString() + "|" + ((int)pNums.FieldType.TextBox).GetHashCode().ToString());
+                        BindActionSource(((int)pNums.FieldType.Date).ToString() + "|" + ((int)pNums.FieldType.TextBox).ToString());
                         break;
                     case "Gender":
-                        BindActionSource(((int)pNums.FieldType.TextBox).GetHashCode().ToString());
+                        BindActionSource(((int)pNums.FieldType.TextBox).ToString());
                         break;
                     case "Copy":
                         string fieldTypeId=ddFieldTypes.SelectedValue;
@@ -664,7 +664,7 @@ public partial class controls_admin_surface : UserControl
             ArrayList groupFound = xData.GetTypedByCriteriaSpecific("recId",
                 typeof(oSurfaceField),
                 "surfaceId,isActive,surfaceFieldTypeId",
-                gridSurface.recId + ",1," + ((int)pNums.FieldType.Surface).GetHashCode(),
+                gridSurface.recId + ",1," + (int)pNums.FieldType.Surface,
                 "sequence", "pal_", false);
 
             // A grid surface without any active group field cannot receive the link field, and an
@@ -690,7 +690,7 @@ public partial class controls_admin_surface : UserControl
             _SurfaceField.sequence = 0;
             _SurfaceField.surfaceFieldDisplay = "ParentSurfaceItemId";
             _SurfaceField.surfaceFieldName = "ParentSurfaceItemId";
-            _SurfaceField.surfaceFieldTypeId = ((int)pNums.FieldType.DropDown).GetHashCode();
+            _SurfaceField.surfaceFieldTypeId = (int)pNums.FieldType.DropDown;
             // surfaceId is taken from the group, so the new field belongs to the grid surface, not
             // to the surface being edited.
             _SurfaceField.surfaceId = group.surfaceId;
@@ -735,11 +735,11 @@ public partial class controls_admin_surface : UserControl
             _SurfaceField.surfaceFieldTypeId = fieldTypeId;
             // The nested checks pick the naming rule by field type: tab, multi-select actions,
             // surface group, or any other field.
-            if ((ddFieldTypes.SelectedValue != ((int)pNums.FieldType.Tab).GetHashCode().ToString()))
+            if ((ddFieldTypes.SelectedValue != ((int)pNums.FieldType.Tab).ToString()))
             {
-                if ((ddFieldTypes.SelectedValue != ((int)pNums.FieldType.MultiSelectActions).GetHashCode().ToString()))
+                if ((ddFieldTypes.SelectedValue != ((int)pNums.FieldType.MultiSelectActions).ToString()))
                 {
-                    if ((ddFieldTypes.SelectedValue != ((int)pNums.FieldType.Surface).GetHashCode().ToString()))
+                    if ((ddFieldTypes.SelectedValue != ((int)pNums.FieldType.Surface).ToString()))
                     {
                         int pId = 0;
                         string parentName = string.Empty;
@@ -1873,12 +1873,12 @@ public partial class controls_admin_surface : UserControl
                 BindFilterTabs();
                 // After a tab is saved, it becomes the selected filter, and the group list is
                 // narrowed to that tab's groups.
-                if (ddFieldTypes.SelectedValue == ((int)pNums.FieldType.Tab).GetHashCode().ToString())
+                if (ddFieldTypes.SelectedValue == ((int)pNums.FieldType.Tab).ToString())
                 {
                     ddTabs.SelectedValue = _SurfaceField.recId.ToString();
                     BindFilterGroups();
                 }
-                else if ((ddFieldTypes.SelectedValue == ((int)pNums.FieldType.Surface).GetHashCode().ToString()) || (ddFieldTypes.SelectedValue == ((int)pNums.FieldType.MultiSelectActions).GetHashCode().ToString()))
+                else if ((ddFieldTypes.SelectedValue == ((int)pNums.FieldType.Surface).ToString()) || (ddFieldTypes.SelectedValue == ((int)pNums.FieldType.MultiSelectActions).ToString()))
                 {
                     BindFilterGroups();
                     if (ddGroups.Items.FindByValue(_SurfaceField.recId.ToString()) != null)
@@ -2030,13 +2030,13 @@ public partial class controls_admin_surface : UserControl
         switch (action)
         {
             case "VAT":
-                BindActionSource(((int)pNums.FieldType.Numeric).GetHashCode().ToString());
+                BindActionSource(((int)pNums.FieldType.Numeric).ToString());
                 break;
             case "Age":
-                BindActionSource(((int)pNums.FieldType.Date).GetHashCode().ToString() + "|" + ((int)pNums.FieldType.TextBox).GetHashCode().ToString());
+                BindActionSource(((int)pNums.FieldType.Date).ToString() + "|" + ((int)pNums.FieldType.TextBox).ToString());
                 break;
             case "Gender":
-                BindActionSource(((int)pNums.FieldType.TextBox).GetHashCode().ToString());
+                BindActionSource(((int)pNums.FieldType.TextBox).ToString());
                 break;
             case "Copy":
                 string fieldTypeId = ddFieldTypes.SelectedValue;

@@ -389,7 +389,7 @@ public partial class controls_module_cart : System.Web.UI.UserControl
                         string emailBody = string.Empty;
                         string emailSubject = string.Empty;
                         //get the email template -which is grid
-                        foreach (oTemplate template in xData.GetTypedByCriteriaSpecific("recId", typeof(oTemplate), "templateTypeId", ((int)pNums.TemplateType.User).GetHashCode().ToString()))
+                        foreach (oTemplate template in xData.GetTypedByCriteriaSpecific("recId", typeof(oTemplate), "templateTypeId", ((int)pNums.TemplateType.User).ToString()))
                             if (template.templateName.ToLower().Contains("quote"))
                             {
                                 emailBody = template.templateContent;
@@ -421,7 +421,7 @@ public partial class controls_module_cart : System.Web.UI.UserControl
                             string emailBodyUser = string.Empty;
                             string emailSubjectUser = string.Empty;
                             //get the email template -which is grid
-                            foreach (oTemplate template in xData.GetTypedByCriteriaSpecific("recId", typeof(oTemplate), "templateTypeId", ((int)pNums.TemplateType.Custom).GetHashCode().ToString()))
+                            foreach (oTemplate template in xData.GetTypedByCriteriaSpecific("recId", typeof(oTemplate), "templateTypeId", ((int)pNums.TemplateType.Custom).ToString()))
                                 if (template.templateName.ToLower().Contains("quote"))
                                 {
                                     //overwrite email body with custom template

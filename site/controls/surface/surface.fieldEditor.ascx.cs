@@ -121,13 +121,13 @@ public partial class controls_surface_surface : ISurfaceBase
 					switch (ddActions.SelectedItem.Text)
 					{
 						case "VAT":
-							BindActionSource(((int)pNums.FieldType.NUMBER).GetHashCode().ToString());
+							BindActionSource(((int)pNums.FieldType.NUMBER).ToString());
 							break;
 						case "Age":
-							BindActionSource(((int)pNums.FieldType.DATETIME).GetHashCode().ToString() + "|" + ((int)pNums.FieldType.TEXT).GetHashCode().ToString());
+							BindActionSource(((int)pNums.FieldType.DATETIME).ToString() + "|" + ((int)pNums.FieldType.TEXT).ToString());
 							break;
 						case "Gender":
-							BindActionSource(((int)pNums.FieldType.TEXT).GetHashCode().ToString());
+							BindActionSource(((int)pNums.FieldType.TEXT).ToString());
 							break;
 						case "Copy":
 							BindActionSource(ddFieldTypes.SelectedValue);
@@ -192,10 +192,10 @@ public partial class controls_surface_surface : ISurfaceBase
 			// GROUP uses parent_display. All other types use grandparent_parent_display. For
 			// example, if stripCharacters leaves them unchanged, "Personal Info", "Address" and
 			// "Street 1" give "PersonalInfo_Address_Street1".
-			if (ddFieldTypes.SelectedValue != ((int)pNums.FieldType.HEADER).GetHashCode().ToString() &&
-			   ddFieldTypes.SelectedValue != ((int)pNums.FieldType.TAB).GetHashCode().ToString())
+			if (ddFieldTypes.SelectedValue != ((int)pNums.FieldType.HEADER).ToString() &&
+			   ddFieldTypes.SelectedValue != ((int)pNums.FieldType.TAB).ToString())
 			{
-				if (ddFieldTypes.SelectedValue != ((int)pNums.FieldType.GROUP).GetHashCode().ToString())
+				if (ddFieldTypes.SelectedValue != ((int)pNums.FieldType.GROUP).ToString())
 				{
 
 					int _parentFieldId = 0;

@@ -34,7 +34,7 @@ public partial class controls_surface_surface : ISurfaceBase
             foreach (oSurfaceField surfaceField in surfaceFieldList)
             {
                 // Attachment fields never get a value in the comparison view.
-                if (surfaceField.surfaceFieldTypeId != ((int)pNums.FieldType.Attachment).GetHashCode())
+                if (surfaceField.surfaceFieldTypeId != (int)pNums.FieldType.Attachment)
                 {
                     // The stored type id is cast to the enum without checking it. An id with no
                     // named member falls through to the default case and is ignored.
@@ -376,7 +376,7 @@ public partial class controls_surface_surface : ISurfaceBase
 
             foreach (oSurfaceField surfaceField in surfaceFieldList)
             {
-                if (surfaceField.surfaceFieldTypeId == ((int)pNums.FieldType.MultiSurface).GetHashCode())
+                if (surfaceField.surfaceFieldTypeId == (int)pNums.FieldType.MultiSurface)
                 {
                     PlaceHolder plc = (PlaceHolder)pnlSurfaceForm.FindControl(surfaceField.surfaceFieldName);
                     // The placeholder must have an ID as well as being found before a child is
@@ -457,7 +457,7 @@ public partial class controls_surface_surface : ISurfaceBase
             {
                 // Attachment fields are skipped before the type switch, the same as in the
                 // comparison view.
-                if (surfaceField.surfaceFieldTypeId != ((int)pNums.FieldType.Attachment).GetHashCode())
+                if (surfaceField.surfaceFieldTypeId != (int)pNums.FieldType.Attachment)
                 {
                     switch ((pNums.FieldType)Enum.ToObject(typeof(pNums.FieldType), surfaceField.surfaceFieldTypeId))
                     {
