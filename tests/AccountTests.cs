@@ -8,6 +8,9 @@ using static tests.SiteClient;
 namespace tests
 {
     /// <summary>The account jobs of Core.master, the unsubscribe page and the administration sign-in.</summary>
+    /// <remarks>In SalesTests' collection: a saved sales document writes the whole setup row back (its next numbers),
+    /// which would undo a setup change saved at the same time.</remarks>
+    [Collection("setup row")]
     public class AccountTests
     {
         /// <summary>Registers a new user in the register box of /home (terms accepted first, as the button needs).</summary>

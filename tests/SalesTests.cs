@@ -10,6 +10,7 @@ namespace tests
 {
     /// <summary>The sales jobs through the running site: the products and services list (/pages/products-and-services)
     /// and the sales module (/pages/sales) with the seeded Contacts surface app (db/seed/sales.sql).</summary>
+    [Collection("setup row")]
     public class SalesTests
     {
         /// <summary>The seeded contact: the first item of the Contacts surface app.</summary>
