@@ -15,12 +15,8 @@ public partial class Admin_Canvas : System.Web.UI.Page
         }
         else
         {
-            if (!this.Page.IsPostBack)
-            {
-                // Checked only on the first load; postbacks skip the permission check.
-                if (!handler.ValidatePermission(this.Page.AppRelativeVirtualPath))
-                    Response.Redirect("Admin.aspx");
-            }
+            if (!handler.ValidatePermission(this.Page.AppRelativeVirtualPath))
+                Response.Redirect("Admin.aspx");
         }
     }
 }

@@ -19,14 +19,13 @@ public partial class Admin_Setup : System.Web.UI.Page
             }
             else
             {
+                oUser u = (oUser) Session["user"];
+                // A redirect ends the request here, so the view handling below and a postback run
+                // only for set-up users.
+                if (!u.isSetup)
+                    Response.Redirect("/admin");
                 if (!this.IsPostBack)
                 {
-                    oUser u = (oUser) Session["user"];
-                    // A redirect ends the request here, so the view handling below runs only for
-                    // set-up users.
-                    if (!u.isSetup)
-                        Response.Redirect("/admin");
-
                     if (Request.QueryString["view"] != null)
                     {
                         string view = Request.QueryString["view"].ToString();

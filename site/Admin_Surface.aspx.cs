@@ -14,12 +14,8 @@ public partial class Admin_Surface : System.Web.UI.Page
                 Response.Redirect("/admin");
             else
             {
-                if (!this.Page.IsPostBack)
-                {
-                    // Permission is checked only on the first request, not on postbacks.
-                    if (!handler.ValidatePermission(this.Page.AppRelativeVirtualPath))
-                        Response.Redirect("Admin.aspx");
-                }
+                if (!handler.ValidatePermission(this.Page.AppRelativeVirtualPath))
+                    Response.Redirect("Admin.aspx");
             }
         }
         catch (ThreadAbortException)

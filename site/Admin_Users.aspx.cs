@@ -18,11 +18,8 @@ public partial class Admin_Users : System.Web.UI.Page
                 Response.Redirect("/admin", false);
             else
             {
-                if (!Page.IsPostBack)
-                {
-                    if (!handler.ValidatePermission(Page.AppRelativeVirtualPath))
-                        Response.Redirect("Admin.aspx");
-                }
+                if (!handler.ValidatePermission(Page.AppRelativeVirtualPath))
+                    Response.Redirect("Admin.aspx");
             }
         }
         catch (System.Threading.ThreadAbortException)

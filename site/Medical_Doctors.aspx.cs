@@ -14,13 +14,8 @@ public partial class Medical_Doctors : System.Web.UI.Page
                 Response.Redirect("/admin");
             else
             {
-                if (!this.Page.IsPostBack)
-                {
-                    // Permission is checked only on the first load, so postbacks rely on that
-                    // earlier check.
-                    if (!handler.ValidatePermission(this.Page.AppRelativeVirtualPath))
-                        Response.Redirect("Admin.aspx");
-                }
+                if (!handler.ValidatePermission(this.Page.AppRelativeVirtualPath))
+                    Response.Redirect("Admin.aspx");
             }
         }
         catch (ThreadAbortException)

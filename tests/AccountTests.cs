@@ -135,6 +135,15 @@ namespace tests
             SignIn(site, Register(site, password), password);
             site.Get("/Admin_Users.aspx");
             Assert.EndsWith("/home", site.Url);
+
+            // and so is their postback of such a page's form
+            SiteClient admin = SignInAsAdministrator();
+            foreach (string page in new[] { "/Admin_Canvas.aspx", "/Admin_Surface.aspx", "/Admin_Templates.aspx", "/Admin_Users.aspx", "/Medical_Doctors.aspx", "/Medical_Symptoms.aspx" })
+            {
+                site.Html = admin.Get(page);
+                site.Post(null);
+                Assert.EndsWith("/home", site.Url);
+            }
         }
 
         [Fact]
@@ -158,6 +167,14 @@ namespace tests
 
             site.Get("/Admin_Setup.aspx");
             Assert.Equal(subject, site.FormFields()[site.Name("txtEmailSubjectStatement")]);
+
+            // an administrator who is not set up can't save it by posting the page back
+            string email = "n" + Unique() + "@example.com";
+            Scalar("update pal_User set isSetup = 0 where recId = @p0", CalendarTests.NewAdministrator(email));
+            SiteClient notSetUp = SignInAsAdministrator(email);
+            notSetUp.Html = site.Html;
+            notSetUp.Post(Fields("txtEmailSubjectStatement", "Not " + subject), "btnSave");
+            Assert.Equal(subject, Scalar("select emailSubjectStatement from pal_Setup"));
             site.Post(Fields("txtEmailSubjectStatement", before), "btnSave");
         }
 

@@ -76,7 +76,7 @@ namespace tests
         }
 
         /// <summary>A second administrator (the seeded one's password) with this e-mail; its recId.</summary>
-        private static int NewAdministrator(string email)
+        internal static int NewAdministrator(string email)
         {
             Scalar("insert into pal_User (cookieId, customerCode, dateCreated, dateLoggedOn, dateUpdated, email, isActive, isReset, isSetup,"
                 + " isTermsAccepted, name, password, resetCode, surname, tel, userType) select cookieId, customerCode, dateCreated, dateLoggedOn,"
@@ -107,6 +107,13 @@ namespace tests
             admin.Post(Fields("ddCalendar", admin.OptionValue("Private " + tag)), eventTarget: "ddCalendar");
             admin.Click("btnEditCalendar");
             Assert.Contains(listed, admin.Html);
+
+            // edited again, the form shows the calendar's stored first day, view and order, and saves them unchanged
+            Scalar("update pal_Calendar set firstDayOfWeek = 'Monday', defaultView = 'Week', sequence = 7 where name = @p0", "Private " + tag);
+            admin.Post(null, "btnCancelCalendar");
+            admin.Click("btnEditCalendar");
+            Assert.Contains("your changes were updated successfully.", admin.Post(null, "btnSaveCalendar"));
+            Assert.Equal(7, Scalar("select sequence from pal_Calendar where name = @p0 and firstDayOfWeek = 'Monday' and defaultView = 'Week'", "Private " + tag));
         }
 
         [Fact]

@@ -18,7 +18,8 @@ namespace tests
         public const string AdminEmail = "admin@example.com", AdminPassword = "PaletteAdmin#2024";
         public static readonly string MailFolder = Path.Combine(TestDatabase.Root, "site", "App_Data", "mail");
         private readonly HttpClient http;
-        public string Html { get; private set; }
+        /// <summary>The last page; a test may set another client's page to post it back in this client's session.</summary>
+        public string Html { get; set; }
         public string Url { get; private set; }
         public HttpStatusCode Status { get; private set; }
 
