@@ -308,11 +308,18 @@ public partial class controls_module_calendar : System.Web.UI.UserControl
             txtInterval.Text = _calendar.interval.ToString();
             if (ddfirstDayOfWeek.Items.FindByValue(_calendar.firstDayOfWeek) != null)
             {
+                ddfirstDayOfWeek.ClearSelection();
                 ddfirstDayOfWeek.Items.FindByValue(_calendar.firstDayOfWeek).Selected = true;
             }
             if (ddDefaultView.Items.FindByValue(_calendar.defaultView) != null)
             {
+                ddDefaultView.ClearSelection();
                 ddDefaultView.Items.FindByValue(_calendar.defaultView).Selected = true;
+            }
+            if (ddSequence.Items.FindByValue(_calendar.sequence.ToString()) != null)
+            {
+                ddSequence.ClearSelection();
+                ddSequence.Items.FindByValue(_calendar.sequence.ToString()).Selected = true;
             }
             chkIsActive.Checked = _calendar.isActive;
             chkIsDoubleBook.Checked = _calendar.isDoubleBook;
