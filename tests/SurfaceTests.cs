@@ -184,6 +184,20 @@ namespace tests
             Assert.Contains("your changes were updated successfully.", site.Click("btnSaveSurfaceField"));
             Assert.Equal(new object[] { contacts, source }, new[] { Scalar("select relationalSurface from pal_SurfaceField where surfaceId = @p0 and surfaceFieldTypeId = 29", id),
                 Scalar("select relationalFields from pal_SurfaceField where surfaceId = @p0 and surfaceFieldTypeId = 29", id) });
+
+            // an item's view shows the field of the Contacts item linked to the same user
+            string canvas = Canvas(id), contact = Unique("Contact");
+            site.Get("/pages/" + canvas);
+            site.Click("btnNew");
+            SaveItem(site, "Ann Smith", "01/02/1980");
+            int user = CalendarTests.NewAdministrator(Unique("l") + "@example.com");
+            Scalar("update pal_SurfaceItem set userLink = @p1 where surfaceId = @p0", id, user);
+            int item = (int)Scalar("insert into pal_SurfaceItem (surfaceId, isActive, isDeleted, isWizardCompleted, lastTabCompleted, createdBy, updatedBy, userLink, dateCreated, dateUpdated)"
+                + " values (@p0, 1, 0, 1, 0, 0, 0, @p1, now(), now()) returning recId", int.Parse(contacts), user);
+            Scalar("insert into pal_SurfaceFieldData (surfaceId, surfaceItemId, surfaceFieldId, surfaceFieldValueChar) values (@p0, @p1, @p2, @p3)", int.Parse(contacts), item, int.Parse(source), contact);
+            site.Get("/pages/" + canvas);
+            site.Click("lnkView", after: "Ann Smith");
+            Assert.Contains(contact, site.Html);
         }
 
         /// <summary>An item saved by a user who registered on the site sends the administrator the registration notice.</summary>

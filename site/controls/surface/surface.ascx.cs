@@ -146,16 +146,16 @@ public partial class controls_surface_surface : framework_business.ISurfaceBase
                     {
                         // A userLink field shows one field from the surface it points to. The
                         // label comes from that field's display name and the value from its stored
-                        // data for this item's recId.
+                        // data for the item of that surface linked to the same user as this item.
                         case FieldType.userLink:
                             string label = string.Empty;
                             string x = string.Empty;
                             foreach (oSurfaceField nestedField in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceField), "surfaceId,recId", field.relationalSurface + "," + field.relationalFields, "", "pal_", false))
                             {
                                 label = nestedField.surfaceFieldDisplay;
-                                // This reads the value under the current item's recId, not under
-                                // any id held in the related surface.
-                                foreach (oSurfaceFieldData nestedFieldData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID,surfaceItemId", field.relationalSurface + "," + field.relationalFields + "," + _surfaceItem.recId, "", "pal_", false))
+                                // An item linked to no user has no item in the related surface.
+                                foreach (oSurfaceItem linkedItem in _surfaceItem.userLink > 0 ? xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceItem), "surfaceId,userLink,isDeleted", field.relationalSurface + "," + _surfaceItem.userLink + ",0", "", "pal_", false) : new ArrayList())
+                                foreach (oSurfaceFieldData nestedFieldData in xData.GetTypedByCriteriaSpecific("recId", typeof(oSurfaceFieldData), "surfaceId,surfaceFieldID,surfaceItemId", field.relationalSurface + "," + field.relationalFields + "," + linkedItem.recId, "", "pal_", false))
                                 {
                                     switch ((FieldType)Enum.ToObject(typeof(FieldType), nestedField.surfaceFieldTypeId))
                                     {

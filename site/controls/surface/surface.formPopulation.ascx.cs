@@ -525,16 +525,18 @@ public partial class controls_surface_surface : ISurfaceBase
                                     {
                                         int ControlInt = 0;
                                         // The stored value is made of entries split on "~|~".
-                                        // Character 1 of each entry must equal its 1-based
-                                        // position, for example "[2]x" in position 2 fills name2
-                                        // with "x". The value starts at index 3. An entry shorter
-                                        // than 3 characters is skipped.
+                                        // The characters from index 1 of each entry must equal its
+                                        // 1-based position, for example "[2]x" in position 2 fills
+                                        // name2 with "x" and "[12]y" in position 12 fills name12
+                                        // with "y". The value starts after the closing character.
+                                        // A shorter entry is skipped.
                                         foreach (string _valuepair in _fieldData.surfaceFieldValueChar.Split(new string[] { "~|~" }, StringSplitOptions.None))
                                         {
                                             ControlInt = ControlInt + 1;
                                             TextBox txtRange = (TextBox)pnlSurfaceForm.FindControl(_field.surfaceFieldName + ControlInt);
-                                            if (txtRange != null && _valuepair.Length >= 3 && _valuepair.Substring(1, 1) == ControlInt.ToString())
-                                                txtRange.Text = _valuepair.Substring(3);
+                                            string position = ControlInt.ToString();
+                                            if (txtRange != null && _valuepair.Length >= position.Length + 2 && _valuepair.Substring(1, position.Length) == position)
+                                                txtRange.Text = _valuepair.Substring(position.Length + 2);
                                             // Only the range boxes that have a stored entry have
                                             // their lock state set. Other boxes keep their
                                             // default.

@@ -350,7 +350,7 @@ public partial class controls_surface_surface : ISurfaceBase {
                                     {
                                         txtD.RemoveCssClass("noShow");
                                         string txtDVal = string.Empty;
-                                        if (row.Rows.Count > 0) txtDVal = row.Rows[0]["surfaceFieldValueNum"].ToString();
+                                        if (row.Rows.Count > 0) txtDVal = row.Rows[0]["surfaceFieldValueDecimal"].ToString();
                                         txtD.Text = txtDVal;
                                         lblToSort.Text = txtDVal;
                                         lblSort.Text = txtDVal;
@@ -358,11 +358,11 @@ public partial class controls_surface_surface : ISurfaceBase {
                                     else
                                     {
                                         txtD.AddCssClass("noShow");
-                                        Int32 convertVal = 0;
-                                        Int32.TryParse(txtD.Text, out convertVal);
-                                        fieldRow.surfaceFieldValueNum = convertVal;
-                                        lblToSort.Text = fieldRow.surfaceFieldValueNum.ToString();
-                                        lblSort.Text = fieldRow.surfaceFieldValueNum.ToString();
+                                        decimal convertVal = 0;
+                                        decimal.TryParse(txtD.Text, out convertVal);
+                                        fieldRow.surfaceFieldValueDecimal = convertVal;
+                                        lblToSort.Text = fieldRow.surfaceFieldValueDecimal.ToString();
+                                        lblSort.Text = fieldRow.surfaceFieldValueDecimal.ToString();
                                     }
                                 }
                                 break;
